@@ -1,0 +1,7 @@
+namespace ValvaTix{
+public class Compound : Item {
+	
+	public Compound() { }
+	
+}
+}

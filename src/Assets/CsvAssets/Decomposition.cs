@@ -1,0 +1,7 @@
+namespace ValvaTix{
+public class Decomposition : Item {
+	
+	public Decomposition() { }
+
+}
+}

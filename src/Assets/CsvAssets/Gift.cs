@@ -1,0 +1,7 @@
+namespace ValvaTix{
+public class Gift : Item {
+	
+	public Gift() { }
+	
+}
+}

@@ -1,0 +1,7 @@
+namespace ValvaTix{
+public class Lottery : Item {
+	
+	public Lottery() { }
+	
+}
+}

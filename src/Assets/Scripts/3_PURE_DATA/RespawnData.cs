@@ -1,0 +1,9 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class RespawnData
+{
+	public EFObjectID objectID;
+	public float probability;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public abstract class EFStateMachine : MonoBehaviour
+{
+	public	abstract bool	Process(EFStateID stateID, EFMessage msg);
+}

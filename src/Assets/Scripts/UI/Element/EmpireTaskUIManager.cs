@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class EmpireTaskUIManager : MonoBehaviour
+{
+	void Start()
+  {
+		
+	}
+	
+	void Update()
+  {
+		
+	}
+}

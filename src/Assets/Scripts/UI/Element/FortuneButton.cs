@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class FortuneButton : MonoBehaviour 
+{
+	// Use this for initialization
+	void Start () 
+  {
+	}
+	
+	void OnFortuneClick()
+  {
+    UIFortune.instance.ShowFortune();
+	}
+}

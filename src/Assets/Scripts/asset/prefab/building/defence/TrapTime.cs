@@ -1,0 +1,5 @@
+using ValvaTix;
+
+public class TrapTime : TrapBase
+{
+}

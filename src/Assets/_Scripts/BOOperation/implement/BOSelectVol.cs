@@ -1,0 +1,30 @@
+using UnityEngine;
+
+public class BOSelectVol : BuildingOperate
+{
+	private int _pressTime;
+
+	private void Select(bool sameLevel)
+	{
+		_pressTime = int.MaxValue;
+		XCBuildSceneManager sceneManager = EFCamera.instance.activeSceneManager as XCBuildSceneManager;
+		if (sceneManager != null)
+			sceneManager.SelectVolBuilding(mBuilding, sameLevel);
+	}
+
+	protected override void OnClick()
+	{
+		Select(Time.time - _pressTime >= 1);
+	}
+
+	private void OnPress(bool isPress)
+	{
+		if( isPress )
+		{
+			_pressTime = (int)Time.time;
+		}
+	}
+
+
+	public override string type { get { return "OPERATE_SelectVol"; } }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class GemBox : ResourceGarage
+{
+    public GemBox()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SkillBasePredefinedData
+{
+    public float triggerTime;
+    public float totalTime;
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class SpriteConfig {
+    public SpriteType type;
+    public string name;
+    public float scale;
+}

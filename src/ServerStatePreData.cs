@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class ServerStatePreData : ScriptableObject {
+	public int[] limitCount;
+}

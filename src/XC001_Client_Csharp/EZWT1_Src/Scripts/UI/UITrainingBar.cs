@@ -1,0 +1,8 @@
+using UnityEngine;
+using EZProtocol;
+
+
+public class TrainingBar : EFObjectUI
+{
+   
+}

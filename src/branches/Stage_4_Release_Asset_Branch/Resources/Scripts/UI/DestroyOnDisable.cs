@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DestroyOnDisable : MonoBehaviour
+{
+    void OnDisable()
+    {
+        GameObject.Destroy(gameObject);
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using Logic;
+
+public class ButtonSetName : MonoBehaviour
+{
+    internal bool mEnable;
+
+	private void OnClick()
+	{
+        if (mEnable)
+		    EFGlobal.instance.dialogUI.InitInput(EFGameManager.instance.OnClickInputNameOK, COCLocalization.L.DC_INPUTNAME, string.Empty);
+	}
+}

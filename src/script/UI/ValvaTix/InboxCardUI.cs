@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+////////////////////////////////////////////////////////////////////////////////
+
+public abstract class InboxCardUI : MonoBehaviour 
+{
+	[NonSerialized]
+	public EFMailData mMailData;
+}
