@@ -1,4 +1,5 @@
 using UnityEngine;
+using ValvaTix;
 using System.Collections.Generic;
 
 public class DailyTaskUI : CocUIBase

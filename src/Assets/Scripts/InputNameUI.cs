@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Text;
 using System.Collections.Generic;
-using UnityEngine.Serialization;
 
 public class InputNameUI : CocUIBase
 {

@@ -1,13 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-[System.Serializable]
-public class SELimit
-{
-	public string SEName;
-	public float LimitTime;
-}
-
 public class XCMusicManager : MonoBehaviour {
 	
 	

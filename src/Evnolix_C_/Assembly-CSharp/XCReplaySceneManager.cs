@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using ValvaTix;
 using ValvaTix.Replay;
-using ValvaTix.UI;
-using ValvaTix.Sound;
 
 public class XCReplaySceneManager : XCHighLimitSceneManger
 {

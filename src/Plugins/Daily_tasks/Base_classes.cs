@@ -7,11 +7,7 @@ using EZProtocol;
 using IdolServerOCS;
 using STSystem;
 using UnityEngine;
-using Resource = GameData.Resource;
-using WorseAgent = EZProtocol.WorseAgent;
 
-namespace ValvaTix.AutoRecycle
-{
     public abstract partial class RuntimeTask : IComparable<RuntimeTask>
     {
         #region Runtime
@@ -766,4 +762,4 @@ namespace ValvaTix.AutoRecycle
 
         #endregion
     }
-}
+

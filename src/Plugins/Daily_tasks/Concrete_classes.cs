@@ -5,10 +5,8 @@ using EZProtocol;
 using IdolServerOCS;
 using STSystem;
 using UnityEngine;
-using Resource = GameData.Resource;
+using ValvaTix;
 
-namespace ValvaTix.AutoRecycle
-{
     partial class RuntimeTask
     {
         #region RTBase
@@ -815,4 +813,4 @@ namespace ValvaTix.AutoRecycle
 
         #endregion
     }
-}
+

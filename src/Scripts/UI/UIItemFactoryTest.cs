@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using LotusCSharp;
 
 /// <summary>
 /// 生产物品的测试界面。

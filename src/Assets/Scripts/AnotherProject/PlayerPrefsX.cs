@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Text;
-using BPUtils;
 
 /// <summary>
 /// 原来 building 中的一些替换函数

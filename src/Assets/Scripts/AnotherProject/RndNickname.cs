@@ -1,5 +1,4 @@
 using System;
-using BPUtils;
 using UnityEngine;
 
 public class RndNickname : ScriptableObject

@@ -1,7 +1,7 @@
 using UnityEngine;
 using EZProtocol;
 using ValvaTix;
-using PredefTasks;
+using Type = PredefTasks.Type;
 
 public class TaskCardUI : InboxCardUI
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using CustomLitJson;
 using ValvaTix;
 using ValvaTix.Replay;
 using COCLocalization;

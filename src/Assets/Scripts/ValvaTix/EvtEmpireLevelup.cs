@@ -1,4 +1,3 @@
-using CustomLitJson;
 using COCLocalization;
 
 namespace ValvaTix

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using ExitGames.Client.Photon;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using EZProtocol;
 
 //消息中心

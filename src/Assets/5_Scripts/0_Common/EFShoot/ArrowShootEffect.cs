@@ -1,15 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using DataTable;
 
-public enum _ShootEffectType
-{
-	Projectile,
-	Bomb,
-	FallBomb,
-	Beam
-}
 public class ArrowShootEffect : EFShootEffectBase
 {
 	public _ShootEffectType type;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using COCLocalization;
 
 public class SoldierCard_Train : MonoBehaviour
 {

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Logic;
-using Server;
-using Proto;
 
 
 public class CityBattleUI : BattleUI

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CoClanClient.App.Data;
 
 public class ArmyUI : CocUIBase
 {

@@ -1,4 +1,5 @@
 using EZProtocol;
+using UnityEngine;
 
 public class MsgBattleLog : MsgBase
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using COCLocalization;
 using EZProtocol;
+using UnityEngine;
 
 public class MsgSendSoldier : MsgBase
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using EZProtocol;
-using COC.Data;
 
 public class EmpireAwardDetailCardUI : EmpireDetailCardUI
 {

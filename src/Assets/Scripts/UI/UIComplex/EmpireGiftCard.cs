@@ -1,5 +1,4 @@
 using UnityEngine;
-using COC;
 using EZProtocol;
 
 public class EmpireGiftCard : MonoBehaviour 

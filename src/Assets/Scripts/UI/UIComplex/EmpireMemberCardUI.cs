@@ -1,7 +1,5 @@
 using UnityEngine;
 using EZProtocol;
-using COC.Data;
-using COC;
 
 public class EmpireMemberCardUI : EmpireDetailCardUI
 {

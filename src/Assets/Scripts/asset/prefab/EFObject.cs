@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ValvaTix.network.message;
 using ValvaTix;
 
 public abstract class EFObject : MonoBehaviour, ILogicObject

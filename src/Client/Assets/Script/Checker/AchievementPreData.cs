@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Data;
-using UTLG;
 using UnityEngine;
 using COCLocalization;
 using ValvaTix;

@@ -1,4 +1,3 @@
-using CODE;
 using UnityEngine;
 
 public class CW2FightInfo : MonoBehaviour

@@ -1,4 +1,3 @@
-using EZReferenceSerializer;
 using UnityEngine;
 
 public class CW2ForceIcon : MonoBehaviour

@@ -1,4 +1,3 @@
-using CODE;
 using ValvaTix;
 using UnityEngine;
 

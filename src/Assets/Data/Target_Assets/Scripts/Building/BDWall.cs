@@ -2,7 +2,6 @@ using ValvaTix;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using MapBattleLib;
 
 [AutoRecycle]
 public class Wall : EFBuilding

@@ -2,7 +2,6 @@ using COCLocalization;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using ShopItemDatabase;
 
 public class BuildingInfoUI : CocUIBase
 {    

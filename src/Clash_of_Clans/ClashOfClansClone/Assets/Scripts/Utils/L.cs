@@ -8,7 +8,7 @@ namespace COCLocalization
     /// <summary>
     /// Localization
     /// </summary>
-    public static class L
+    public static partial class L
     {
         #region CS2T
         private static void _CS2T()

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using IncomeResource = ShopItemDatabase.IncomeResource;
-using OutgoResource = ShopItemDatabase.OutgoResource;
 
 
 public class ShopItemCard_Other : ShopItemCard

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using MapBattleLib;
 using UnityEngine;
 
 namespace ValvaTix

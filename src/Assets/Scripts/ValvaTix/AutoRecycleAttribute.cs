@@ -1,0 +1,19 @@
+using System;
+
+namespace ValvaTix
+{
+	[AttributeUsage(AttributeTargets.Class)]
+	public class AutoRecycleAttribute : Attribute
+	{
+		public string Method;
+
+		public AutoRecycleAttribute()
+		{
+		}
+
+		public AutoRecycleAttribute(string method)
+		{
+			Method = method;
+		}
+	}
+}
