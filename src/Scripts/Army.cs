@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// 部队
 /// </summary>
 [RequireComponent(typeof(AttackComponent))]
-public abstract class Army : EFAvatar 
+public abstract class Army : EFAvatar, AttackableObject
 {
     internal ArmySource source = ArmySource.Normal;
   

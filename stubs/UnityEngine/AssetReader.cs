@@ -4,6 +4,7 @@
 //   <path>.prefab            a GameObject tree: {"name", "active", "layer", "tag", "position", "rotation", "scale",
 //                            "components": [{"$type": "ClassName", "field": value, ...}], "children": [...]}
 // Field values are JSON values; enums by name or number; byte[] as base64; Vector2/3/4, Color, Rect as arrays;
+// a type with an implicit conversion from a number, string or bool as that plain value;
 // {"$asset": "path"} loads another resource; {"$ref": "Child/Path"} names an object of the same prefab
 // ("" the root; "/Root/Child" a scene object), its component of the field's type when the field is a component.
 using System;
@@ -165,6 +166,68 @@ namespace UnityEngine
 				if (value != null || !mt.IsValueType)
 					Set(target, m, value);
 			}
+			Defaults(target, 0);
+		}
+
+		// Unity's serializer leaves no serialized field null: strings become "", arrays and lists empty,
+		// [Serializable] classes an instance (nested up to 7 levels).
+		static void Defaults(object target, int depth)
+		{
+			for (Type t = target.GetType(); t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)))
+						continue;
+					Type ft = f.FieldType;
+					object v = f.GetValue(target);
+					if (ft.IsValueType)
+					{
+						if (IsCustom(ft) && depth < 7)
+						{
+							Defaults(v, depth + 1);
+							f.SetValue(target, v);
+						}
+						continue;
+					}
+					if (v == null)
+						v = Default(ft, depth);
+					else if (v is IList && depth < 7)
+					{
+						IList list = (IList)v;
+						Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType ? ft.GetGenericArguments()[0] : null;
+						for (int i = 0; et != null && IsCustom(et) && i < list.Count; i++)
+						{
+							if (list[i] == null)
+								list[i] = Default(et, depth + 1);
+						}
+					}
+					if (v != null)
+						f.SetValue(target, v);
+				}
+			}
+		}
+
+		static bool IsCustom(Type t)
+		{
+			return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsPrimitive && !t.IsEnum && !t.IsAbstract && !t.IsGenericType
+				&& !typeof(Object).IsAssignableFrom(t) && !typeof(Delegate).IsAssignableFrom(t)
+				&& (t.Namespace == null || !t.Namespace.StartsWith("System"));
+		}
+
+		static object Default(Type t, int depth)
+		{
+			if (t == typeof(string))
+				return "";
+			if (t.IsArray && t.GetArrayRank() == 1)
+				return Array.CreateInstance(t.GetElementType(), 0);
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+				return Activator.CreateInstance(t);
+			if (!IsCustom(t) || depth >= 7 || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+				return null;
+			object o = Activator.CreateInstance(t, true);
+			Defaults(o, depth + 1);
+			return o;
 		}
 
 		static MemberInfo FindMember(Type type, string name)
@@ -257,9 +320,28 @@ namespace UnityEngine
 			}
 			if (typeof(Object).IsAssignableFrom(t))
 				throw new InvalidDataException("An object reference needs $asset or $ref: " + v.GetRawText());
+			MethodInfo op = v.ValueKind == JsonValueKind.Object ? null : Implicit(t, v.ValueKind);
+			if (op != null)
+				return op.Invoke(null, new object[] { Value(v, op.GetParameters()[0].ParameterType, null, null, fixups, root) });
 			object o = Activator.CreateInstance(t, true);
 			Fill(o, v, root, fixups);
 			return o;
+		}
+
+		// A serializable type with an implicit conversion from a number, string or bool (a wrapped value) is written as that value.
+		static MethodInfo Implicit(Type t, JsonValueKind kind)
+		{
+			foreach (MethodInfo m in t.GetMethods(BindingFlags.Public | BindingFlags.Static))
+			{
+				if (m.Name != "op_Implicit" || m.ReturnType != t)
+					continue;
+				Type p = m.GetParameters()[0].ParameterType;
+				if (kind == JsonValueKind.String ? p == typeof(string)
+					: kind == JsonValueKind.Number ? p.IsPrimitive && p != typeof(bool) && p != typeof(char)
+					: p == typeof(bool))
+					return m;
+			}
+			return null;
 		}
 
 		static void Resolve(List<Fixup> fixups, List<GameObject> sceneRoots)

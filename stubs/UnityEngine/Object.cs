@@ -138,6 +138,18 @@ namespace UnityEngine
 			return o;
 		}
 
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+		{
+			T o = Instantiate(original, parent);
+			Transform t = TransformOf(o);
+			if (t != null)
+			{
+				t.position = position;
+				t.rotation = rotation;
+			}
+			return o;
+		}
+
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Instantiate((Object)original, position, rotation);

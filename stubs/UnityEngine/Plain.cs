@@ -193,6 +193,13 @@ namespace UnityEngine
 			this.height = height;
 		}
 
+		public bool isPowerOfTwo { get; set; }
+
+		public bool Create()
+		{
+			return true;
+		}
+
 		public void Release()
 		{
 		}
@@ -319,6 +326,7 @@ namespace UnityEngine
 	{
 		public Texture texture { get; set; }
 		public Color color { get; set; }
+		public Rect pixelInset { get; set; }
 	}
 
 	public class Camera : Behaviour
@@ -401,6 +409,13 @@ namespace UnityEngine
 	{
 		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = Vector3.one;
+	}
+
+	public struct RaycastHit
+	{
+		public Vector3 point { get; set; }
+		public Collider collider { get; set; }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public class AnimationClip : Object
@@ -554,6 +569,13 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; set; }
+
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			return new AudioClip { name = name, length = (float)lengthSamples / frequency };
+		}
+
+		public bool SetData(float[] data, int offsetSamples) { return true; }
 	}
 
 	public class AudioSource : Behaviour
@@ -565,6 +587,7 @@ namespace UnityEngine
 		public bool loop { get; set; }
 		public bool mute { get; set; }
 		public float pitch { get; set; } = 1f;
+		public float time { get; set; }
 		public bool playOnAwake { get; set; } = true;
 
 		public bool isPlaying { get { return m_Playing; } }
@@ -619,7 +642,8 @@ namespace UnityEngine
 		None = 0,
 		Escape = 27,
 		Space = 32,
-		A = 97
+		A = 97,
+		B = 98
 	}
 
 	public static class Input

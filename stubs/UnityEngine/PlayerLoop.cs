@@ -51,13 +51,33 @@ namespace UnityEngine
 			Type t;
 			if (sTypes.TryGetValue(name, out t))
 				return t;
-			foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+			for (int pass = 0; pass < 2 && t == null; pass++)
 			{
-				t = asm.GetType(name);
-				if (t != null)
-					break;
+				foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
+				{
+					t = asm.GetType(name);
+					if (t != null)
+						break;
+					if (pass == 0)
+						continue;
+					foreach (AssemblyName an in asm.GetReferencedAssemblies())
+					{
+						try
+						{
+							t = Assembly.Load(an).GetType(name);
+						}
+						catch (System.IO.IOException)
+						{
+						}
+						if (t != null)
+							break;
+					}
+					if (t != null)
+						break;
+				}
 			}
-			sTypes[name] = t;
+			if (t != null)
+				sTypes[name] = t;
 			return t;
 		}
 

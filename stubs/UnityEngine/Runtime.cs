@@ -75,9 +75,30 @@ namespace UnityEngine
 		LinuxPlayer = 13
 	}
 
+	public enum NetworkReachability
+	{
+		NotReachable = 0,
+		ReachableViaCarrierDataNetwork = 1,
+		ReachableViaLocalAreaNetwork = 2
+	}
+
 	public static class Application
 	{
 		public static bool isPlaying { get { return true; } }
+
+		// reachable while any network interface (the loopback one too: the game server stand-in is there) is not down
+		public static NetworkReachability internetReachability
+		{
+			get
+			{
+				foreach (System.Net.NetworkInformation.NetworkInterface n in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+				{
+					if (n.OperationalStatus != System.Net.NetworkInformation.OperationalStatus.Down && n.OperationalStatus != System.Net.NetworkInformation.OperationalStatus.NotPresent)
+						return NetworkReachability.ReachableViaLocalAreaNetwork;
+				}
+				return NetworkReachability.NotReachable;
+			}
+		}
 		public static bool isEditor { get { return false; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static int targetFrameRate { get; set; } = 30;

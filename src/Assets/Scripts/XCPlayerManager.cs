@@ -106,7 +106,7 @@ public class XCPlayerManager : MonoBehaviour
 	
 	public int GetOnlineTime()
 	{
-		return (int)OnlineTotleTime + (EFGlobal.ServerTimeStamp - OnlineTimeStamp);
+		return (int)OnlineTotleTime + (int)(EFGlobal.ServerTimeStamp - OnlineTimeStamp);
 	}
 	
 	

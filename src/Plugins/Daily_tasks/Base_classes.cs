@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using COCLocalization;
 using ValvaTix;
 using EZProtocol;
-using IdolServerOCS;
-using STSystem;
 using UnityEngine;
 
     public abstract partial class RuntimeTask : IComparable<RuntimeTask>

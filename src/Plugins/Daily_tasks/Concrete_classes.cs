@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using COCLocalization;
 using EZProtocol;
-using IdolServerOCS;
-using STSystem;
 using UnityEngine;
 using ValvaTix;
 

@@ -39,7 +39,10 @@ public enum EFObjectID
 
     
     // 自然物的ID从100 ~ 119开始
+    BID_Obstacle0		= 100,		// 障碍物（自然物） [100, 150]
     NID_NaturalBegin	= 100,
+	BID_Natural_Stone	= 100,		// 自然物 (100, 150) 不含两端
+	BID_NaturalGround	= 100,		// 自然物 [100, 150]
 	NID_CopperMineSmall	= 101,		// 小铜矿
 	NID_CopperMineBig	= 102,		// 大铜矿
 	NID_SilverMineSmall	= 103,		// 小银矿
@@ -58,6 +61,7 @@ public enum EFObjectID
 	//	Possible attribute ID is [1, 255]
 	AID_Farmer			= 200,
     AID_Worker          = 201,
+	IRON				= 202,		// 服务器兵种等级列表的第一个兵种
 	AID_Footman			= 202,
 	AID_Archer			= 203,
 	AID_Thief			= 204,
@@ -188,6 +192,7 @@ public enum EFObjectID
 
 	// 主城ID
 	HID_Begin				= 600,
+	SR_601_HeroID			= 601,		// 第一个英雄
 	HID_Centurion			= 601,		// 军团长
 	HID_Athena				= 602,		// 雅典娜
 	HID_Panda				= 603,		// 熊猫
@@ -507,6 +512,56 @@ public enum EFObjectID
 	ESP_Item17	= 11017,//充值-hrcentor
 	ESP_Item18	= 11018,//充值-hrcentor
 	ESP_Item19	= 11019,//充值-hrcentor
+
+	// 按类型划分ID的范围边界（取未使用的值，或与已有ID相同）
+	BID_MainBuilding	= -2,		// 建筑ID下界（不含）
+	BID_DarkElixirStorage	= 2,		// 资源建筑 [金矿, 粮仓]
+	BID_ElixirCollector	= 5,
+	DID_TutMin			= 13,		// 防御塔 (帝国城堡, 铁匠铺) 不含两端
+	BID_XBowTower		= 21,		// 未使用的防御塔ID
+	BID_CrystalTower	= 22,		// 防御塔上界（含）
+	DID_TutMax			= 23,
+	BID_BoundaryCastle	= 96,		// 边境要塞（未使用）
+	BID_NaturalTreeMushroom	= 150,
+	BID_Obstacle13		= 150,
+	BID_Natural_Cage	= 150,
+	BID_Max				= 150,		// 建筑ID上界（不含）
+	AID_Warrior			= 199,		// 兵种下界：AID_Footman 之前（农民、工人另行处理）
+	AID_SoldierBegin	= 199,
+	BID_Warrior			= 199,
+	UID_Soldier01		= 202,
+	AID_Friend			= 216,		// 兵种上界（不含）
+	AID_SoldierEnd		= 216,
+	BID_Warlock			= 216,
+	BID_Decoration_BG	= 499,		// 装饰物 (499, 573) 不含两端
+	BID_Decoration_TG	= 573,
+	AID_Enemy_Giant		= 598,		// 英雄 (598, 610) 不含两端
+	AID_HeroBegin		= 598,
+	BID_Undecided		= 598,
+	HID_Start			= 598,
+	HID_AbleCommander	= 598,
+	HTH_A				= 598,
+	AID_Enemy_Friend	= 610,
+	AID_HeroEnd			= 610,
+	BID_WarKingAltar	= 610,
+	HID_Last			= 610,
+	HID_RoyalGuard		= 610,
+	HTH_D				= 610,
+	TID_Poison			= 650,		// 陷阱 (650, 799) 不含两端
+	TMID_None			= 798,		// 法术 (798, 806) 不含两端
+	Magic_Begin			= 798,
+	MMID_MagicStart		= 798,
+	TID_Start			= 798,
+	HTH_Close			= 798,
+	HERO_HALL			= 798,
+	WARRIOR				= 801,		// 服务器法术等级列表的第一个法术
+	TMID_Max			= 806,
+	Magic_End			= 806,
+	MMID_MagicEnd		= 806,
+	TID_Last			= 806,
+	TMP_AssassinMagic	= 806,
+	HERO_COUNT			= 806,
+	ID_ForceEmpire		= 10001,	// 第一个势力 FCID_ONE
 }
 /// <summary>
 /// 状态ID   
@@ -527,6 +582,7 @@ public enum EFStateID
     STATE_Failure,
     STATE_Ice,
     STATE_HitFly,
+    STATE_Instance = STATE_Gobal,	// 全局状态
 };
 
 /// <summary>
@@ -583,6 +639,7 @@ public enum GameMode
 	MODE_PVP,				// 进入某人家中（竞技场、复仇、朋友）
 	MODE_WAR,				// 城市战争
 	MODE_FORMEDIT,
+	Resolution = MODE_Build,	// 回到家园
 };
 
 public enum EmpireTeckType
@@ -726,7 +783,8 @@ public enum HealthBarType
 public enum HeroPos
 {
     Front = 0,
-    Tail = 1
+    Tail = 1,
+    Head = 2,
 };
 
 public interface ILogicObject
@@ -784,7 +842,8 @@ public enum ResLevel
 
 public enum Resource
 {
-	RESOURCE_Gold = 0, RESOURCE_Food, RESOURCE_Diamond, RESOUECE_Red, RESOUECE_Medal, RESOURCE_None
+	RESOURCE_Gold = 0, RESOURCE_Food, RESOURCE_Diamond, RESOUECE_Red, RESOUECE_Medal, RESOURCE_None,
+	RESOURCE_Deposit = 9,	// 收取资源时上报的原因
 };
 
 public enum SiteId
@@ -862,6 +921,7 @@ public enum TipsType
 {
     none = 0,
     limit = 1,
+    shutdown = 2,
 }
 
 public enum UnionActType
@@ -886,6 +946,8 @@ public enum WelFareStatus
 {
     Waiting = 0,
     Ready = 1,
+    Invalid = -1,	// 未参加或已失效
+    Normal = 2,		// 未购买
 };
 
 public enum WelFareUIType

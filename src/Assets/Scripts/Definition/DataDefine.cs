@@ -19,6 +19,7 @@ public enum EFMessageID
 	MSG_BoardcastDestroy = 6,
 	MSG_ShockBack = 7,
     MSG_Ice = 8,
+    MSG_Initialize = MSG_RESERVED_Enter,	// 进入状态
 }
 
 public enum EFBugleID

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using LitJson;
 using ValvaTix;
 
 public class EvtBattleChallenge : WWWMessage

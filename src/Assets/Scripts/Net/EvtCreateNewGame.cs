@@ -1,5 +1,4 @@
 using ValvaTix;
-using LitJson;
 
 /// <summary>
 /// 建立用户请求MSG

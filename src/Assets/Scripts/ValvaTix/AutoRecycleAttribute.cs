@@ -2,7 +2,7 @@ using System;
 
 namespace ValvaTix
 {
-	[AttributeUsage(AttributeTargets.Class)]
+	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct)]
 	public class AutoRecycleAttribute : Attribute
 	{
 		public string Method;

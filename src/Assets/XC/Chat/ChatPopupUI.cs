@@ -13,7 +13,8 @@ public class ChatPopupUI : MonoBehaviour
         View = 0x2,
         Invite = 0x4,
         Private = 0x8,
-        SendGift = 0x10
+        SendGift = 0x10,
+        Norm = Visit
     }
 
 	public Transform m_Background;

@@ -1085,7 +1085,7 @@ public class ShopItemDatabase
             ItemBase data = currentItem[index];
             if (prefabGift != null && data is ItemTreasure)
             {
-                EmpireGiftData giftData = EFUtility.GetEmpireGiftConfigData(data.Id);
+                EmpireGiftConfigData giftData = EFUtility.GetEmpireGiftConfigData(data.Id);
                 if (giftData != null)
                 {
                     prefabTemp = prefabGift;

@@ -1,6 +1,5 @@
 using System.Collections;
 using ValvaTix;
-using LitJson;
 
 /// <summary>
 /// 建立联盟请求MSG

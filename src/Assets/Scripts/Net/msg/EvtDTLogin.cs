@@ -3,7 +3,6 @@ using System.Collections;
 using System.Text;
 using UnityEngine;
 using ValvaTix;
-using LitJson;
 
 [AutoRecycle]
 public class EvtDTLogin : WWWMessage

@@ -1,6 +1,5 @@
 using System.Collections;
 using ValvaTix;
-using LitJson;
 
 /// <summary>
 /// 删除建筑请求MSG

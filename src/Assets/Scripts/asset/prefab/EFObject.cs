@@ -218,7 +218,7 @@ public abstract class EFObject : MonoBehaviour, ILogicObject
         mNavAgent = agent;
     }
 
-    abstract public Vector3 GetAttackPosition(EFObject obj, MapPos startPos);
+    abstract public Vector3 GetAttackPosition(EFObject obj, MapPos startPos = null);
 
     virtual protected void FindTarget()
     {

@@ -481,7 +481,7 @@ public class EFGlobal : MonoBehaviour
 
         if (!configData.disableLocalNotificationBuild)
         {
-            List<EFBuilding> buildingList = buildSceneMgr.GetBuildingList();
+            IEnumerable<EFBuilding> buildingList = buildSceneMgr.GetBuildingList();
             foreach (EFBuilding ele in buildingList)
             {
                 if (ele.State == EFStateID.STATE_Upgrade)

@@ -293,7 +293,7 @@ public class Laboratory : EFBuilding
         }
 
         int timeStamp = (int)EFGlobal.ServerTimeStamp;
-        int researchTime = mBuildingData.updateEndTime - timeStamp;
+        int researchTime = (int)(mBuildingData.updateEndTime - timeStamp);
 
         if ( researchTime < 0 )
         {

@@ -1,0 +1,4 @@
+public enum XWWWResultValue
+{
+    SUCCEED = 0,
+}

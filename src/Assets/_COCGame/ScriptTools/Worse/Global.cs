@@ -1,0 +1,7 @@
+public static class Global
+{
+	public enum ERRORTYPE
+	{
+		ERROR_SUCCEED = 0,
+	}
+}

@@ -1,0 +1,1 @@
+public delegate T deRetMethod<T>();

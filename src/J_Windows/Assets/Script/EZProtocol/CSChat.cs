@@ -1,0 +1,7 @@
+namespace EZProtocol
+{
+	public class CSChat
+	{
+		public string KeyMessage;
+	}
+}

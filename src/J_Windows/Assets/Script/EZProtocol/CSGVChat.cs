@@ -1,0 +1,7 @@
+namespace EZProtocol
+{
+	public class CSGVChat : CSGChat
+	{
+		public byte[] voiceData;
+	}
+}

@@ -1,0 +1,6 @@
+namespace EZProtocol
+{
+	public class CSGetGlobalChatLog
+	{
+	}
+}

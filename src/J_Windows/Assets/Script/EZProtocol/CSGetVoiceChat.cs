@@ -1,0 +1,7 @@
+namespace EZProtocol
+{
+	public class CSGetVoiceChat
+	{
+		public string KeyMessageID;
+	}
+}

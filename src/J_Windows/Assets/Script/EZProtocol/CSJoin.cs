@@ -1,0 +1,8 @@
+namespace EZProtocol
+{
+	public class CSJoin
+	{
+		public string KeyRoomID;
+		public string KeyRoomName;
+	}
+}

@@ -1,0 +1,7 @@
+namespace EZProtocol
+{
+	public class CSJoinForce
+	{
+		public int KeyForceID;
+	}
+}

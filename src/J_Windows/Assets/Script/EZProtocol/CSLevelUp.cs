@@ -1,0 +1,7 @@
+namespace EZProtocol
+{
+	public class CSLevelUp
+	{
+		public int KeyExp;
+	}
+}

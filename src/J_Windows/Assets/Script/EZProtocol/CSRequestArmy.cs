@@ -1,0 +1,8 @@
+namespace EZProtocol
+{
+	public class CSRequestArmy
+	{
+		public short KeyCurSpace;
+		public short KeyMaxSpace;
+	}
+}

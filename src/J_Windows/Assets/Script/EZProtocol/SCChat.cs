@@ -1,0 +1,7 @@
+namespace EZProtocol
+{
+	public class SCChat
+	{
+		public string KeyMessage;
+	}
+}

@@ -1,0 +1,8 @@
+namespace EZProtocol
+{
+	public class SCGetVoiceChat
+	{
+		public string KeyMessageID;
+		public byte[] KeyVoiceData;
+	}
+}

@@ -1,0 +1,7 @@
+namespace EZProtocol
+{
+	public class SCInvite
+	{
+		public string KeyOpName;
+	}
+}

@@ -1,0 +1,7 @@
+namespace EZProtocol
+{
+	public class SCJoinForce
+	{
+		public string KeyForceChatList;
+	}
+}

@@ -1,0 +1,7 @@
+namespace EZProtocol
+{
+	public class SCNotify
+	{
+		public string KeyMessage;
+	}
+}

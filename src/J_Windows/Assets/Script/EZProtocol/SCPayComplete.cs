@@ -1,0 +1,7 @@
+namespace EZProtocol
+{
+	public class SCPayComplete
+	{
+		public int goodsID;
+	}
+}

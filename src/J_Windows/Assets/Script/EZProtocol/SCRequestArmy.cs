@@ -1,0 +1,7 @@
+namespace EZProtocol
+{
+	public class SCRequestArmy
+	{
+		public string KeyMessage;
+	}
+}

@@ -1,0 +1,8 @@
+namespace EZProtocol
+{
+	// a message of the marquee
+	public class SCScrollMessageBase
+	{
+		public int type;
+	}
+}

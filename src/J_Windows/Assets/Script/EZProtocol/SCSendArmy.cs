@@ -1,0 +1,9 @@
+namespace EZProtocol
+{
+	public class SCSendArmy
+	{
+		public string KeySendName;
+		public string KeyArmyID;
+		public int KeyArmyLevel;
+	}
+}

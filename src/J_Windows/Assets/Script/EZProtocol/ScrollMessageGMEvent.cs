@@ -1,0 +1,7 @@
+namespace EZProtocol
+{
+	public class ScrollMessageGMEvent : SCScrollMessageBase
+	{
+		public string gmMessage;
+	}
+}

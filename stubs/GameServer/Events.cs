@@ -1,0 +1,169 @@
+// Stand-in for the game's server: timed rewards and events (event.*), achievements and tasks (mission.*) and the lantern riddles (item.answer);
+// the events, their rewards and the riddles are the server's config ("welfares", "activities", "daily", "missions", "riddles", "sales").
+using System;
+using System.Linq;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		void AddEvents()
+		{
+			On("event.getNextAwardTime", (q, p) => Ok("player", NextWeek, "union", NextWeek, "league", NextWeek, "hero", (Now / 86400 + 1) * 86400));
+			On("event.getWelfares", (q, p) => Ok("data", Configs("welfares").Select(w => (object)new J(Progress(p, "welfares", w)) { ["id"] = w["id"],
+				["end_time"] = L(w, "end_time") - Now, ["reward_time"] = L(w, "reward_time") - Now, ["pay"] = I(w, "pay"), ["reset"] = I(w, "reset") }).ToList()));
+			On("event.joinWelfare", (q, p) => Config("welfares", q) is J w && I(Progress(p, "welfares", w), "status") == 0 && Pay(p, "gem", I(w, "pay"))
+				? Ok("gem", p["gem"], "status", Progress(p, "welfares", w)["status"] = 1) : Err(NotFound, "gem", p["gem"]));
+			On("event.resetWelfare", (q, p) => Config("welfares", q) is J w && Pay(p, "gem", I(w, "reset"))
+				? Ok("gem", p["gem"], "get_score", Progress(p, "welfares", w)["get_score"] = 0) : Err(NotFound, "gem", p["gem"]));
+			On("event.getWelfareReward", (q, p) => Config("welfares", q) is J w && Tier(p, "welfares", w, "tiers") is J t
+				? Ok("get_score", Progress(p, "welfares", w)["get_score"] = I(t, "score"), "data", Gains(p, t)) : Err(NotFound));
+			On("event.getActivities", (q, p) => Ok("data", Configs("activities").Select(a => (object)new J(Progress(p, "activities", a)) { ["id"] = a["id"],
+				["end_time"] = L(a, "end_time") - Now, ["rank"] = ActivityRank(p, a), ["rank_status"] = I(Progress(p, "activities", a), "rank_taken"),
+				["rewards"] = RankReward(p, a), ["chest"] = Get(a, "chest") }).ToList()));
+			On("event.getActivityRange", ActivityRange);
+			On("event.getActivityConfig", (q, p) => Config("activities", q) is J a ? Ok("id", a["id"], "data", List(a, "rewards")) : Err(NotFound));
+			On("event.getLeadboardReward", (q, p) => Config("activities", q) is J a && L(a, "end_time") <= Now && I(Progress(p, "activities", a), "rank_taken") == 0 && RankReward(p, a) is J t
+				? Ok("id", a["id"], "rank_taken", Progress(p, "activities", a)["rank_taken"] = 1, "data", Gains(p, t)) : Err(NotFound));
+			On("event.getScoreReward", (q, p) => Config("activities", q) is J a && Tier(p, "activities", a, "chests") is J t
+				? Ok("id", a["id"], "get_score", Progress(p, "activities", a)["get_score"] = I(t, "score"), "data", Gains(p, t),
+					"left", Each(a, "chests").Count(c => I(c, "score") > I(t, "score") && I(c, "score") <= I(Progress(p, "activities", a), "score"))) : Err(NotFound));
+			On("event.getLoginReward", (q, p) => Ok("day", I(Sub(p, "daily"), "day"), "time", L(Sub(p, "daily"), "time"),
+				"interval", L(Sub(p, "daily"), "time") / 86400 == Now / 86400 ? (Now / 86400 + 1) * 86400 - Now : 0));
+			On("event.receiveLoginReward", ReceiveLoginReward);
+			On("event.getUnionReward", (q, p) => Ok("reward", Get(Cfg("union_reward") as J, "reward") ?? new A(), "reward_10", Get(Cfg("union_reward") as J, "reward_10") ?? new A(),
+				"player_count", Players.Count(t => UnionOf(t) != null)));
+			On("mission.getAchievements", (q, p) => Ok("ret", true, "data", Sub(p, "achievements").Values.ToList(), "sales", Cfg("sales") ?? new A()));
+			On("mission.getMissionData", (q, p) => Ok("finish", S(p, "finish"), "data", Sub(p, "missions").Select(kv => (object)new J { { "id", int.Parse(kv.Key) }, { "value", kv.Value } }).ToList()));
+			On("mission.setMission", SetMission);
+			On("item.answer", Answer);
+		}
+
+		static long NextWeek
+		{
+			get { return ((Now / 86400 - 4) / 7 + 1) * 7 * 86400 + 4 * 86400; }
+		}
+
+		System.Collections.Generic.IEnumerable<J> Configs(string key)
+		{
+			return (Cfg(key) as A ?? new A()).OfType<J>();
+		}
+
+		J Config(string key, J q)
+		{
+			return Configs(key).FirstOrDefault(c => S(c, "id") == S(q, "id"));
+		}
+
+		// the player's progress in an event: {score, get_score, status, rank_taken}
+		static J Progress(J p, string key, J cfg)
+		{
+			J j = Sub(Sub(p, key), S(cfg, "id"));
+			foreach (string k in new[] { "score", "get_score", "status" })
+				if (!j.ContainsKey(k))
+					j[k] = 0;
+			return j;
+		}
+
+		// the next reward tier ({score, gem...}) that the player's score has reached
+		static J Tier(J p, string key, J cfg, string tiers)
+		{
+			J pr = Progress(p, key, cfg);
+			return Each(cfg, tiers).OrderBy(t => I(t, "score")).FirstOrDefault(t => I(t, "score") > I(pr, "get_score") && I(t, "score") <= I(pr, "score"));
+		}
+
+		// gives the reward and answers it as the event messages read it: {<resource>: amount, end: new total, items}
+		J Gains(J p, J reward)
+		{
+			J totals = new J(), data = new J();
+			Reward(p, reward, totals);
+			foreach (string r in sResources)
+				if (reward.ContainsKey(r))
+				{
+					data[r] = reward[r];
+					data["end"] = totals[r];
+				}
+			if (Each(reward, "items").Any())
+				data["items"] = totals["items"];
+			return data;
+		}
+
+		int ActivityRank(J p, J a)
+		{
+			return 1 + Players.Count(t => I(Progress(t, "activities", a), "score") > I(Progress(p, "activities", a), "score"));
+		}
+
+		// "rewards": [{start, end, gem, event_score, item}] by rank
+		J RankReward(J p, J a)
+		{
+			int rank = ActivityRank(p, a);
+			return Each(a, "rewards").FirstOrDefault(r => I(r, "start") <= rank && rank <= I(r, "end"));
+		}
+
+		// id: an event's ranking of players; unid: the ranking of an empire's members; count: the player's rank
+		J ActivityRange(J q, J p)
+		{
+			J a = q.ContainsKey("unid") ? Configs("activities").FirstOrDefault() : Config("activities", q);
+			if (a == null)
+				return Err(NotFound);
+			var ranked = Players.Where(t => !q.ContainsKey("unid") || S(UnionOf(t), "union_id") == S(q, "unid")).OrderByDescending(t => I(Progress(t, "activities", a), "score")).ToList();
+			return Ok("count", ranked.IndexOf(p) + 1, "data", ranked.Take(50).Select((t, i) => (object)new J(FriendEntry(t)) { ["rank"] = i + 1,
+				["score"] = I(Progress(t, "activities", a), "score"), ["name"] = S(UnionOf(t), "name") }).ToList());
+		}
+
+		// one reward a day, "daily"[day - 1]; the days count on while the player comes back the next day
+		J ReceiveLoginReward(J q, J p)
+		{
+			J daily = Sub(p, "daily");
+			A rewards = Cfg("daily") as A ?? new A();
+			long last = L(daily, "time") / 86400, today = Now / 86400;
+			if (last == today || rewards.Count == 0)
+				return Err(NotFound);
+			int day = last == today - 1 ? I(daily, "day") % rewards.Count + 1 : 1;
+			daily["day"] = day;
+			daily["time"] = Now;
+			J reward = (J)rewards[day - 1], r = Ok("day", day, "gold", I(reward, "gold"), "oil", I(reward, "oil"), "gem", I(reward, "gem"));
+			J totals = new J();
+			Reward(p, reward, totals);
+			r["items"] = totals["items"];
+			return r;
+		}
+
+		// compelete_lv 0: progress; 1: the task's reward ("missions": id -> reward), marked in "finish" (one character a task)
+		J SetMission(J q, J p)
+		{
+			int id = I(q, "id");
+			if (id <= 0)
+				return Err(NotFound);
+			if (I(q, "compelete_lv") == 0)
+			{
+				Sub(p, "missions")[id.ToString()] = I(q, "value");
+				return Ok();
+			}
+			string finish = S(p, "finish").PadRight(id, '0');
+			if (finish[id - 1] == '1')
+				return Err(NotFound);
+			p["finish"] = finish.Substring(0, id - 1) + "1" + finish.Substring(id);
+			J r = Ok();
+			Reward(p, CfgJ("missions", id.ToString()), r);
+			return r;
+		}
+
+		// "riddles": id -> {answer, event_score, items}; -1 answered before, -2 bag full, -3 wrong
+		J Answer(J q, J p)
+		{
+			J riddle = CfgJ("riddles", S(q, "id"));
+			if (riddle == null || List(p, "answered").Contains(S(q, "id")))
+				return Err(-1);
+			if (S(riddle, "answer") != S(q, "answer"))
+				return Err(-3);
+			if (BagFree(p) < Each(riddle, "items").Count())
+				return Err(-2);
+			List(p, "answered").Add(S(q, "id"));
+			J r = Ok();
+			Reward(p, riddle, r);
+			if (riddle.ContainsKey("event_score"))
+				r["score"] = I(riddle, "event_score");
+			return r;
+		}
+	}
+}
