@@ -115,6 +115,16 @@ namespace ValvaTix.Replay
 			}
 		}
 
+		/// <summary>
+		/// 二进制战报首字节的标志位
+		/// </summary>
+		[Flags]
+		public enum BinResultFlag : byte
+		{
+			First = 0x1,   //!< 进攻方有帝国
+			Second = 0x2,  //!< 防守方有帝国
+		}
+
 		public class Unit
 		{
 			public EFObjectID ID;   //!< 英雄 兵种id (兵种以匈牙利命名法)

@@ -509,7 +509,7 @@ public abstract class Army : EFAvatar, AttackableObject
                         //2、攻击着是近战兵
                         ////除了城墙(城墙没有主动攻击力)打不死的(近战兵攻击目标优先设置为None)
                         if (mTarget is EFBuilding
-                            && mAttackComponent.favoriteTarget ==  AttackTarget.TARGET_NONE
+                            && mAttackComponent.favoriteTarget ==  FavoriteTarget.FTT_Any
                             && mTarget.objectID != EFObjectID.BID_Wall)
                         {
                             //创造决死队

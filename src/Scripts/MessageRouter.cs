@@ -96,7 +96,7 @@ public class MessageRouter : MonoBehaviour
     }
 
     //发送攻击消息
-    public void SendAttackMessage(int damage, int recvID, int sendID, bool ignoreArmor, EFObjectID attackID, int hitRate = 0, int crtDamage = 0, float delay = 0, bool isCrt = false)
+    public void SendAttackMessage(int damage, int recvID, int sendID, bool ignoreArmor = false, EFObjectID attackID = EFObjectID.ID_None, int hitRate = 0, int crtDamage = 0, float delay = 0, bool isCrt = false)
     {
         AttackMsg msg = new AttackMsg();
 

@@ -6,6 +6,15 @@ public class UIHerosAndBags : MonoBehaviour
 {
 	static public UIHerosAndBags sInstance = null;
 
+    // 道具所在位置(Item.place)
+    public static class BagIndex
+    {
+        public const int Armor = ValvaTix.Item.InTheBag;
+        public const int Warship = ValvaTix.Item.InTheBagAndLock;
+        public const int Package1 = ValvaTix.Item.InTheHero;
+        public const int Package2 = ValvaTix.Item.InTheHeroAndLock;
+    }
+
     internal HB_SK Status { get { return mStatus; } }
 
     public HeroUI rootHeroUI;               // 3D挂的对象
@@ -648,7 +657,7 @@ public class UIHerosAndBags : MonoBehaviour
 
         foreach (EConfig.HeroClass hClass in eCf.occupation_requirements)
         {
-            if( hClass == EConfig.HeroClass.all || heroClassName.Equals(hClass.ToString()))
+            if( hClass == EConfig.HeroClass.All || heroClassName.Equals(hClass.ToString()))
             {
                 ret = true;
                 break;

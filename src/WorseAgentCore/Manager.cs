@@ -191,13 +191,13 @@ namespace WorseAgentCore
 		static bool Wait(Request r)
 		{
 			((IAsyncResult)r.task).AsyncWaitHandle.WaitOne();
-			return r.task.Status == TaskStatus.RanToCompletion;
+			return r.task.Status == System.Threading.Tasks.TaskStatus.RanToCompletion;
 		}
 
 		// 超时与连接错误交给WorseAgent.ResetWithException（按消息的开头区分）
 		static Hashtable Result(Request r)
 		{
-			if (r.task.Status == TaskStatus.RanToCompletion)
+			if (r.task.Status == System.Threading.Tasks.TaskStatus.RanToCompletion)
 				return r.task.Result;
 			Exception ex = r.task.Exception == null ? new TaskCanceledException() : r.task.Exception.GetBaseException();
 			if (ex is TimeoutException)

@@ -408,7 +408,7 @@ namespace ValvaTix.Replay
 						{
 							amount = (int)item2.stack;
 						}
-						instance3.ResultCome(bMutilItem: true, item2, isShow: true, amount);
+						instance3.ResultCome(true, item2, true, amount);
 					}
 					instance3.RefreshGrid();
 					instance2.RecieveRewardItem(list2);

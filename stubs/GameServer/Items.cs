@@ -20,6 +20,10 @@ namespace GameServer
 			On("item.moveItems", MoveItems);
 			On("item.moveEquipItem", MoveItems);
 			On("item.useItem", UseItem);
+			// place 0/1 <-> 8/9: locked items stay in the bag or on the hero but cannot be dropped or used as material
+			On("item.lockItem", (q, p) => FindItem(p, S(q, "item_guid")) is J it && I(it, "place") % 8 <= 1 ? Ok("place", it["place"] = I(it, "place") ^ 8) : Err(NotFound));
+			On("item.smashItem", (q, p) => FindItem(p, S(q, "item_guid")) is J it && I(it, "place") == 0 && List(p, "items").Remove(it) ? Ok() : Err(NotFound));
+			On("item.getOpenGiftsCount", (q, p) => Ok("count", I(Sub(p, "gifts_opened"), (Now / 86400).ToString())));
 			On("shop.getItems", (q, p) => Ok("ret", true, "items", Sub(p, "shop").Select(kv => new J { { "shop_code", int.Parse(kv.Key) }, { "last_buy_time", kv.Value } }).ToList<object>()));
 			On("shop.getItemsByType", (q, p) => Ok("data", Each(p, "items").Where(it => CfgJ("item_types", S(q, "item_type")) is J t && t.ContainsKey(S(it, "item_code")))
 				.GroupBy(it => S(it, "item_code")).Select(g => new J { { "item_code", g.Key }, { "num", g.Sum(it => I(it, "stack")) } }).ToList<object>()));
@@ -122,6 +126,8 @@ namespace GameServer
 				return Err(NotFound);
 			J r = Ok("item", TakeItem(p, S(item, "item_guid"), 1));
 			Reward(p, gift, r);
+			if (gift != null)
+				Add(Sub(p, "gifts_opened"), (Now / 86400).ToString(), 1);
 			r["gain_items"] = r["items"];
 			return r;
 		}

@@ -65,6 +65,8 @@ namespace UnityEngine
 		static Object ReadAsset(JsonElement e)
 		{
 			Type t = PlayerLoop.FindType(e.GetProperty("$type").GetString());
+			if (t == null)
+				throw new InvalidDataException("No asset type " + e.GetProperty("$type").GetString());
 			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(t, true);
 			List<Fixup> fixups = new List<Fixup>();
 			Fill(so, e, null, fixups);

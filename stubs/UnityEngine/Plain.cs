@@ -150,7 +150,7 @@ namespace UnityEngine
 		{
 		}
 
-		public void ReadPixels(Rect source, int destX, int destY)
+		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps = true)
 		{
 		}
 
@@ -180,6 +180,15 @@ namespace UnityEngine
 	public class RenderTexture : Texture
 	{
 		public static RenderTexture active { get; set; }
+
+		public static RenderTexture GetTemporary(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite, int antiAliasing)
+		{
+			return new RenderTexture(width, height, depth, format, readWrite);
+		}
+
+		public static void ReleaseTemporary(RenderTexture temp)
+		{
+		}
 
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
 		{
@@ -288,6 +297,15 @@ namespace UnityEngine
 		{
 			get { return enabled && gameObject.activeInHierarchy; }
 		}
+
+		Bounds? m_Bounds;
+
+		/// <summary>World bounds; without a mesh to measure, a point at the object's position unless set.</summary>
+		public Bounds bounds
+		{
+			get { return m_Bounds ?? new Bounds(transform.position, Vector3.zero); }
+			set { m_Bounds = value; }
+		}
 	}
 
 	public class MeshRenderer : Renderer
@@ -367,6 +385,24 @@ namespace UnityEngine
 
 		public void Render()
 		{
+		}
+
+		// Takes the other camera's settings, transform and layer.
+		public void CopyFrom(Camera other)
+		{
+			depth = other.depth;
+			orthographicSize = other.orthographicSize;
+			orthographic = other.orthographic;
+			fieldOfView = other.fieldOfView;
+			nearClipPlane = other.nearClipPlane;
+			farClipPlane = other.farClipPlane;
+			cullingMask = other.cullingMask;
+			backgroundColor = other.backgroundColor;
+			targetTexture = other.targetTexture;
+			rect = other.rect;
+			transform.position = other.transform.position;
+			transform.rotation = other.transform.rotation;
+			gameObject.layer = other.gameObject.layer;
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 position)
@@ -546,6 +582,7 @@ namespace UnityEngine
 		bool m_Playing;
 
 		public bool isPlaying { get { return m_Playing; } }
+		public bool isStopped { get { return !m_Playing; } }
 		public bool loop { get; set; }
 		public float duration { get; set; }
 		public float startSize { get; set; }
@@ -555,6 +592,7 @@ namespace UnityEngine
 		public void Play() { m_Playing = true; }
 		public void Play(bool withChildren) { m_Playing = true; }
 		public void Stop() { m_Playing = false; }
+		public void Stop(bool withChildren) { m_Playing = false; }
 		public void Clear() { }
 		public void Simulate(float t) { }
 		public void Emit(int count) { }
@@ -616,6 +654,8 @@ namespace UnityEngine
 		public ObstacleAvoidanceType obstacleAvoidanceType { get; set; }
 		public int avoidancePriority { get; set; }
 		public Vector3 destination { get; set; }
+		public bool updateRotation { get; set; } = true;
+		public bool isStopped { get; set; }
 
 		public bool SetDestination(Vector3 target)
 		{
@@ -625,6 +665,12 @@ namespace UnityEngine
 
 		public void Stop()
 		{
+			isStopped = true;
+		}
+
+		public void Resume()
+		{
+			isStopped = false;
 		}
 	}
 

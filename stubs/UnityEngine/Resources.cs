@@ -94,9 +94,20 @@ namespace UnityEngine
 			return new AsyncOperation { isDone = true };
 		}
 
+		public static T[] FindObjectsOfTypeAll<T>() where T : Object
+		{
+			return Array.ConvertAll(FindObjectsOfTypeAll(typeof(T)), o => (T)o);
+		}
+
 		public static Object[] FindObjectsOfTypeAll(Type type)
 		{
-			List<Object> list = new List<Object>(Object.FindObjectsOfType(type));
+			List<Object> list = new List<Object>();
+			foreach (GameObject go in GameObject.sAll)
+			{
+				if (type.IsInstanceOfType(go))
+					list.Add(go);
+				list.AddRange(go.GetComponents(type));
+			}
 			foreach (Object o in sLoaded.Values)
 			{
 				if (type.IsInstanceOfType(o) && !list.Contains(o))

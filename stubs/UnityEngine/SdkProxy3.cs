@@ -1,4 +1,4 @@
-// Stand-in for the platform SDK behind com.lanvenor.sdkproxy3.BaseProxy (init, sign-in, payment, toasts).
+// Stand-in for the platform SDK behind com.lanvenor.sdkproxy3.BaseProxy (init, sign-in, payment, toasts, sharing).
 // It answers through the same callbacks as the SDK, sent to the "_SDKProxy3" object one frame later,
 // for a local device account. Payments are refused (unpaid) unless a test sets PaymentAccepted.
 using System;
@@ -58,6 +58,11 @@ namespace com.lanvenor.sdkproxy3
 		public static void ShowToast(string text)
 		{
 			Debug.Log("Toast: " + text);
+		}
+
+		public static void Share(string text, string imagePath)
+		{
+			Debug.Log("Share: " + text + (string.IsNullOrEmpty(imagePath) ? "" : " [" + imagePath + "]"));
 		}
 
 		public static void RestartApplication()

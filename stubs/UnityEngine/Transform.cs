@@ -297,6 +297,11 @@ namespace UnityEngine
 			Rotate(new Vector3(x, y, z));
 		}
 
+		public void Rotate(float x, float y, float z, Space relativeTo)
+		{
+			Rotate(new Vector3(x, y, z), relativeTo);
+		}
+
 		public void Rotate(Vector3 axis, float angle)
 		{
 			Rotate(axis, angle, Space.Self);

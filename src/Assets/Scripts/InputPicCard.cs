@@ -56,7 +56,7 @@ public class InputPicCard : MonoBehaviour
             lockIcon.gameObject.SetActive(false);
         }
 
-        if (mData.groupID == LogoGroup.Default)
+        if (mData.groupID == GroupIDs.none)
         {
             lblGroup.gameObject.SetActive(false);
         }
@@ -73,7 +73,7 @@ public class InputPicCard : MonoBehaviour
 
         if (mIsLock == true)
         {
-            if (mData.groupID != LogoGroup.Default)
+            if (mData.groupID != GroupIDs.none)
             {
                 if (!FindUnlockSameGroup())
                 {

@@ -40,7 +40,7 @@ public static class CocUIUtility
         return CreateInstance(prefab, parent, initPosition, Vector3.one);
     }
 
-    public static T CreateInstance<T>(T prefab, Transform parent) where T : Component
+    public static T CreateInstance<T>(this T prefab, Transform parent) where T : Component
     {
         return CreateInstance(prefab, parent, Vector3.zero, Vector3.one);
     }

@@ -651,6 +651,8 @@ using UnityEngine;
 
         #region Event
 
+        const int ASYNC_ERROR_NONE = WWWManager.NO_ERROR;
+
         internal class EvtGetTaskData : CommonWWWEvent
         {
             internal EvtGetTaskData()

@@ -272,7 +272,7 @@ public class XCItemDataManager : MonoBehaviour
 		return lstRef;
 	}
 
-	public List<Item> getSameItemsByCode(string item_guid, string item_code, int place, int level) {
+	public List<Item> getSameItemsByCode(string item_guid, string item_code, int place = 0, int level = 0) {
 		List<Item> lstRef = new List<Item>();
 
 		foreach(Item item in mSelfData.items){
@@ -386,7 +386,7 @@ public class XCItemDataManager : MonoBehaviour
 		return prefabUIItemRef;
 	}
 	
-	public List<UICell> getSortUICells(GameObject rootGo, bool sorted) {
+	public List<UICell> getSortUICells(GameObject rootGo, bool sorted = false) {
 		UICell cell = null;
 		List<UICell> dstLst = new List<UICell>();
 		
@@ -552,7 +552,7 @@ public class XCItemDataManager : MonoBehaviour
 		return -1;
 	}
 	
-	public Item newDefaultItem(string prop_code, int level, int exp) {
+	public Item newDefaultItem(string prop_code, int level = 0, int exp = 0) {
 
 		ItemConfig itCf = null;
 		Item result = null;

@@ -621,7 +621,7 @@ public class TrainUI : TrainingUI
                     switch (ct.mContinuesTapMode)
                     {
                         case ContinuesTapMode.AddTrain:
-                            if (ct.mTrainCard.unavailableReason == SoldierCard_Train.ClickReason.Available)
+                            if (ct.mTrainCard.unavailableReason == SoldierCard_Train.UnavailableReason.None)
                                 OnTrain(ct.mTappedId);
                             else
                                 ct.mContinuesTapMode = ContinuesTapMode.None;

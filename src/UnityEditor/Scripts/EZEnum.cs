@@ -1034,6 +1034,7 @@ namespace ValvaTix.Replay
 		Citywar, // 城市战争
 		Challenge, // 挑战战斗
 		Friend, // 好友
+		MatchWatch,
 	}
 
 	public enum ResultClass
@@ -1041,6 +1042,7 @@ namespace ValvaTix.Replay
 		Defence,
 		Attack,
 		Other,
+		Defend = Defence,
 	}
 
 	public interface IReplayerCallback

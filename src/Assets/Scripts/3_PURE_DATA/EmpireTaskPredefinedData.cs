@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using CodeStage.AntiCheat.ObscuredTypes;
-using EF.ConfigData;
 using ValvaTix;
 using UnityEngine;
 
@@ -143,6 +141,7 @@ public class EmpireTaskSingleData
 {
 	public enum State
 	{
+		NoData = -1000,
 		Lock = -2,
 		Disable = -1,
 		Begin = 0,

@@ -39,6 +39,8 @@ public enum ArmyType
 {
 	AT_Ground = 0,
 	AT_Air,
+	AT_General = AT_Ground,
+	NORMAL = AT_Ground,
 }
 
 public enum DecorationBinefitType

@@ -10,7 +10,7 @@ public class CWWorldEnteranceButton : BCLockableButton
 		(this.m_VisualWidgets[0] as UILabel).text = CWCityManager.GetWorldName(cWWorldPredefinedData);
 		this._lockTip = string.Format(COCLocalization.L.GetString("IBT_CITYWAR_SUIT"), cWWorldPredefinedData.m_MinTownCenterLevel, cWWorldPredefinedData.m_MaxTownCenterLevel);
 		UISprite component = this.m_IconObject.GetComponent<UISprite>();
-		component.spriteName = "centerbuild_" + cWWorldPredefinedData.m_MaxTownCenterLevel.ToString("D2");
+		component.spriteName = "centerbuild_" + ((int)cWWorldPredefinedData.m_MaxTownCenterLevel).ToString("D2");
 		component.MakePixelPerfect();
 		this.m_MessageReceiver = messageReceiver;
 		base.GetComponent<UIDragObject>().target = dragObject;

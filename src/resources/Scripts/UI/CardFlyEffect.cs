@@ -7,7 +7,7 @@ public class CardFlyEffect : MonoBehaviour
     private Transform mTransform;
     private System.Action<CardFlyEffect> mCallback;
 
-    public void Play(Vector3 to, float delta, System.Action<CardFlyEffect> callback)
+    public void Play(Vector3 to, float delta, System.Action<CardFlyEffect> callback = null)
     {
         if (null == mTransform)
         {

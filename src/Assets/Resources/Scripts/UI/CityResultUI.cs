@@ -91,7 +91,7 @@ public class CityResultUI : CocUIBase
         {
             mCurPercent = 0;
         }
-        else if (mCurPercent == 0)
+        else if (mCurPercent == 0f)
         {
             mCurPercent = 0.01f;
         }
@@ -275,7 +275,7 @@ public class CityResultUI : CocUIBase
                 mResourceGotLabels[i].text = mResourceGots[i].ToString();
             }
 
-            if (mCurPercent == 0)
+            if (mCurPercent == 0f)
             {
                 m_LblResultText.gameObject.SetActive(true);
 

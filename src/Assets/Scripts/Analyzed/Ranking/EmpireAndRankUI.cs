@@ -163,6 +163,7 @@ public class EmpireAndRankUI : CocUIBase
 	[Flags]
 	public enum PopupButton
 	{
+		None = 0x0,
 		Visit = 0x1,
 		Kick = 0x2,
 		View = 0x4,
@@ -1897,7 +1898,7 @@ public class EmpireAndRankUI : CocUIBase
 			if (i < 3)
 			{
 				AchievementCardUI achievementCardUI = CocUIUtility.CreateInstance<AchievementCardUI>(m_AchievementCardPrefab, transform);
-				achievementCardUI.name = achievementCardUI.Init(this, data2) + i;
+				achievementCardUI.name = achievementCardUI.Init(this, data2) + i.ToString();
 				mListBattleLogCards.Add(achievementCardUI);
 				continue;
 			}
@@ -2456,7 +2457,7 @@ public class EmpireAndRankUI : CocUIBase
 			EFGlobal.instance.popupTips.PushTip(COCLocalization.L.IET_NoAuthority);
 			return;
 		}
-		if (mEmpireTeckObjectRoot.mData.preTeck == EmpireTeckType.NONE)
+		if (mEmpireTeckObjectRoot.mData.preTeck == EmpireTeckType.TeckNone)
 		{
 			if (!mEmpireTeckObjectRoot.CheckTeckEmpireRank())
 			{

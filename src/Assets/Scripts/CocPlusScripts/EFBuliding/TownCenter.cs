@@ -80,11 +80,11 @@ public class TownCenter : EFBuilding
         {
 
             int exp = sm.townCenter.level*5;
-            XCPlayer player = XCPlayerManager.instance.Player;
+            MePlayerData player = XCPlayerManager.instance.Player;
             player.AddExp(exp);
             EFGameManager.BattleType battleType = EFGameManager.instance.battleType;
 
-            if ((battleType == EFGameManager.BattleType.Normal)
+            if ((battleType == EFGameManager.BattleType.NormalBattle)
                 || (battleType == EFGameManager.BattleType.AppointBattle)
                 || (battleType == EFGameManager.BattleType.CityBattle))
             {

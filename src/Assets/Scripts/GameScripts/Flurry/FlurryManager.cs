@@ -236,6 +236,11 @@ public class FlurryManager : MonoBehaviour
         /// 玩家完成的任务2
         /// Task:完成的任务Id
         /// </summary>
-        Task2
+        Task2,
+
+        /// <summary>
+        /// 单人战役结算：关卡_难度，是否获得星星，主城等级
+        /// </summary>
+        SingleBattle
     }
 }

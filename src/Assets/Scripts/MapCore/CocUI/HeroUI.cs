@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using ValvaTix;
 using ValvaTix.Event;
 using COCLocalization;
-using ZxPolyNavSys;
 using System;
 
 

@@ -2,6 +2,14 @@ using UnityEngine;
 
 public class ArmyUI : CocUIBase
 {
+    // Display的页签：总览(含英雄)、训练士兵、训练魔法
+    public static class Page
+    {
+        public const int Heroes = 0;
+        public const int Army = 1;
+        public const int Artillery = 2;
+    }
+
     private static ArmyUI _instance = null;
 
     public static ArmyUI instance

@@ -11,7 +11,7 @@ public class SendSelectSoldier : MonoBehaviour
 
 	public EFObjectID Id { get { return (EFObjectID)_army.avatar_id; } }
 
-	public int HousingSpace { get { return (int)EFUtility.GetAvatarPredefinedData().GetData(Id).housingSpace; } }
+	public int HousingSpace { get { return EFUtility.GetAvatarPredefinedData().GetData(Id).housingSpace; } }
 
 	// 一次捐一个
 	public ArrayList SendData

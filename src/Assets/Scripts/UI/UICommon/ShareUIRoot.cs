@@ -122,7 +122,7 @@ public class ShareUIRoot : CocUIBase
 	{
 		if (situation == Situation.Layout)
 		{
-			Open(modal:true);
+			Open(false);
 		}
 		else
 		{

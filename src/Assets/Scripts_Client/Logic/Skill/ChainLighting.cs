@@ -61,7 +61,7 @@ public class ChainLighting : EFSkill
 
     public override void Trigger()
     {
-        if (_ch == null || _ch.MangerIndex != -1)
+        if (_ch == null || ((ILogicObject)_ch).MangerIndex != -1)
             _ch = new _ChainLighting(this);
         else
             _ch.Reset();

@@ -45,7 +45,7 @@ public class KillAvater : MonoBehaviour
             }
             else
             {
-                MessageRouter.instance.SendSetStateMessage(EFStateID.STATE_Destroy, item.uID);
+                MessageRouter.instance.SendSetStateMessage(EFStateID.STATE_Destroy, item.uID, item.uID);
                 num++;
                 if (num > (mKillNum - 1))
                     break;

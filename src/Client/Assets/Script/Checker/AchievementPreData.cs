@@ -195,6 +195,13 @@ public class AchievementBasePreData
 
 public class AchievementPreData : ScriptableObject
 {
+    // 成就ID：玩家经验等级（AM_DESC_17、AM_DESC_18）
+    public enum Type
+    {
+        Level = 17,
+        TownHallLv = 18,
+    }
+
     public static AchievementPreData sInstance = null;
 
     public AchievementBasePreData[] data;

@@ -177,8 +177,8 @@ public class UIEnhancement : MonoBehaviour
         List<Item> armorItems = new List<Item>();
         mEquipments = new List<Item>();
 
-        weaponItems = mDataMgr.getEquipmentCategories((int)ValvaTix.EFItemConfig.ItemType.WEAPON);
-        armorItems = mDataMgr.getEquipmentCategories((int)ValvaTix.EFItemConfig.ItemType.ARMOR);
+        weaponItems = mDataMgr.getEquipmentCategories((int)ValvaTix.EFItemConfigure.ItemType.WEAPON);
+        armorItems = mDataMgr.getEquipmentCategories((int)ValvaTix.EFItemConfigure.ItemType.ARMOR);
         foreach (Item item in armorItems)
         {
             if (EFUtility.CheckCanEnhancement(item))

@@ -535,7 +535,7 @@ public class UIIntegrate : MonoBehaviour
 
     private void onIntegrateCellDrop(UICell dropCell, UIItemRef dragRef)
     {
-        if (dragRef.type != UIItemRef.Type.Item)
+        if (dragRef.type != UIItemRef.ItemRefType.InBag)
         {
             return;
         }
@@ -614,7 +614,7 @@ public class UIIntegrate : MonoBehaviour
         {
             isReCall = true;
         }
-        if (dragRef.type != UIItemRef.Type.Item)
+        if (dragRef.type != UIItemRef.ItemRefType.InBag)
         { return; }
         if (integrateUICf.itRef == null)
         {
@@ -1145,13 +1145,13 @@ public class UIIntegrate : MonoBehaviour
                 switch (CompondItem.ItCf.quality)
                 {
                     case EConfig.QType.blue:
-                        ValvaTix.AchievementPreData.UpdateAchievementSpecial(15, 0, (int)CompondItem.level);
+                        AchievementPreData.UpdateAchievementSpecial(15, 0, (int)CompondItem.level);
                         break;
                     case EConfig.QType.purple:
-                        ValvaTix.AchievementPreData.UpdateAchievementSpecial(15, 1, (int)CompondItem.level);
+                        AchievementPreData.UpdateAchievementSpecial(15, 1, (int)CompondItem.level);
                         break;
                     case EConfig.QType.orange:
-                        ValvaTix.AchievementPreData.UpdateAchievementSpecial(15, 2, (int)CompondItem.level);
+                        AchievementPreData.UpdateAchievementSpecial(15, 2, (int)CompondItem.level);
                         break;
                     default:
                         break;

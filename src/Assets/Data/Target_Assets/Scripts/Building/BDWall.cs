@@ -74,7 +74,7 @@ public class Wall : EFBuilding
             EFObject sender = manager.GetObjectFromID(senderID);
             if (sender != null && sender.objectID == EFObjectID.AID_BombTrojans)
             {
-                AchievementPreData.UpdateAchievement(11); // 炸弹人摧毁墙壁
+                AchievementPreData.UpdateAchievement(11, 1); // 炸弹人摧毁墙壁
             }
 
             EmpireTaskExtraData.AddUpdateData(1051137);

@@ -515,14 +515,14 @@ public class UIFortuneLottery : MonoBehaviour
 	void requestGiftEvent()
 	{
 		Item itGift = null;
-		EvtOpenGift request = null;
+		EvtInvUseGift request = null;
 		
 		itGift = FirstGift;
 		if(itGift == null)
 		{
 			return;
 		}
-		request = new EvtOpenGift();
+		request = new EvtInvUseGift();
 
 		request.setGuid(itGift.item_guid);
 		WorseAgent.PushMessage(request);
@@ -532,11 +532,11 @@ public class UIFortuneLottery : MonoBehaviour
 	private string target_item_code;
 	public bool snsReceived(WWWObject evt)
 	{
-		EvtOpenGift response = null;
+		EvtInvUseGift response = null;
 		
-		if(evt is EvtOpenGift)
+		if(evt is EvtInvUseGift)
         {
-            response = evt as EvtOpenGift;
+            response = evt as EvtInvUseGift;
 			ProcessingMask.Hide();
 			if(response.Code == 0)
 			{

@@ -515,7 +515,7 @@ public class Ambsys : CocUIBase {
 				return;
 			}
 			si = Resources.Load<tk2dSprite>("UI/Prefab/AmbSign");
-			si = CocUIUtility.CreateInstance(si, buro, new Vector3(0, 0, -0.01f), Quaternion.identity);
+			si = CocUIUtility.CreateInstance(si, buro, new Vector3(0, 0, -0.01f), Quaternion.identity, Vector3.one);
 			si.name = "AmbSign";
 		}
 		si.spriteId = si.GetSpriteIdByName("AB_" + ((int)id).ToString());

@@ -13,7 +13,8 @@ public class CW2CityManager : MonoBehaviour
         Choice,
         BeAttack,
         FightWaiting,
-        Fight
+        Fight,
+        None = Idle
     }
 
     public enum LockStatus

@@ -20,7 +20,7 @@ namespace ValvaTix
                         cwData.mLastRequestAllCitiesTime = UnityEngine.Time.realtimeSinceStartup;
                         // 世界資訊
                         ArrayList citiesStatus = GetArrayList("cities");
-                        CW2WorldData newWorld = cwData.InitWorldWithServerData(citiesStatus);
+                        CW2WorldData newWorld = cwData.InitWorldWithServerData(citiesStatus, 0);
                         // 自己資訊
                         Hashtable userData = GetHashtable("user");
                         if (cwData.mPlayerData == null)

@@ -48,7 +48,7 @@ public class HeroIcon : MonoBehaviour
 		GetComponent<ShopItemCardAnimation>().PlayAnimation(isInfo);
 	}
 
-	public void Init(HeroUI heroUI, EFObjectID objectID, bool unlocked)
+	public void Init(HeroUI heroUI, EFObjectID objectID, bool unlocked = false)
 	{
 		mHeroUI = heroUI;
 		mObjectID = objectID;

@@ -153,7 +153,7 @@ public class UIDecompose : MonoBehaviour {
     void rearrangeDatas() {
         int                     count = 0;
 
-        mLoadedBagRefs = mDataMgr.getEquipmentCategories();
+        mLoadedBagRefs = mDataMgr.getEquipmentCategories(ValvaTix.Item.InTheBag);
         mLoadCount = 0;
 
         clearUIs(mUIEquipmentsAndDecompositions);

@@ -26,7 +26,7 @@ public class PvPSkillArrange : MonoBehaviour
         }
         mArrangeList.Clear();
 
-        SkillConfig[] skillConfig = ItemAssets.Instance.cnf_item_Skill;
+        List<SkillConfig> skillConfig = ItemAssets.Instance.cnf_item_Skill;
 
         foreach (var skillCfg in skillConfig)
         {

@@ -6,7 +6,6 @@ using System.Text;
 
 using CustomPlugins;
 
-using EZNetwork.Proto.Plunder;
 
 using UnityEngine;
 
@@ -432,6 +431,13 @@ namespace ValvaTix.Replay
                     break;
             }
             throw new ArgumentException("guid");
+        }
+        /// <summary>
+        /// GUID_BA2S的长度参数
+        /// </summary>
+        public static class IDType
+        {
+            public const int Guild = 36;    //!< 帝国ID: 带'-'的大写格式
         }
         public static string GUID_BA2S(byte[] guid, int size = 32)
         {

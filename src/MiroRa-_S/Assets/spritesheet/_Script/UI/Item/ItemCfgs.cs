@@ -499,7 +499,7 @@ public class ItemCfgs : MonoBehaviour
 		{
 			tmpBenefit = benefits[i];
 
-			if (tmpBenefit.enhanceVal == 0)
+			if (tmpBenefit.enhanceVal == 0f)
             {
                 tempStr = string.Format(EConfig.sProperties[((int)tmpBenefit.att)],skyBlue, "  +", tmpBenefit.val);
 			}

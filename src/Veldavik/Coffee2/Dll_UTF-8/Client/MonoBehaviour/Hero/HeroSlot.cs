@@ -14,7 +14,7 @@ public class HeroSlot : MonoBehaviour
 	public EFObjectID mObjectID;
 	private bool mIsAttack;
 	
-	public void Init(int require, int shineLevel, bool isAttack)
+	public void Init(int require, int shineLevel, bool isAttack = false)
 	{
 		this.icon.gameObject.SetActive(false);
 		this.heroIcon.SetActive(false);
@@ -33,7 +33,7 @@ public class HeroSlot : MonoBehaviour
 		this.mObjectID = EFObjectID.ID_None;
 	}
 
-	public void Init(HeroUI heroUI, EFObjectID id, HeroState state, bool isAttack)
+	public void Init(HeroUI heroUI, EFObjectID id, HeroState state, bool isAttack = false)
 	{
 		this.mHeroUI = heroUI;
 		this.mObjectID = id;
