@@ -1,11 +1,11 @@
 // Stand-in for Unity's serialized assets. src/Resources holds them as text:
 //   <path>.txt/.bytes/.json  a TextAsset
-//   <path>.asset             a ScriptableObject: {"$type": "ClassName", "field": value, ...}
+//   <path>.asset             a ScriptableObject (or another asset: Material, AnimationClip): {"$type": "ClassName", "field": value, ...}
 //   <path>.prefab            a GameObject tree: {"name", "active", "layer", "tag", "position", "rotation", "scale",
 //                            "components": [{"$type": "ClassName", "field": value, ...}], "children": [...]}
 // Field values are JSON values; enums by name or number; byte[] as base64; Vector2/3/4, Color, Rect as arrays;
 // a type with an implicit conversion from a number, string or bool as that plain value;
-// {"$asset": "path"} loads another resource; {"$ref": "Child/Path"} names an object of the same prefab
+// {"$asset": "path"} loads another resource; a child {"$prefab": "path"} is a copy of that prefab; {"$ref": "Child/Path"} names an object of the same prefab
 // ("" the root; "/Root/Child" a scene object), its component of the field's type when the field is a component.
 using System;
 using System.Collections;
@@ -67,7 +67,7 @@ namespace UnityEngine
 			Type t = PlayerLoop.FindType(e.GetProperty("$type").GetString());
 			if (t == null)
 				throw new InvalidDataException("No asset type " + e.GetProperty("$type").GetString());
-			ScriptableObject so = (ScriptableObject)Activator.CreateInstance(t, true);
+			Object so = (Object)Activator.CreateInstance(t, true);
 			List<Fixup> fixups = new List<Fixup>();
 			Fill(so, e, null, fixups);
 			PlayerLoop.Call(so, "Awake");
@@ -108,6 +108,16 @@ namespace UnityEngine
 		static GameObject Build(JsonElement e, Transform parent, GameObject root, List<Fixup> fixups, bool scene)
 		{
 			JsonElement v;
+			if (e.TryGetProperty("$prefab", out v))
+			{
+				string file = Path.Combine(Resources.Root, v.GetString() + ".prefab");
+				GameObject inst = Build(JsonDocument.Parse(File.ReadAllBytes(file)).RootElement, parent, null, fixups, scene);
+				if (e.TryGetProperty("name", out v))
+					inst.name = v.GetString();
+				if (e.TryGetProperty("active", out v))
+					inst.m_ActiveSelf = v.GetBoolean();
+				return inst;
+			}
 			GameObject go = new GameObject(e.TryGetProperty("name", out v) ? v.GetString() : "GameObject", false);
 			if (root == null)
 				root = go;

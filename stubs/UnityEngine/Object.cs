@@ -214,7 +214,9 @@ namespace UnityEngine
 						list.Add(c);
 				}
 			}
-			return list.ToArray();
+			Object[] result = (Object[])Array.CreateInstance(type, list.Count);
+			list.CopyTo(result);
+			return result;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object

@@ -45,6 +45,10 @@ namespace UnityEngine
 	{
 		public Keyframe[] keys;
 
+		public AnimationCurve() : this(new Keyframe[0])
+		{
+		}
+
 		public AnimationCurve(params Keyframe[] keys)
 		{
 			this.keys = keys;
@@ -217,6 +221,10 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, object> m_Props = new Dictionary<string, object>();
+
+		Material() : this((Shader)null)
+		{
+		}
 
 		public Material(Shader shader)
 		{

@@ -55,7 +55,7 @@ namespace UnityEngine
 			{
 				foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
 				{
-					t = asm.GetType(name);
+					t = asm.GetType(name) ?? asm.GetType("UnityEngine." + name);
 					if (t != null)
 						break;
 					if (pass == 0)

@@ -4,7 +4,7 @@ using COCLocalization;
 
 /// <summary>
 /// 登录场景：取服务器列表交给SelectServerUI选服；选定后依次登录、同步服务器时间、
-/// 取背包、玩家数据和家园建筑，然后进入主场景
+/// 取背包、玩家数据、任务进度和家园建筑，然后进入主场景
 /// </summary>
 public class LoginMode : MonoBehaviour
 {
@@ -13,6 +13,12 @@ public class LoginMode : MonoBehaviour
     void Start()
     {
         WorseAgent.AddListener(this, snsReceived);
+        GameDataLoader.RequestGameData(OnGameDataLoaded);
+    }
+
+    void OnGameDataLoaded()
+    {
+        EFGlobal.instance.SetFliterWord();
 
         EvtGetVirtualServers evt = new EvtGetVirtualServers();
         evt.setData();
@@ -34,10 +40,13 @@ public class LoginMode : MonoBehaviour
 
     bool snsReceived(WWWObject o)
     {
+        if (EFGlobal.isInResetMode)
+            return false;
         if (o is EvtGetVirtualServers)
         {
             EvtGetVirtualServers evt = (EvtGetVirtualServers)o;
             evt.getData();
+            ProcessingMask.Hide();
             m_SelectServerUI.Init(this, evt);
         }
         else if (o is EvtDTLogin)
@@ -73,7 +82,10 @@ public class LoginMode : MonoBehaviour
         else if (o is EvtGetRoleVarM)
         {
             ((EvtGetRoleVarM)o).getData();
-
+            new RuntimeTask.EvtGetTaskData();
+        }
+        else if (o is RuntimeTask.EvtGetTaskData)
+        {
             // 自己的家园，不指定布局
             EvtGetAllBuildData evt = new EvtGetAllBuildData();
             evt.setData(true, (EvtGetAllBuildData.LayoutType)(-1));
@@ -90,6 +102,8 @@ public class LoginMode : MonoBehaviour
 
     void OnItemsLoaded(int code)
     {
+        if (code != 0 || EFGlobal.isInResetMode)
+            return;
         WorseAgent.PushMessage(new EvtGetRoleVarM());
     }
 }

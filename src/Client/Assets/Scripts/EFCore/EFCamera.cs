@@ -91,15 +91,18 @@ public class EFCamera : MonoBehaviour
 		}
 	}
 
-	// 切换模式：退出当前场景，进入新模式的场景（同一模式也重新进入）
+	// 切换模式：退出当前场景，进入新模式的场景（同一模式也重新进入）；首次只选定场景管理器
 	public void SetGameMode(GameMode mode)
 	{
 		XCSceneManager next = GetSceneManager(mode);
-		if (mActiveSceneManager != null)
+		if (mActiveSceneManager == null)
 		{
-			mActiveSceneManager.Exit();
+			// 首个模式的场景由随后的数据加载创建（OnCreate/LateOnCreate）
+			mActiveSceneManager = next;
+			return;
 		}
 
+		mActiveSceneManager.Exit();
 		mActiveSceneManager = next;
 
 		if (mActiveSceneManager != null)
