@@ -23,14 +23,14 @@ static class Game
 
 	public static void Start(string device)
 	{
+		if (WorseAgent.IsCreated)
+			WorseAgent.ClearAllMessages();
 		foreach (UnityEngine.Object o in Resources.FindObjectsOfTypeAll(typeof(Transform)))
 		{
 			Transform t = (Transform)o;
-			if (t && t.parent == null)
+			if (t && t.parent == null && (t.gameObject.hideFlags & HideFlags.DontSave) == 0)
 				UnityEngine.Object.DestroyImmediate(t.gameObject);
 		}
-		if (WorseAgent.IsCreated)
-			WorseAgent.Clear();
 		Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", device);
 		UnityPlayer.Boot("127.0.0.1:" + Server.Port);
 	}

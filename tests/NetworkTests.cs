@@ -9,7 +9,7 @@ public class NetworkTests
 	public void LoginSyncsTheClockWithTheServer()
 	{
 		Game.Start("network-clock");
-		Assert.True(Game.RunUntil(() => Game.LoggedIn && EFGlobal.ServerTimeStamp > 0));
+		Assert.True(Game.RunUntil(() => Game.LoggedIn && EFGlobal.ServerTimeStamp > 1000000000));
 		Assert.InRange(EFGlobal.ServerTimeStamp - DateTimeOffset.UtcNow.ToUnixTimeSeconds(), -5, 5);
 		Assert.False(string.IsNullOrEmpty(XCPlayerManager.instance.Player.GUID));
 	}
