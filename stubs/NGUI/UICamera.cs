@@ -25,6 +25,9 @@ public class UICamera : MonoBehaviour
 	/// <summary>Where the last event's ray hit its object.</summary>
 	public static RaycastHit lastHit;
 
+	/// <summary>Receives a copy of every event, whether or not its object handled it.</summary>
+	public static GameObject genericEventHandler;
+
 	/// <summary>The object that has the input focus; changing it sends OnSelect(false) and OnSelect(true).</summary>
 	public static GameObject selectedObject
 	{
@@ -69,6 +72,8 @@ public class UICamera : MonoBehaviour
 		try
 		{
 			go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+			if (genericEventHandler != null && genericEventHandler != go)
+				genericEventHandler.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
 		}
 		finally
 		{

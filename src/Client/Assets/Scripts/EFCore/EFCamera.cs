@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // 主摄像机：保存当前游戏模式与对应的场景管理器，切换模式时退出旧场景、进入新场景；
-// 另负责镜头复位、震屏、拖动平移以及镜头是否在海面上
+// 另负责镜头复位、震屏、地图上的点按拖动（NGUI事件）以及镜头是否在海面上
 public class EFCamera : MonoBehaviour
 {
 	public delegate void PlaySeaMusicDelegate(bool play);
@@ -21,7 +21,6 @@ public class EFCamera : MonoBehaviour
 
 	public float shakeDuration = 0.3f;
 	public float shakeAmplitude = 0.1f;
-	public float dragSpeed = 0.02f;
 
 	public PlaySeaMusicDelegate playSeaMusic;
 
@@ -35,8 +34,8 @@ public class EFCamera : MonoBehaviour
 	float mShakeTimer;
 	Vector3 mShakeOffset;
 
-	bool mTouching;
-	Vector3 mLastTouchPos;
+	GameObject mPressed;
+	Vector3 mHit;
 
 	bool mOverSea;
 
@@ -58,6 +57,7 @@ public class EFCamera : MonoBehaviour
 	void Awake()
 	{
 		instance = this;
+		UICamera.genericEventHandler = gameObject;
 		mOriginPosition = transform.position;
 		mOriginRotation = transform.rotation;
 		mOriginSize = camera != null ? camera.orthographicSize : 1f;
@@ -126,7 +126,7 @@ public class EFCamera : MonoBehaviour
 
 	public void ResetTouches()
 	{
-		mTouching = false;
+		mPressed = null;
 	}
 
 	public void Shake()
@@ -160,7 +160,6 @@ public class EFCamera : MonoBehaviour
 	void Update()
 	{
 		UpdateShake();
-		UpdateDrag();
 		UpdateSea();
 		s_VectorBack = -transform.forward;
 	}
@@ -178,24 +177,42 @@ public class EFCamera : MonoBehaviour
 		}
 	}
 
-	// 按住拖动平移镜头
-	void UpdateDrag()
+	// NGUI的事件（本对象是UICamera.genericEventHandler）：按在地图对象或地面上的交给当前场景管理器，拖不动对象时平移镜头
+	void OnPress(bool pressed)
 	{
-		if (!Input.GetMouseButton(0))
+		if (mActiveSceneManager == null)
+			return;
+		if (!pressed)
 		{
-			mTouching = false;
+			if (mPressed != null)
+				mActiveSceneManager.OnRelease();
+			mPressed = null;
 			return;
 		}
+		GameObject go = UICamera.currentTouch.current;
+		EFObject obj = NGUITools.FindInParents<EFObject>(go);
+		if (obj == null && go.layer != LayerMask.NameToLayer("Ground"))
+			return;
+		mPressed = obj != null ? obj.gameObject : go;
+		mHit = UICamera.lastHit.point;
+		mActiveSceneManager.UpdateButtonDownPos(mHit);
+		mActiveSceneManager.OnPress(mPressed, mHit);
+	}
 
-		Vector3 mouse = Input.mousePosition;
-		if (mTouching)
+	void OnDrag(Vector2 delta)
+	{
+		if (mPressed == null || camera == null)
+			return;
+		Vector3 from = mHit;
+		Vector3 p = camera.ScreenToWorldPoint(camera.WorldToScreenPoint(mHit) + new Vector3(delta.x, delta.y, 0f));
+		Vector3 f = transform.forward;
+		mHit = Mathf.Abs(f.y) > 0.0001f ? p - f * (p.y / f.y) : p;
+		if (!mActiveSceneManager.OnDrag(mPressed, mHit))
 		{
-			Vector3 delta = (mouse - mLastTouchPos) * dragSpeed * (camera != null ? camera.orthographicSize / Mathf.Max(mOriginSize, 0.0001f) : 1f);
-			transform.position -= transform.right * delta.x + Vector3.Cross(transform.right, Vector3.up) * delta.y;
+			transform.position -= mHit - from;
+			mHit = from;
 			SendMessage("ConstrainToBounds", SendMessageOptions.DontRequireReceiver);
 		}
-		mTouching = true;
-		mLastTouchPos = mouse;
 	}
 
 	// 镜头中心离开地图时播放海浪声
