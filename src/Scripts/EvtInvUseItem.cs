@@ -32,6 +32,7 @@ public class EvtInvUseItem : WWWMessage
     }
 
     private ToWhat mToWhat;
+    private int mTarget;
     private UIItemRef mSelectItem;
     private object[] mArgs;
 
@@ -52,6 +53,7 @@ public class EvtInvUseItem : WWWMessage
     public void setTargetAndGuid(ToWhat to, int target, string item_guid, UIItemRef selectItem = null, params object[] args)
     {
         mToWhat = to;
+        mTarget = target;
         mSelectItem = selectItem;
         mArgs = args;
 
@@ -139,6 +141,16 @@ public class EvtInvUseItem : WWWMessage
                 break;
             case ToWhat.WarRecover:
                 EFGlobal.instance.popupTips.PushTip(COCLocalization.L.ITEM_WarBloodSuccess, Color.green);
+                break;
+            case ToWhat.HeroRecover:
+                HeroData hero = null;
+                if (player.heroDict.TryGetValue((EFObjectID)mTarget, out hero))
+                    hero.recoverStartTime = (WorseInt)GetInteger("recover_start_time");
+                break;
+            case ToWhat.Building:
+                EFBuilding building = EFCamera.instance.buildSceneManager.GetObjectFromID(mTarget) as EFBuilding;
+                if (building != null)
+                    building.SetUpgradeEndTime(GetInteger("update_end_time"));
                 break;
         }
     }

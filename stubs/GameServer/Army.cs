@@ -150,7 +150,7 @@ namespace GameServer
 			if (t == null || old != null && (S(old, "def") != S(p, "uid") || Get(old, "revenged") != null))
 				return Ok("ret", false);
 			if (L(t, "shield_end_time") > Now || L(t, "attacked_until") > Now)
-				return Ok("ret", false, "data", new J { { "status", L(t, "shield_end_time") > Now ? "onshield" : "inbattle" }, { "time", L(t, "shield_end_time") } });
+				return Ok("ret", false, "data", new J { { "status", L(t, "shield_end_time") > Now ? "onshield" : "inbattle" }, { "time", L(t, "shield_end_time") - Now } });
 			if (old != null)
 				old["revenged"] = true;
 			J b = NewBattle(p, t, "revenge");

@@ -19,11 +19,12 @@ namespace GameServer
 			On("api.getLayout", (q, p) => Layout(p, Get(q, "li")) is J l ? Ok("layout", l["layout"], "hpos", l["hpos"]) : Err(NotFound));
 			On("api.speedup", Speedup);
 			On("api.setSkill", SetSkill);
-			On("api.unlockHero", (q, p) => Hero(p, I(q, "hero_id")) == null && TakeItem(p, S(q, "item_guid"), 1) is J item
+			On("api.unlockHero", (q, p) => Hero(p, I(q, "hero_id")) == null && TakeItem(p, S(q, "item_guid"), Souls(0)) is J item
 				? Ok("item", item, "hero", PutHero(p, new J { { "hero_id", I(q, "hero_id") }, { "level", 1 }, { "slot_index", 0 }, { "slot_attack_index", 0 }, { "star", 0 },
 					{ "hp", 0 }, { "exp", 0 }, { "recover_start_time", 0 }, { "position", -1 }, { "pvp_pos", -1 }, { "pvp_id", 0 } }))
 				: Err(NotFound));
-			On("api.updateHeroStar", (q, p) => Hero(p, I(q, "hero_id")) is J h && TakeItem(p, S(q, "item_guid"), 1) is J item ? Ok("item", item, "star", Add(h, "star", 1)) : Err(NotFound));
+			On("api.updateHeroStar", (q, p) => Hero(p, I(q, "hero_id")) is J h && I(h, "star") < 10 * (sHeroSouls.Length - 1) && TakeItem(p, S(q, "item_guid"), Souls(I(h, "star") + 1)) is J item
+				? Ok("item", item, "star", Add(h, "star", 1)) : Err(NotFound));
 			On("api.rewardOnline", RewardOnline);
 			On("api.useScore", (q, p) => Pay(p, "event_score", I(q, "score")) ? Ok("score", p["event_score"]) : Err(NotFound, "score", p["event_score"]));
 		}
@@ -91,6 +92,26 @@ namespace GameServer
 				return Err(NotFound);
 			online[0] = stage;
 			return Ok("gem", Add(p, "gem", I((J)steps[stage - 1], "gem")));
+		}
+
+		// the player that a device's login (through the passport of its token) reaches, made when missing: a host or a test gives it buildings, items or heroes
+		public J PlayerOf(string device)
+		{
+			lock (m_State)
+			{
+				J passports = Root("passports");
+				if (!passports.ContainsKey(device))
+					passports[device] = NewId();
+				return Player(S(Root("devices"), S(passports, device))) ?? NewPlayer(S(passports, device), 1);
+			}
+		}
+
+		// a hero's souls: to unlock it, then for each step of its four stars of ten steps
+		static readonly int[] sHeroSouls = { 10, 5, 10, 15, 20 };
+
+		static int Souls(int star)
+		{
+			return sHeroSouls[star == 0 ? 0 : 1 + (star - 1) / 10];
 		}
 
 		static J Hero(J p, int id)

@@ -117,14 +117,23 @@ namespace GameServer
 			return Ok();
 		}
 
-		// one of the item is used; a gift gives its configured contents ("gifts": item_code -> reward)
+		// one of the item is used; a gift gives its configured contents ("gifts": item_code -> reward); type 9 brings a hero's recovery start
+		// back by the recovery item's seconds ("item_recover": item_code -> seconds);
+		// type 2 brings a building's upgrade end forward by the speed-up item's seconds ("item_speedup": item_code -> seconds)
 		J UseItem(J q, J p)
 		{
 			J item = FindItem(p, S(q, "item_guid"));
 			J gift = item == null ? null : CfgJ("gifts", S(item, "item_code"));
-			if (item == null || Each(gift, "items").Count() > BagFree(p) + (I(item, "stack") == 1 ? 1 : 0))
+			J build = I(q, "type") == 2 ? Get(Sub(p, "builds"), S(q, "target_id")) as J : null;
+			J hero = I(q, "type") == 9 ? Hero(p, I(q, "target_id")) : null;
+			int speedup = item == null ? 0 : I(Cfg("item_speedup") as J, S(item, "item_code"));
+			if (item == null || I(q, "type") == 2 && (build == null || speedup <= 0) || I(q, "type") == 9 && (hero == null || I(Cfg("item_recover") as J, S(item, "item_code")) <= 0) || Each(gift, "items").Count() > BagFree(p) + (I(item, "stack") == 1 ? 1 : 0))
 				return Err(NotFound);
 			J r = Ok("item", TakeItem(p, S(item, "item_guid"), 1));
+			if (build != null)
+				r["update_end_time"] = build["update_end_time"] = Math.Max(Now, L(build, "update_end_time") - speedup);
+			if (hero != null)
+				r["recover_start_time"] = hero["recover_start_time"] = L(hero, "recover_start_time") - I(Cfg("item_recover") as J, S(item, "item_code"));
 			Reward(p, gift, r);
 			if (gift != null)
 				Add(Sub(p, "gifts_opened"), (Now / 86400).ToString(), 1);

@@ -58,7 +58,8 @@ namespace GameServer
 				return Ok("login", 3, "t", 0, "u", "");
 			if (I(q, "version") < CfgI("min_version"))
 				return Ok("login", 2, "t", 0, "u", "");
-			p = Player(S(Root("devices"), device)) ?? NewPlayer(device, I(q, "server_id"));
+			p = Players.FirstOrDefault(x => S(x, "device") == device && I(x, "server_id") == I(q, "server_id")) ?? NewPlayer(device, I(q, "server_id"));
+			Root("devices")[device] = p["uid"];
 			long left = L(p, "attacked_until") - Now;
 			if (left > 0)
 				return Ok("login", 1, "t", 0, "u", "", "left_time", (double)left);
@@ -119,7 +120,11 @@ namespace GameServer
 			string bound = S(snsMap, sns);
 			J mine = Player(S(Root("devices"), device));
 			if (mine == null || I(q, "createnew") == 1)
+			{
+				if (mine != null)
+					mine["device"] = "";
 				mine = NewPlayer(device, mine == null ? 1 : I(mine, "server_id"));
+			}
 			bool deviceBound = S(mine, "sns") != "";
 			if (I(q, "createnew") == 1 || bound == "" && !deviceBound)
 			{
@@ -134,6 +139,8 @@ namespace GameServer
 			J t = Player(S(q, "uid"));
 			if (t == null || S(q, "device_id") == "")
 				return Err(NotFound);
+			if (Player(S(Root("devices"), S(q, "device_id"))) is J old)
+				old["device"] = "";
 			Root("devices")[S(q, "device_id")] = t["uid"];
 			t["device"] = S(q, "device_id");
 			return Ok();
@@ -184,9 +191,12 @@ namespace GameServer
 			if (t == null)
 				return Err(NotFound);
 			J layout = Layout(t, Get(q, "li"));
+			// a numbered layout not saved yet has none of the buildings placed (obstacles stay)
+			bool unsaved = layout == null && Get(q, "li") is long;
 			J r = Ok();
 			foreach (var b in Sub(t, "builds"))
-				r[b.Key] = new J((J)b.Value) { ["position"] = Get(Sub(layout ?? new J(), "layout"), b.Key) ?? ((J)b.Value)["position"] };
+				r[b.Key] = new J((J)b.Value) { ["position"] = Get(Sub(layout ?? new J(), "layout"), b.Key)
+					?? (unsaved && (I((J)b.Value, "build_type") < 100 || I((J)b.Value, "build_type") >= 150) ? -1 : ((J)b.Value)["position"]) };
 			return r;
 		}
 
@@ -206,8 +216,7 @@ namespace GameServer
 				r["item"] = (Get(q, "item_list") as A).Where(id => BuyShop(p, Convert.ToInt32(id), 1, r) == 0).ToList();
 			if (q.ContainsKey("gem") && I(q, "gem") > 0 && I(q, "gem") <= I(p, "gem"))
 				Add(p, "gem", -I(q, "gem"));
-			if (q.ContainsKey("gem") || q.ContainsKey("item_list"))
-				r["gem"] = p["gem"];
+			r["gem"] = p["gem"];
 			foreach (J h in Each(q, "hero_list"))
 				PutHero(p, h);
 			if (q.ContainsKey("tr"))

@@ -30,6 +30,8 @@ namespace GameServer
 			{ "data_version", 1 }, { "latest_version", "1.0.0" }, { "download_url", "http://127.0.0.1/download" }, { "min_version", 0 },
 			{ "servers", new A { new J { { "server_id", 1 }, { "name", "Server#1" } } } },
 			{ "start_gold", 1000 }, { "start_oil", 1000 }, { "start_gem", 500 }, { "capacity", 50 }, { "bag_step", 10 }, { "bag_max", 200 }, { "bag_gem", 50 },
+			{ "item_speedup", new J { { "2070001", 300 }, { "2070002", 3600 }, { "2070003", 28800 } } },
+			{ "item_recover", new J { { "2080003", 3600 }, { "2080004", 10800 }, { "2080005", 28800 } } },
 			{ "speedup_gem", 20 }, { "speedup_time", 7200 }, { "shield_after_attack", 43200 }, { "attack_time", 180 },
 			{ "sp_energy", 10 }, { "sp_interval", 1800 }, { "sp_energy_gem", 10 }, { "fa_energy", 5 }, { "fa_energy_gem", 20 }, { "challenge_times", 5 },
 			{ "union_max", 50 }, { "union_join_wait", 3600 }, { "union_level_star", 1000 }, { "union_max_level", 10 }, { "task_change_gem", 10 },
@@ -83,6 +85,16 @@ namespace GameServer
 			StartChat(port + 1);
 		}
 
+		// sets the "config" value of key to the given JSON (null: back to the default)
+		public void Configure(string key, string json)
+		{
+			lock (m_State)
+				if (json == null)
+					Root("config").Remove(key);
+				else
+					Root("config")[key] = Plain(JsonDocument.Parse(json).RootElement);
+		}
+
 		public void Stop()
 		{
 			if (m_Listener == null)
@@ -91,6 +103,13 @@ namespace GameServer
 			m_Thread.Join();
 			StopChat();
 			m_Listener = null;
+		}
+
+		// a change to a player's state (tests and operators); uid: the player's id
+		public void Change(string uid, Action<J> change)
+		{
+			lock (m_State)
+				change(Player(uid));
 		}
 
 		void Loop()
@@ -202,13 +221,13 @@ namespace GameServer
 			m_Saved = text;
 		}
 
-		// POST /openid: platform=gameupdate -> "latest##downloadUrl"; platform=360&qhat=<token> -> {"id": passport id of the token}
+		// POST /openid: platform=gameupdate -> "latest##downloadUrl[##oldest version that may skip it, or s[##note]]"; platform=360&qhat=<token> -> {"id": passport id of the token}
 		string OpenId(System.Collections.Specialized.NameValueCollection f)
 		{
 			switch (f["platform"])
 			{
 				case "gameupdate":
-					return CfgS("latest_version") + "##" + CfgS("download_url");
+					return CfgS("latest_version") + "##" + CfgS("download_url") + (Cfg("skip_version") is string skip ? "##" + skip + (Cfg("update_note") is string note ? "##" + note : "") : "");
 				case "360":
 					if (string.IsNullOrEmpty(f["qhat"]))
 						return "error";

@@ -20,7 +20,8 @@ namespace GameServer
 			On("invite.addFriend", AddFriend);
 			On("invite.removeFriend", (q, p) => Player(S(q, "friend_uid")) is J t && List(p, "friends").Remove(t["uid"]) && List(t, "friends").Remove(p["uid"]) ? Ok() : Err(NotFound));
 			On("invite.requestOp", RequestOp);
-			On("invite.setHead", (q, p) => List(Sub(p, "head"), "ids").Any(id => Convert.ToInt32(id) == I(q, "id")) ? Ok("id", Sub(p, "head")["id"] = I(q, "id")) : Err(NotFound));
+			// the normal heads (30xx) are free; the others once unlocked
+			On("invite.setHead", (q, p) => I(q, "id") / 100 == 30 || List(Sub(p, "head"), "ids").Any(id => Convert.ToInt32(id) == I(q, "id")) ? Ok("id", Sub(p, "head")["id"] = I(q, "id")) : Err(NotFound));
 			On("invite.unlockHead", UnlockHead);
 			On("invite.getGift", GetGiftCode);
 			On("shop.sendGift", SendGift);

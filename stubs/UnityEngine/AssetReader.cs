@@ -154,6 +154,8 @@ namespace UnityEngine
 						comp = go.AddComponent(ct);
 					Fill(comp, c, root, fixups);
 				}
+				foreach (Component comp in go.GetComponents<Component>())
+					Defaults(comp, 0);
 			}
 			if (e.TryGetProperty("children", out v))
 			{

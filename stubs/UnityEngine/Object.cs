@@ -14,10 +14,11 @@ namespace UnityEngine
 		internal bool m_Destroyed;
 		string m_Name = "";
 
+		// a component's name is its game object's
 		public string name
 		{
-			get { return m_Name; }
-			set { m_Name = value; }
+			get { Component c = this as Component; return c != null && c.m_GameObject != null ? c.m_GameObject.name : m_Name; }
+			set { Component c = this as Component; if (c != null && c.m_GameObject != null) c.m_GameObject.name = value; else m_Name = value; }
 		}
 
 		public HideFlags hideFlags { get; set; }
@@ -87,7 +88,9 @@ namespace UnityEngine
 
 		public static void DestroyImmediate(Object obj)
 		{
-			if (!IsAlive(obj))
+			// as Unity, a loaded prefab (an asset) is not destroyed
+			GameObject go = obj as GameObject ?? (obj is Component ? ((Component)obj).m_GameObject : null);
+			if (!IsAlive(obj) || go != null && go.m_IsAsset)
 				return;
 			obj.DestroyNow();
 		}

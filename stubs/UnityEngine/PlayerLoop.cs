@@ -1,4 +1,4 @@
-// Stand-in for the Unity player's frame loop: Awake, OnEnable, Start, Update, LateUpdate, coroutines,
+// Stand-in for the Unity player's frame loop: Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, coroutines,
 // Invoke and deferred Destroy, driven one frame at a time by the host program (player/) or a test.
 using System;
 using System.Collections;
@@ -25,6 +25,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, MethodInfo> sMethods = new Dictionary<string, MethodInfo>();
 		static readonly Dictionary<string, Type> sTypes = new Dictionary<string, Type>();
 		static string sPendingScene;
+		static float sFixedTime;
 		static int sPendingIndex = -1;
 
 		internal static int SceneHandle;
@@ -259,6 +260,15 @@ namespace UnityEngine
 					Call(b, "Start");
 				}
 			}
+			for (Time.sInFixedStep = true; sFixedTime + Time.fixedDeltaTime <= Time.time; sFixedTime += Time.fixedDeltaTime)
+			{
+				foreach (Behaviour b in all)
+				{
+					if (b.m_Started && Live(b))
+						Call(b, "FixedUpdate");
+				}
+			}
+			Time.sInFixedStep = false;
 			foreach (Behaviour b in all)
 			{
 				if (b.m_Started && Live(b))

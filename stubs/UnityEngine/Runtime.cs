@@ -24,7 +24,9 @@ namespace UnityEngine
 		}
 
 		public static float time { get { return sTime; } }
-		public static float deltaTime { get { return sDelta; } }
+		internal static bool sInFixedStep;
+
+		public static float deltaTime { get { return sInFixedStep ? fixedDeltaTime : sDelta; } }
 		public static float smoothDeltaTime { get { return sDelta; } }
 		public static float unscaledDeltaTime { get { return sUnscaledDelta; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;

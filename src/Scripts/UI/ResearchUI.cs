@@ -95,7 +95,7 @@ public class ResearchUI : MonoBehaviour
             genNeed.text = EFUtility.ConvertTimeToGem(mLab.researchLeftTime).ToString();
 
             int level = 0;
-            if (mLab.researchID >= EFObjectID.TMID_Max)
+            if (mLab.researchID > EFObjectID.TMID_None)
             {
                 level = XCPlayerManager.instance.Player.GetMagicLevel(mLab.researchID); 
             }
@@ -106,7 +106,7 @@ public class ResearchUI : MonoBehaviour
 
             whatInResearch.text = string.Format(COCLocalization.L.ITT_ResearchInfo, CocUIUtility.ConvertToObjectName(mLab.researchID), level + 1);
 
-            if (mLab.researchID >= EFObjectID.TMID_Max)
+            if (mLab.researchID > EFObjectID.TMID_None)
             {
                 isResearchIcon.spriteName = EFUtility.GetTemplePreData().GetData(mLab.researchID).iconName;
             }

@@ -33,4 +33,32 @@ public class OptionUI : CocUIBase
     {
         Open(true);
     }
+
+    void OnCloseClick()
+    {
+        Close();
+    }
+
+    // 语言按钮以语言名命名（ConfigData.LanguageName），界面上的本地化文本随之切换
+    void OnLanguageClick(GameObject button)
+    {
+        ConfigData config = XCSaveDataManager.instance.configData;
+        config.language = (ConfigData.Language)System.Array.IndexOf(ConfigData.LanguageName, button.name);
+        config.SaveFlags();
+        COCLocalization.L.SetLanguage(button.name);
+    }
+
+    // 登录 Game Center，把账号绑定到当前游戏
+    void OnGameCenterClick()
+    {
+        Social.localUser.Authenticate(OnAuthenticated);
+    }
+
+    void OnAuthenticated(bool success)
+    {
+        if (success)
+        {
+            EFLoginManager.instance.OnClickSnsLoginOK(Social.localUser.id, (int)SiteId.GAME_CENTER);
+        }
+    }
 }

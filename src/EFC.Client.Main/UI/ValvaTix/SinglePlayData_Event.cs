@@ -22,6 +22,7 @@ namespace ValvaTix
             string stars = (string) boxed;
             int r = 0;
             SinglePlayData.Stage[] stages = spd.Stages;
+            foreach(SinglePlayData.Stage stage in stages) stage[dif].Star = -1;
             for(int i = 0; i < stars.Length && i < stages.Length; ++i)
             {
                 int star = stars[i] - '0';

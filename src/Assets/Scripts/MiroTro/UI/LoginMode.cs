@@ -82,6 +82,7 @@ public class LoginMode : MonoBehaviour
         else if (o is EvtGetRoleVarM)
         {
             ((EvtGetRoleVarM)o).getData();
+            new ValvaTix.EvtRequestAllData();
             new RuntimeTask.EvtGetTaskData();
         }
         else if (o is RuntimeTask.EvtGetTaskData)
@@ -104,6 +105,6 @@ public class LoginMode : MonoBehaviour
     {
         if (code != 0 || EFGlobal.isInResetMode)
             return;
-        WorseAgent.PushMessage(new EvtGetRoleVarM());
+        new EvtGetRoleVarM();
     }
 }

@@ -707,7 +707,7 @@ public class XCBuildSceneManager : XCLowLimitSceneManager
 
         EFBuilding building = mSelected.GetComponent<EFBuilding>();
 
-        if (building == null || building.level > 0 || building.State != EFStateID.STATE_Idle)
+        if (building == null || building.level > 0 || building.State > EFStateID.STATE_Idle)
         {
             return;
         }

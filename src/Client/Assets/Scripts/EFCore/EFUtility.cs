@@ -493,7 +493,8 @@ public static class EFUtility
 		{
 			return GetTemplePreData().GetData(id).housingSpace;
 		}
-		return GetAvatarPredefinedData().GetData(id).housingSpace;
+		AvatarBasePredefinedData data = GetAvatarPredefinedData().GetData(id);
+		return data != null ? data.housingSpace : 0;
 	}
 
 	// 新建建筑的存储数据（按建筑类型）
@@ -555,25 +556,25 @@ public static class EFUtility
 		return Mathf.Clamp(star, 0, Mathf.Max(0, length - 1));
 	}
 
-	// 英雄星级对应的背景框
+	// 英雄星级对应的背景框：每十个星级一颗星
 	public static string GetHeroColor(int star)
 	{
 		string[] bgs = UpStarConfig.starHeroBg;
-		return bgs[StarIndex(star, bgs.Length)];
+		return bgs[StarIndex(star / 10, bgs.Length)];
 	}
 
-	// 英雄星级带来的属性加成
+	// 英雄星级带来的属性加成：直到当前星级的每一级
 	public static List<Item.Benefit> GetHeroStarBenefit(int star)
 	{
 		List<Item.Benefit> list = new List<Item.Benefit>();
 		StarLevelBenefit[] benefits = UpStarConfig.starLevelBenefit;
-		if (benefits == null || benefits.Length == 0 || star <= 0)
-			return list;
-		StarLevelBenefit b = benefits[StarIndex(star, benefits.Length)];
-		Item.Benefit benefit = new Item.Benefit();
-		benefit.att = b.attrb;
-		benefit.val = (int)b.value;
-		list.Add(benefit);
+		for (int i = 1; benefits != null && i <= star && i < benefits.Length; i++)
+		{
+			Item.Benefit benefit = new Item.Benefit();
+			benefit.att = benefits[i].attrb;
+			benefit.val = (int)benefits[i].value;
+			list.Add(benefit);
+		}
 		return list;
 	}
 
