@@ -76,7 +76,7 @@ public class HeroTests
 	[Fact]
 	public void AFinishedShrineHiresTheCenturionAndItsPanelUnlocksAHeroWithItsSouls()
 	{
-		Dictionary<string, object> p = NewPlayer("hero-hire", 0, 9, new int[0], ("3010002", 12));
+		Dictionary<string, object> p = NewPlayer("hero-hire", 0, 9, new int[0], ("3020002", 12));
 		Assert.Equal(1, Shrine.level);
 		ConfirmRallyPoint();
 		Assert.True(Game.RunUntil(() => Shrine.heroDict.ContainsKey(EFObjectID.HID_Centurion)));
@@ -89,7 +89,7 @@ public class HeroTests
 		ClickIcon(EFObjectID.HID_Athena, "Context/IconPart/Icon");
 		Game.Click("/_Global/UI/Dialog/OK");
 		Assert.True(Game.RunUntil(() => Hero(EFObjectID.HID_Athena) != null));
-		Assert.Equal(2, XCItemDataManager.Instance.GetItemCount("3010002"));
+		Assert.Equal(2, XCItemDataManager.Instance.GetItemCount("3020002"));
 		Assert.True(Icon(EFObjectID.HID_Athena).transform.Find("Context/Fight").gameObject.activeSelf);
 		Assert.Contains(((List<object>)p["hero_list"]).Cast<Dictionary<string, object>>(), h => System.Convert.ToInt32(h["hero_id"]) == 602);
 	}
@@ -120,7 +120,7 @@ public class HeroTests
 		p["oil"] = 30000;
 		Build(p, 1, 0, 20 * 44 + 20, 4);
 		Build(p, 8, 5, 14 * 44 + 26, 4);
-		NewPlayer("hero-star", 1, 1, new[] { 601 }, ("3010001", 12));
+		NewPlayer("hero-star", 1, 1, new[] { 601 }, ("3020001", 12));
 		Game.Click("UIRoot/BuildUI/Heroes");
 		Assert.True(Game.RunUntil(() => GameObject.Find(Panel + "HeroAndBag/Bag/UIHerosAndBags(Clone)/Hero/StarUp") != null));
 		Game.Click(Panel + "HeroAndBag/Bag/UIHerosAndBags(Clone)/Hero/StarUp");
@@ -128,7 +128,7 @@ public class HeroTests
 		Game.Click(Panel + "UpStar/Display/Context/Upstar");
 		Game.Click("/_Global/UI/Dialog/OK");
 		Assert.True(Game.RunUntil(() => Hero(EFObjectID.HID_Centurion).starValue == 1));
-		Assert.Equal(7, XCItemDataManager.Instance.GetItemCount("3010001"));
+		Assert.Equal(7, XCItemDataManager.Instance.GetItemCount("3020001"));
 		Assert.Equal(10000, XCPlayerManager.instance.Player.GetFood());
 		Assert.Equal(1, System.Convert.ToInt32(((Dictionary<string, object>)((List<object>)p["hero_list"])[0])["star"]));
 		Assert.True(GameObject.Find(Panel + "UpStar/Display/Steps/Step1/Icon") != null);
@@ -186,7 +186,7 @@ public class HeroTests
 	[Fact]
 	public void AHeroStaysLockedWithoutItsSouls()
 	{
-		NewPlayer("hero-few-souls", 1, 1, new int[0], ("3010002", 9));
+		NewPlayer("hero-few-souls", 1, 1, new int[0], ("3020002", 9));
 		OpenShrinePanel();
 		Assert.True(Icon(EFObjectID.HID_Athena).transform.Find("Context/Require").gameObject.activeSelf);
 		ClickIcon(EFObjectID.HID_Athena, "Context/IconPart/Icon");
@@ -197,7 +197,7 @@ public class HeroTests
 	[Fact]
 	public void AnUnlockTheServerRefusesLeavesTheHeroLocked()
 	{
-		Dictionary<string, object> p = NewPlayer("hero-refused", 1, 1, new int[0], ("3010002", 10));
+		Dictionary<string, object> p = NewPlayer("hero-refused", 1, 1, new int[0], ("3020002", 10));
 		((Dictionary<string, object>)((List<object>)p["items"])[0])["stack"] = 4;
 		OpenShrinePanel();
 		ClickIcon(EFObjectID.HID_Athena, "Context/IconPart/Icon");
@@ -231,7 +231,7 @@ public class HeroTests
 	[Fact]
 	public void AStarNeedsFoodBesidesSouls()
 	{
-		NewPlayer("hero-no-food", 1, 1, new[] { 601 }, ("3010001", 12));
+		NewPlayer("hero-no-food", 1, 1, new[] { 601 }, ("3020001", 12));
 		Game.Click("UIRoot/BuildUI/Heroes");
 		Assert.True(Game.RunUntil(() => GameObject.Find(Panel + "HeroAndBag/Bag/UIHerosAndBags(Clone)/Hero/StarUp") != null));
 		Game.Click(Panel + "HeroAndBag/Bag/UIHerosAndBags(Clone)/Hero/StarUp");

@@ -136,8 +136,16 @@ public class EvtInvUseItem : WWWMessage
 
         switch (mToWhat)
         {
+            case ToWhat.Hero:
+                if (mSelectItem != null && !HeroUI.isNull())
+                    HeroUI.instance.AddExp(((ConsumableConfig)mSelectItem.itRef.ItCf).effects);
+                break;
             case ToWhat.ChangeName:
                 player.SetNickName(Convert.ToString(mArgs[0]));
+                break;
+            case ToWhat.FreeChat:
+                if (mArgs.Length > 0 && mArgs[0] is EZProtocol.CSBattleLogWorld)
+                    XCSocketMessageCenter.instance.SendBattleLogWorld((EZProtocol.CSBattleLogWorld)mArgs[0]);
                 break;
             case ToWhat.WarRecover:
                 EFGlobal.instance.popupTips.PushTip(COCLocalization.L.ITEM_WarBloodSuccess, Color.green);

@@ -128,7 +128,7 @@ namespace GameServer
 		J NewBattle(J attacker, J defender, string type)
 		{
 			string id = NewId().Substring(0, 16);
-			J b = new J { { "id", id }, { "atk", attacker["uid"] }, { "def", defender["uid"] }, { "type", type }, { "t", Now }, { "replay", "" },
+			J b = new J { { "id", id }, { "atk", attacker["uid"] }, { "def", defender["uid"] }, { "type", type }, { "t", Now }, { "stream", "" },
 				{ "attack", Points(attacker, defender, false) }, { "beattack", Points(attacker, defender, true) } };
 			Root("battles")[id] = b;
 			return b;
@@ -169,12 +169,65 @@ namespace GameServer
 			}
 			if (b == null || S(b, "atk") != S(p, "uid"))
 				return Err(-1);
-			foreach (string k in new[] { "map", "hero", "info", "type" })
+			foreach (string k in new[] { "map", "hero", "type" })
 				if (q.ContainsKey(k))
-					b[k == "info" ? "result" : k == "type" ? "btype" : k] = q[k];
+					b[k == "type" ? "btype" : k] = q[k];
+			if (q.ContainsKey("info"))
+			{
+				byte[] info = Convert.FromBase64String(S(q, "info"));
+				int end = Math.Min(Result(info)[3], info.Length);
+				b["result"] = Convert.ToBase64String(info, 0, end);
+				b["sp"] = Convert.ToBase64String(info, end, info.Length - end);
+			}
 			if (t != null && Raid(b))
 				t["attacked_until"] = Now + CfgI("attack_time");
 			return Ok();
+		}
+
+		// the result the attacker sent at the start (flag, attacker's unit and hero slots, ...): offsets of the defender's and the attacker's
+		// ap change, of the loot and the end
+		static int[] Result(byte[] r)
+		{
+			int p = 46, def = -1;
+			if ((r[0] & 0x10) == 0)
+				def = (p += ((r[0] & 2) != 0 ? 16 : 0) + 3) - 1;
+			p += ((r[0] & 1) != 0 ? 16 : 0) + 3;
+			return new[] { def, p - 1, p, p + 8 + r[1] * 3 + r[2] * 2 };
+		}
+
+		// a piece of the replay ("info"): loot, the units used since the last piece (by index: [index, tid, used]; new: [tid, level, used];
+		// heroes: [hid, level]), then the recorded frames
+		static void Piece(J b, byte[] c)
+		{
+			int hp = 13 + (c[8] + c[9]) * 3 + c[10] * 2;
+			b["stream"] = Convert.ToBase64String(Convert.FromBase64String(S(b, "stream")).Concat(c.Skip(hp).Take(c[11] | c[12] << 8)).ToArray());
+			b["loot"] = Convert.ToBase64String(c, 0, 8);
+			A units = List(b, "units"), heroes = List(b, "heroes");
+			for (int i = 0; i < c[9]; i++)
+				units.Add(new A { c[13 + c[8] * 3 + i * 3], c[14 + c[8] * 3 + i * 3], c[15 + c[8] * 3 + i * 3] });
+			for (int i = 0; i < c[8]; i++)
+				if (c[13 + i * 3] < units.Count)
+					((A)units[c[13 + i * 3]])[2] = c[15 + i * 3];
+			for (int i = 0; i < c[10]; i++)
+				heroes.Add(new A { c[13 + (c[8] + c[9]) * 3 + i * 2], c[14 + (c[8] + c[9]) * 3 + i * 2] });
+		}
+
+		// the result as the battle ended: stars, castle, destruction, both sides' ap change, loot and the units used
+		static void EndResult(J b, J q)
+		{
+			byte[] r = Convert.FromBase64String(S(b, "result"));
+			int[] at = Result(r);
+			int star = Math.Clamp(I(q, "star"), 0, 3);
+			r[0] = (byte)(r[0] & 0x1F | star << 5 | (q.ContainsKey("castle") ? 0x80 : 0));
+			r[13] = (byte)(I(q, "score") % 1000);
+			if (at[0] >= 0)
+				r[at[0]] = (byte)(sbyte)I((J)b["beattack"], "star_" + star);
+			r[at[1]] = (byte)(sbyte)I((J)b["attack"], "star_" + star);
+			if (b.ContainsKey("loot"))
+				Convert.FromBase64String(S(b, "loot")).CopyTo(r, at[2]);
+			List(b, "units").Cast<A>().Take(r[1]).SelectMany(u => u.Select(x => Convert.ToByte(x))).ToArray().CopyTo(r, at[2] + 8);
+			List(b, "heroes").Cast<A>().Take(r[2]).SelectMany(h => h.Select(x => Convert.ToByte(x))).ToArray().CopyTo(r, at[2] + 8 + r[1] * 3);
+			b["result"] = Convert.ToBase64String(r);
 		}
 
 		// the replay comes in pieces ("info"); the defender's base and resources as left by the attack; "cmd" is the attacker's api.cmdsCall
@@ -190,8 +243,8 @@ namespace GameServer
 			}
 			if (S(b, "atk") != S(p, "uid"))
 				return Err(-1);
-			if (q.ContainsKey("info"))
-				b["replay"] = Convert.ToBase64String(Convert.FromBase64String(S(b, "replay")).Concat(Convert.FromBase64String(S(q, "info"))).ToArray());
+			if (q.ContainsKey("info") && Convert.FromBase64String(S(q, "info")) is byte[] c && c.Length >= 13)
+				Piece(b, c);
 			if (t != null)
 			{
 				PutBuilds(t, Get(q, "build_list") as A);
@@ -207,6 +260,8 @@ namespace GameServer
 			b["star"] = I(q, "star");
 			b["score"] = I(q, "score");
 			b["end"] = Now;
+			if (b.ContainsKey("result"))
+				EndResult(b, q);
 			if (t != null && Raid(b))
 			{
 				t["attacked_until"] = 0;
@@ -258,7 +313,7 @@ namespace GameServer
 			J b = Get(Root("battles"), S(q, "id")) as J;
 			if (b == null)
 				return Err(-1);
-			byte[] replay = Convert.FromBase64String(S(b, "replay"));
+			byte[] replay = Convert.FromBase64String(S(b, "sp")).Concat(Convert.FromBase64String(S(b, "stream"))).ToArray();
 			if (q.ContainsKey("wr"))
 				replay = Convert.FromBase64String(S(b, "result")).Concat(replay).ToArray();
 			return Ok("data", Convert.ToBase64String(replay), "map", S(b, "map"), "hero", S(b, "hero"), "atk", Side(Player(S(b, "atk"))), "def", Side(Player(S(b, "def"))));
@@ -325,7 +380,7 @@ namespace GameServer
 		{
 			J u = UnionOf(t);
 			return new J { { "uid", t["uid"] }, { "rank", t["rank"] }, { "s_rank", t["rank"] }, { "nickname", S(t, "nickname") }, { "exp", I(t, "exp") },
-				{ "achieve_point", I(t, "achieve_point") }, { "union_id", S(u, "union_id") }, { "name", S(u, "name") }, { "flag", I(u, "flag") }, { "head", HeadOf(t) },
+				{ "achieve_point", I(t, "achieve_point") }, { "union_id", u == null ? null : u["union_id"] }, { "name", S(u, "name") }, { "flag", I(u, "flag") }, { "head", HeadOf(t) },
 				{ "can", S(t, "uid") != S(p, "uid") && L(t, "shield_end_time") <= Now ? 1 : 0 } };
 		}
 
@@ -367,10 +422,10 @@ namespace GameServer
 			return fa;
 		}
 
-		// [rank, uid, name, score, rank, (empire name, flag)]
+		// [rank, uid, name, score, rank, (empire name, flag)]; equal scores rank by uid
 		A ColosseumEntry(J t)
 		{
-			int rank = 1 + Players.Count(x => I(Colosseum(x), "score") > I(Colosseum(t), "score"));
+			int rank = 1 + Players.Count(x => I(Colosseum(x), "score") > I(Colosseum(t), "score") || I(Colosseum(x), "score") == I(Colosseum(t), "score") && string.CompareOrdinal(S(x, "uid"), S(t, "uid")) < 0);
 			A e = new A { rank, S(t, "uid"), S(t, "nickname"), I(Colosseum(t), "score"), rank };
 			if (UnionOf(t) is J u)
 				e.AddRange(new[] { u["name"], u["flag"] });

@@ -9,7 +9,7 @@ namespace GameServer
 	public partial class Server
 	{
 		// the city war codes of WWWManager
-		public const int ErrCwInvalidCity = -31, ErrCwInvalidPath = -32, ErrCwWrongTime = -33, ErrCwNoEmpireInfo = -34, ErrCwInProtect = -37;
+		public const int ErrCwInvalidCity = -31, ErrCwInvalidPath = -32, ErrCwWrongTime = -33, ErrCwNoEmpireInfo = -34, ErrCwInProtect = -37, ErrCwNoTime = -39;
 
 		void AddCityWar()
 		{
@@ -18,22 +18,23 @@ namespace GameServer
 			On("union.attackCity", AttackCity);
 			On("union.endAttack", EndAttack);
 			On("union.getCityBattle", (q, p) => City(I(q, "city_id")) is J c && List(c, "logs").Count > 0 ? Ok("battle", List(c, "logs")) : Err(-1));
-			On("union.getNextTime", (q, p) => (Cfg("city_maps") as J)?.Count > 0 ? Err(ErrCwInvalidCity, "end_ts", (Now / 86400 + 1) * 86400, "season_end", NextWeek) : Ok());
+			On("union.getNextTime", (q, p) => (Cfg("city_maps") as J)?.Count > 0 ? Err(AtWar() ? ErrCwInvalidCity : ErrCwNoTime, "end_ts", WarEdge(AtWar() ? 1 : 0), "season_end", NextWeek) : Ok());
 			On("union.getCityRewards", CityRewards);
 			On("union.getCityOwnerId", (q, p) => City(I(q, "city_id")) is J c ? Ok("uid", S(c, "hold_uid")) : Err(ErrCwInvalidCity));
 			On("union.addCityLife", AddCityLife);
 			On("leaderboard.getCWBattle", (q, p) => Ok("unions", Unions.OrderByDescending(u => I(u, "cw_score")).Take(50)
 				.Select(u => (object)new J { { "name", u["name"] }, { "level", I(u, "level", 1) }, { "flag", I(u, "flag") }, { "score", I(u, "cw_score") } }).ToList()));
-			On("leaderboard.getCWOccupy", (q, p) => Ok("unions", Unions.Select(u => new J { { "name", u["name"] }, { "level", I(u, "level", 1) }, { "flag", I(u, "flag") },
-				{ "score", Cities(I(q, "map")).Count(c => Get(c, "union_info") is A ui && ui.Count > 0 && Convert.ToString(ui[0]) == S(u, "union_id")) },
-				{ "extra", I(u, "cw_score") } }).OrderByDescending(e => I(e, "score")).Take(50).ToList<object>()));
+			On("leaderboard.getCWOccupy", (q, p) => Ok("unions", Unions.Select(u => new { u, held = Cities(I(q, "map")).Where(c => Get(c, "union_info") is A ui && ui.Count > 0 && Convert.ToString(ui[0]) == S(u, "union_id")).ToList() })
+				.Where(e => e.held.Count > 0).Select(e => new J { { "name", e.u["name"] }, { "level", I(e.u, "level", 1) }, { "flag", I(e.u, "flag") }, { "score", e.held.Sum(c => Now - L(c, "hold_ts")) }, { "extra", e.held.Max(c => I(c, "id")) } })
+				.OrderByDescending(e => L(e, "score")).Take(50).ToList<object>()));
 			On("union.getPowerTimes", (q, p) => CfgI("cw2_cities") <= 0 ? Ok("status", 0, "power_ts_status", 0, "end_ts", -1, "power_ts", -1)
-				: Ok("status", -1, "power_ts_status", 0, "end_ts", (Now / 86400 + 1) * 86400, "power_ts", NextWeek));
+				: Ok("status", AtWar("cw2_war") ? -1 : -2, "power_ts_status", 0, "end_ts", WarEdge(AtWar("cw2_war") ? 1 : 0, "cw2_war"), "power_ts", NextWeek));
 			On("union.getPowerCities", (q, p) => CfgI("cw2_cities") <= 0 ? Err(-1) : Ok("cities", PowerCities().Select(c => (object)new J { { "id", c["id"] }, { "power_id", c["power_id"] },
 				{ "status", c["status"] } }).ToList(), "user", Warrior(p)));
 			On("union.getPowers", (q, p) => Ok("powers", Enumerable.Range(1, 3).Select(i => (object)new J { { "score", I(Sub(Root("cw2"), "powers"), i.ToString()) }, { "status", 1 } }).ToList(),
 				"u_power_id", I(UnionOf(p), "power_id", -1)));
-			On("union.addPower", (q, p) => UnionOf(p) is J u && Job(p) >= 3 && I(q, "type") >= 1 && I(q, "type") <= 3 ? Ok("power_id", u["power_id"] = p["power"] = I(q, "type")) : Err(NotFound));
+			On("union.addPower", (q, p) => UnionOf(p) is J u && I(q, "type") >= 1 && I(q, "type") <= 3 && (I(u, "power_id") == I(q, "type") || I(u, "power_id") <= 0 && Job(p) >= 3)
+				? Ok("power_id", u["power_id"] = p["power"] = I(q, "type")) : Err(NotFound));
 			On("union.move", (q, p) => PowerCity(I(q, "start_pos")) is J c && Get(q, "path") is A path && path.Count > 0
 				? Ok("status", c["status"], "power_id", c["power_id"], "path", Warrior(p)["path"] = path, "mv_ts", Warrior(p)["mv_ts"] = Now) : Err(-6));
 			On("union.reach", (q, p) => PowerCity(I(q, "city_id")) is J c ? Ok("status", c["status"], "power_id", c["power_id"], "pos", Warrior(p)["pos"] = c["id"], "path", Warrior(p)["path"] = new A())
@@ -43,11 +44,11 @@ namespace GameServer
 			On("union.leftCity", (q, p) => PowerCity(I(q, "city_id")) is J c && (List(c, "ph").Remove(p["uid"]) | List(c, "pa").Remove(p["uid"]))
 				? Ok("status", c["status"], "power_id", c["power_id"]) : Err(-1));
 			On("union.getCityById", GetPowerCity);
-			On("union.recoverHp", (q, p) => Pay(p, "gem", CfgI("recover_hp_gem")) ? Ok("gem", p["gem"], "hp", Warrior(p)["hp"] = CfgI("city_life"), "rc_ts", Warrior(p)["rc_ts"] = Now)
-				: Err(NoGem, "gem", p["gem"]));
+			On("union.recoverHp", (q, p) => CfgI("cw2_hp") > I(Warrior(p), "hp") && Pay(p, "gem", (CfgI("cw2_hp") - I(Warrior(p), "hp")) / CfgI("cw2_hp_gem"))
+				? Ok("gem", p["gem"], "hp", Warrior(p)["hp"] = CfgI("cw2_hp"), "rc_ts", Warrior(p)["rc_ts"] = Now) : Err(NoGem, "gem", p["gem"]));
 			On("union.attack", PowerAttack);
 			On("union.endPowerAttack", EndPowerAttack);
-			On("union.getPowerTasks", (q, p) => Ok("score", List(p, "medal").LastOrDefault() ?? 0, "tasks", PowerCities().Where(c => I(c, "power_id") == I(p, "power"))
+			On("union.getPowerTasks", (q, p) => Ok("score", List(p, "medal").LastOrDefault() ?? 0, "tasks", PowerCities().Where(c => Array.IndexOf(sHomes, I(c, "id")) < 0).Take(2)
 				.Select(c => (object)new J { { "id", c["id"] }, { "power_id", c["power_id"] }, { "status", List(Warrior(p), "rewarded").Contains(c["id"]) ? 1 : 0 } }).ToList()));
 			On("union.rewardTask", RewardPowerTask);
 			On("union.getUnionLeadboard", (q, p) => Ok("unions", Unions.Where(u => I(u, "power_id") == I(q, "power_id")).OrderByDescending(u => I(u, "power_score")).Take(50)
@@ -56,15 +57,41 @@ namespace GameServer
 					{ "caesar", Sub(u, "members").Where(m => I((J)m.Value, "role_grade") == 4).Select(m => S(Player(m.Key), "nickname")).FirstOrDefault() ?? "" } }).ToList()));
 		}
 
-		// a city held by the player's power gives its reward once
+		// a task city (one of the first two outside the homes) held by the player's power after the battle gives half the player's medals once
 		J RewardPowerTask(J q, J p)
 		{
 			J c = PowerCity(I(q, "city_id"));
 			A rewarded = List(Warrior(p), "rewarded");
-			if (c == null || I(c, "power_id") != I(p, "power") || rewarded.Contains(c["id"]))
+			if (c == null || AtWar("cw2_war") || Array.IndexOf(sHomes, I(c, "id")) >= 0 || I(c, "power_id") != I(p, "power") || rewarded.Contains(c["id"]))
 				return Err(NotFound);
 			rewarded.Add(c["id"]);
-			return Ok("event_score", Add(p, "event_score", CfgI("city_life")));
+			return Ok("event_score", Add(p, "event_score", Convert.ToInt32(List(p, "medal").LastOrDefault() ?? 0) / 2));
+		}
+
+		// the player uid founds an empire of that name (tests and operators)
+		public void Found(string uid, string name)
+		{
+			lock (m_State)
+				CreateUnion(new J { { "name", name }, { "flag", 1 }, { "force", 0 } }, Player(uid));
+		}
+
+		// the war runs daily between the seconds of "cw_war" [start, end]; the rest of the day the holders collect their taxes
+		bool AtWar(string key = "cw_war")
+		{
+			A w = (A)Cfg(key);
+			return Now % 86400 >= Convert.ToInt64(w[0]) && Now % 86400 < Convert.ToInt64(w[1]);
+		}
+
+		long WarEdge(int i, string key = "cw_war")
+		{
+			long t = Now / 86400 * 86400 + Convert.ToInt64(((A)Cfg(key))[i]);
+			return t > Now ? t : t + 86400;
+		}
+
+		// the NPC that holds the free cities: a player with a new base
+		string Npc
+		{
+			get { J n = PlayerOf("npc"); n["nickname"] = "NPC"; return S(n, "uid"); }
 		}
 
 		// the cities of a map: id = map << 16 | n, NPC held at first
@@ -74,13 +101,13 @@ namespace GameServer
 			int count = I(Cfg("city_maps") as J, map.ToString());
 			for (int n = 1; n <= count; n++)
 				if (!all.ContainsKey(((map << 16) | n).ToString()))
-					all[((map << 16) | n).ToString()] = new J { { "id", (map << 16) | n }, { "hold_uid", "" }, { "hold_name", "" }, { "hold_town", 1 }, { "union_info", new A() },
+					all[((map << 16) | n).ToString()] = new J { { "id", (map << 16) | n }, { "hold_uid", Npc }, { "hold_name", "" }, { "hold_town", 1 }, { "union_info", new A() },
 						{ "shield_end_ts", 0 }, { "curr_life", CfgI("city_life") }, { "hold_ts", 0 }, { "attacker", "" }, { "attack_ts", 0 }, { "last_rebuild_ts", 0 },
 						{ "rebuild_times", 0 }, { "is_npc", 1 }, { "attacker_uid", "" } };
 			return all.Values.Cast<J>().Where(c => I(c, "id") >> 16 == map).ToList();
 		}
 
-		J City(int id)
+		public J City(int id)
 		{
 			Cities(id >> 16);
 			return Get(Root("cities"), id.ToString()) as J;
@@ -96,7 +123,7 @@ namespace GameServer
 		void Release(J p)
 		{
 			if (City(I(Sub(p, "cw"), "city")) is J old && S(old, "hold_uid") == S(p, "uid"))
-				foreach (var kv in new J { { "hold_uid", "" }, { "hold_name", "" }, { "union_info", new A() }, { "is_npc", 1 } })
+				foreach (var kv in new J { { "hold_uid", Npc }, { "hold_name", "" }, { "union_info", new A() }, { "is_npc", 1 } })
 					old[kv.Key] = kv.Value;
 			Sub(p, "cw")["city"] = 0;
 		}
@@ -110,6 +137,8 @@ namespace GameServer
 				return Err(ErrCwInvalidCity);
 			if (!(Get(q, "path_ids") is A path) || path.Count == 0)
 				return Err(ErrCwInvalidPath);
+			if (!AtWar())
+				return Err(ErrCwWrongTime);
 			if (L(c, "shield_end_ts") > Now)
 				return Err(ErrCwInProtect);
 			if (S(c, "attacker") != "" && L(c, "attack_ts") + CfgI("attack_time") > Now)
@@ -178,28 +207,36 @@ namespace GameServer
 			return Ok("curr_life", c["curr_life"], "time", c["last_rebuild_ts"]);
 		}
 
+		// the home cities of the powers 1-3
+		static readonly int[] sHomes = { 0, 1, 66, 96 };
+
 		// the powers' cities: {id, power_id (4 = NPC), status (time of the last fight), ph: defenders, pa: attackers, vs: [[attacker, defender]]}
 		List<J> PowerCities()
 		{
 			J cities = Sub(Root("cw2"), "cities");
 			for (int n = 1; n <= CfgI("cw2_cities"); n++)
 				if (!cities.ContainsKey(n.ToString()))
-					cities[n.ToString()] = new J { { "id", n }, { "power_id", 4 }, { "status", 0 } };
+					cities[n.ToString()] = new J { { "id", n }, { "power_id", Array.IndexOf(sHomes, n) > 0 ? Array.IndexOf(sHomes, n) : 4 }, { "status", 0 } };
 			return cities.Values.Cast<J>().ToList();
 		}
 
-		J PowerCity(int id)
+		public J PowerCity(int id)
 		{
 			return PowerCities().FirstOrDefault(c => I(c, "id") == id);
 		}
 
-		// the player in the war of the powers: status 0 idle, 1 choosing, 2 fighting; pos: city; hp recovers with gems
+		// the player in the war of the powers: status 0 idle, 1 choosing, 2 fighting; pos: city; hp recovers by the second and with gems
 		J Warrior(J p)
 		{
 			J w = Sub(p, "cw2");
-			foreach (var kv in new J { { "status", 0 }, { "pos", 1 }, { "hp", CfgI("city_life") }, { "rc_ts", Now }, { "ah_ts", 0 }, { "mv_ts", 0 }, { "path", new A() } })
+			foreach (var kv in new J { { "status", 0 }, { "pos", sHomes[Math.Clamp(I(p, "power"), 1, 3)] }, { "hp", CfgI("cw2_hp") }, { "rc_ts", Now }, { "ah_ts", 0 }, { "mv_ts", 0 }, { "path", new A() } })
 				if (!w.ContainsKey(kv.Key))
 					w[kv.Key] = kv.Value;
+			if (I(w, "status") != 2)
+			{
+				w["hp"] = (int)Math.Min(CfgI("cw2_hp"), I(w, "hp") + (Now - L(w, "rc_ts")) * CfgI("cw2_hp_sec"));
+				w["rc_ts"] = Now;
+			}
 			return w;
 		}
 
@@ -216,7 +253,7 @@ namespace GameServer
 			J c = PowerCity(I(q, "city_id")), w = Warrior(p);
 			if (c == null)
 				return Err(-2);
-			if (I(w, "hp") <= 0)
+			if (I(w, "hp") <= 0 || !List(c, "ph").Contains(p["uid"]) && !List(c, "pa").Contains(p["uid"]))
 				return Err(-1, "hp", w["hp"], "rc_ts", w["rc_ts"], "pos", w["pos"]);
 			Func<J, J> card = t => new J { { "uid", S(t, "uid") }, { "nickname", S(t, "nickname") }, { "head", HeadOf(t) }, { "power_id", I(t, "power") }, { "exp", I(t, "exp") },
 				{ "hp", I(Warrior(t), "hp") } };

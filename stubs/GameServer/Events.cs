@@ -12,11 +12,11 @@ namespace GameServer
 			On("event.getNextAwardTime", (q, p) => Ok("player", NextWeek, "union", NextWeek, "league", NextWeek, "hero", (Now / 86400 + 1) * 86400));
 			On("event.getWelfares", (q, p) => Ok("data", Configs("welfares").Select(w => (object)new J(Progress(p, "welfares", w)) { ["id"] = w["id"],
 				["end_time"] = L(w, "end_time") - Now, ["reward_time"] = L(w, "reward_time") - Now, ["pay"] = I(w, "pay"), ["reset"] = I(w, "reset") }).ToList()));
-			On("event.joinWelfare", (q, p) => Config("welfares", q) is J w && I(Progress(p, "welfares", w), "status") == 0 && Pay(p, "gem", I(w, "pay"))
+			On("event.joinWelfare", (q, p) => Config("welfares", q) is J w && I(Progress(p, "welfares", w), "status") == -1 && Pay(p, "gem", I(w, "pay"))
 				? Ok("gem", p["gem"], "status", Progress(p, "welfares", w)["status"] = 1) : Err(NotFound, "gem", p["gem"]));
 			On("event.resetWelfare", (q, p) => Config("welfares", q) is J w && Pay(p, "gem", I(w, "reset"))
 				? Ok("gem", p["gem"], "get_score", Progress(p, "welfares", w)["get_score"] = 0) : Err(NotFound, "gem", p["gem"]));
-			On("event.getWelfareReward", (q, p) => Config("welfares", q) is J w && Tier(p, "welfares", w, "tiers") is J t
+			On("event.getWelfareReward", (q, p) => Config("welfares", q) is J w && I(Progress(p, "welfares", w), "status") >= 0 && Tier(p, "welfares", w, "tiers") is J t
 				? Ok("get_score", Progress(p, "welfares", w)["get_score"] = I(t, "score"), "data", Gains(p, t)) : Err(NotFound));
 			On("event.getActivities", (q, p) => Ok("data", Configs("activities").Select(a => (object)new J(Progress(p, "activities", a)) { ["id"] = a["id"],
 				["end_time"] = L(a, "end_time") - Now, ["rank"] = ActivityRank(p, a), ["rank_status"] = I(Progress(p, "activities", a), "rank_taken"),
@@ -54,13 +54,13 @@ namespace GameServer
 			return Configs(key).FirstOrDefault(c => S(c, "id") == S(q, "id"));
 		}
 
-		// the player's progress in an event: {score, get_score, status, rank_taken}
+		// the player's progress in an event: {score, get_score, status (-1: not joined yet, an event that costs "pay" gems), rank_taken}
 		static J Progress(J p, string key, J cfg)
 		{
 			J j = Sub(Sub(p, key), S(cfg, "id"));
 			foreach (string k in new[] { "score", "get_score", "status" })
 				if (!j.ContainsKey(k))
-					j[k] = 0;
+					j[k] = k == "status" && I(cfg, "pay") > 0 ? -1 : 0;
 			return j;
 		}
 

@@ -9,7 +9,8 @@ namespace GameServer
 	{
 		void AddItems()
 		{
-			On("item.buyBag", (q, p) => I(p, "capacity") >= CfgI("bag_max") || !Pay(p, "gem", CfgI("bag_gem"))
+			// the next cells cost 10 gems below bag_gem cells, then 50 for every bag_gem cells held
+			On("item.buyBag", (q, p) => I(p, "capacity") >= CfgI("bag_max") || !Pay(p, "gem", I(p, "capacity") < CfgI("bag_gem") ? 10 : I(p, "capacity") / CfgI("bag_gem") * 50)
 				? Err(NoGem, "gem", p["gem"], "capacity", p["capacity"]) : Ok("gem", p["gem"], "capacity", Add(p, "capacity", CfgI("bag_step"))));
 			On("item.clearItems", (q, p) => { foreach (J it in Each(p, "items")) it["isNew"] = false; return Ok(); });
 			On("item.dropItems", (q, p) => Each(p, "items").FirstOrDefault(it => S(it, "item_code") == S(q, "item_code") && I(it, "stack") >= I(q, "num", 1)) is J item
@@ -59,47 +60,91 @@ namespace GameServer
 			return 0;
 		}
 
-		// item_guid takes the items of item_list (and the iron) as experience: 100 per level
+		// iron of an equipment ("item_iron": item_code -> [base, per level]): what decomposing or melting it gives back
+		int IronCfg(J it, int i)
+		{
+			return Convert.ToInt32(((Cfg("item_iron") as J)?.GetValueOrDefault(S(it, "item_code")) as A)?[i] ?? 1);
+		}
+
+		int Iron(J it)
+		{
+			int lv = I(it, "level");
+			return IronCfg(it, 0) + IronCfg(it, 1) * lv * (lv + 1) / 2 + I(it, "exp");
+		}
+
+		// takes n iron from the bag's stacks; answers the stacks as they are left (null: not enough)
+		List<J> TakeIron(J p, int n)
+		{
+			List<J> stacks = Each(p, "items").Where(it => S(it, "item_code") == CfgS("iron") && I(it, "place") == 0).ToList();
+			if (stacks.Sum(it => I(it, "stack")) < n)
+				return null;
+			List<J> used = new List<J>();
+			foreach (J it in stacks.TakeWhile(it => n > 0))
+			{
+				int k = Math.Min(n, I(it, "stack"));
+				n -= k;
+				used.Add(TakeItem(p, S(it, "item_guid"), k));
+			}
+			return used;
+		}
+
+		List<J> Items(J p, object guids)
+		{
+			List<J> items = (guids as A ?? new A()).Select(g => FindItem(p, Convert.ToString(g))).ToList();
+			return items.Count == 0 || items.Any(it => it == null) ? null : items;
+		}
+
+		// item_guid melts the items of item_list (bag items only) and the given iron: 80% of their iron goes to its experience,
+		// level n -> n+1 costs (n+1) times its per-level iron
 		J Compound(J q, J p)
 		{
 			J target = FindItem(p, S(q, "item_guid"));
-			List<J> used = (Get(q, "item_list") as A ?? new A()).Select(g => FindItem(p, Convert.ToString(g))).ToList();
-			if (target == null || used.Any(u => u == null || u == target))
+			List<J> used = Items(p, Get(q, "item_list")) ?? new List<J>();
+			if (target == null || used.Any(u => u == target || I(u, "place") != 0))
 				return Err(NotFound);
+			List<J> iron = TakeIron(p, I(q, "iron"));
+			if (iron == null)
+				return Err(-5);
+			int exp = (int)((used.Sum(Iron) + I(q, "iron")) * 0.8f) + I(target, "exp");
+			int lv = I(target, "level");
+			for (int need; exp >= (need = IronCfg(target, 1) * (lv + 1)); lv++)
+				exp -= need;
+			target["level"] = lv;
+			target["exp"] = exp;
 			foreach (J u in used)
 				List(p, "items").Remove(u);
-			int exp = Add(target, "exp", I(q, "iron") + used.Sum(u => (I(u, "level") + 1) * I(u, "stack")) * 10);
-			target["level"] = Math.Max(I(target, "level"), exp / 100);
-			return Ok("item", target, "use", used);
+			return Ok("item", target, "use", used.Select(u => new J(u) { ["stack"] = 0 }).Concat(iron).ToList<object>());
 		}
 
-		// the first item is enhanced by one level for each further item it takes
+		// the items are enhanced for "enhance_time" seconds; each costs its level times a tenth of its per-level iron plus its base iron
 		J Enhance(J q, J p)
 		{
-			List<J> items = (Get(q, "item_guids") as A ?? new A()).Select(g => FindItem(p, Convert.ToString(g))).ToList();
-			if (items.Count == 0 || items.Any(it => it == null))
+			List<J> items = Items(p, Get(q, "item_guids"));
+			if (items == null || items.Any(it => L(it, "rif") > Now))
 				return Err(NotFound);
-			foreach (J u in items.Skip(1))
-				List(p, "items").Remove(u);
-			Add(items[0], "level", Math.Max(1, items.Count - 1));
-			return Ok("items", new A { items[0] }, "use_items", items.Skip(1).ToList());
+			List<J> iron = TakeIron(p, items.Sum(it => (int)Math.Round(I(it, "level") * IronCfg(it, 1) * 0.1f + IronCfg(it, 0))));
+			if (iron == null)
+				return Err(-5);
+			foreach (J it in items)
+				it["rif"] = Now + CfgI("enhance_time");
+			return Ok("items", items, "use_items", iron);
 		}
 
-		// decomposed items give the configured material ("decompose_item"), one per level plus one, per stack
+		// decomposed bag items give back 80% of their iron
 		J Decompose(J q, J p)
 		{
-			List<J> items = (Get(q, "item_guids") as A ?? new A()).Select(g => FindItem(p, Convert.ToString(g))).ToList();
-			if (items.Count == 0 || items.Any(it => it == null))
+			List<J> items = Items(p, Get(q, "item_guids"));
+			if (items == null || items.Any(it => I(it, "place") != 0))
 				return Err(NotFound);
+			int num = (int)(items.Sum(Iron) * 0.8f);
 			foreach (J u in items)
 				List(p, "items").Remove(u);
-			J r = Ok("use_items", items, "item_codes", new A());
-			int num = items.Sum(u => (I(u, "level") + 1) * I(u, "stack"));
-			if (CfgS("decompose_item") != "")
-			{
-				AddItem(p, CfgS("decompose_item"), num);
-				List(r, "item_codes").Add(new J { { "item_code", CfgS("decompose_item") }, { "num", num } });
-			}
+			J r = Ok("use_items", items.Select(u => new J(u) { ["stack"] = 0 }).ToList<object>(), "item_codes", new A { new J { { "item_code", CfgS("iron") }, { "num", num } } });
+			J stack = Each(p, "items").FirstOrDefault(it => S(it, "item_code") == CfgS("iron") && I(it, "place") == 0);
+			if (num > 0 && stack != null)
+				Add(stack, "stack", num);
+			if (num > 0)
+				List(r, "items").Add(stack ?? AddItem(p, CfgS("iron"), num));
 			return r;
 		}
 
@@ -112,12 +157,13 @@ namespace GameServer
 				if (item == null)
 					return Err(NotFound);
 				item["place"] = I(it, "place");
-				item["position"] = q.ContainsKey("target_id") && I(it, "place") != 0 ? I(q, "target_id") : I(it, "position");
+				item["position"] = q.ContainsKey("target_id") && I(it, "place") % 8 == 1 ? I(q, "target_id") : I(it, "position");
 			}
 			return Ok();
 		}
 
-		// one of the item is used; a gift gives its configured contents ("gifts": item_code -> reward); type 9 brings a hero's recovery start
+		// one of the item is used; a consumable gives its configured resources ("item_use": item_code -> reward);
+		// a gift gives its configured contents ("gifts": item_code -> reward); type 9 brings a hero's recovery start
 		// back by the recovery item's seconds ("item_recover": item_code -> seconds);
 		// type 2 brings a building's upgrade end forward by the speed-up item's seconds ("item_speedup": item_code -> seconds)
 		J UseItem(J q, J p)
@@ -127,18 +173,31 @@ namespace GameServer
 			J build = I(q, "type") == 2 ? Get(Sub(p, "builds"), S(q, "target_id")) as J : null;
 			J hero = I(q, "type") == 9 ? Hero(p, I(q, "target_id")) : null;
 			int speedup = item == null ? 0 : I(Cfg("item_speedup") as J, S(item, "item_code"));
-			if (item == null || I(q, "type") == 2 && (build == null || speedup <= 0) || I(q, "type") == 9 && (hero == null || I(Cfg("item_recover") as J, S(item, "item_code")) <= 0) || Each(gift, "items").Count() > BagFree(p) + (I(item, "stack") == 1 ? 1 : 0))
+			int n = gift == null ? 1 : Math.Max(1, I(q, "num")), today = I(Sub(p, "gifts_opened"), (Now / 86400).ToString());
+			if (item == null || I(item, "stack") < n || I(q, "type") == 2 && (build == null || speedup <= 0) || I(q, "type") == 9 && (hero == null || I(Cfg("item_recover") as J, S(item, "item_code")) <= 0) || n * (gift != null && gift.ContainsKey("loot") ? 1 : Each(gift, "items").Count()) > BagFree(p) + (I(item, "stack") == n ? 1 : 0))
 				return Err(NotFound);
-			J r = Ok("item", TakeItem(p, S(item, "item_guid"), 1));
+			if (gift != null && today + n > CfgI("gift_max"))
+				return Err(-100);
+			J r = Ok("item", TakeItem(p, S(item, "item_guid"), n));
 			if (build != null)
 				r["update_end_time"] = build["update_end_time"] = Math.Max(Now, L(build, "update_end_time") - speedup);
 			if (hero != null)
 				r["recover_start_time"] = hero["recover_start_time"] = L(hero, "recover_start_time") - I(Cfg("item_recover") as J, S(item, "item_code"));
-			Reward(p, gift, r);
+			for (int i = 0; i < n; i++)
+				Reward(p, Loot(gift) ?? CfgJ("item_use", S(item, "item_code")), r);
 			if (gift != null)
-				Add(Sub(p, "gifts_opened"), (Now / 86400).ToString(), 1);
+				Add(Sub(p, "gifts_opened"), (Now / 86400).ToString(), n);
 			r["gain_items"] = r["items"];
 			return r;
+		}
+
+		// a lottery gift ("loot": [{item_code, rate}]) gives one of its items, drawn by rate; at most gift_max gifts are opened a day
+		static J Loot(J gift)
+		{
+			if (gift == null || !gift.ContainsKey("loot"))
+				return gift;
+			int roll = Random.Shared.Next(Each(gift, "loot").Sum(l => I(l, "rate")));
+			return new J { { "items", new A { Each(gift, "loot").First(l => (roll -= I(l, "rate")) < 0) } } };
 		}
 	}
 }

@@ -169,6 +169,7 @@ namespace GameServer
 			J layout = Layout(t, Get(q, "li"));
 			if (layout != null)
 				all["hero_list"] = Each(t, "hero_list").Select(h => new J(h) { ["position"] = Get(Sub(layout, "hpos"), S(h, "hero_id")) ?? h["position"] }).ToList<object>();
+			all["hero_list"] = Each(all, "hero_list").Select(h => new J(h) { ["equipment_list"] = Each(t, "items").Where(it => I(it, "place") % 8 == 1 && I(it, "position") == I(h, "hero_id")).ToList<object>() }).ToList<object>();
 			if (names.StartsWith("$"))
 				return all;
 			J r = Ok();

@@ -30,15 +30,24 @@ namespace GameServer
 			{ "data_version", 1 }, { "latest_version", "1.0.0" }, { "download_url", "http://127.0.0.1/download" }, { "min_version", 0 },
 			{ "servers", new A { new J { { "server_id", 1 }, { "name", "Server#1" } } } },
 			{ "start_gold", 1000 }, { "start_oil", 1000 }, { "start_gem", 500 }, { "capacity", 50 }, { "bag_step", 10 }, { "bag_max", 200 }, { "bag_gem", 50 },
+			{ "iron", "3010001" }, { "item_iron", new J { { "2010001", new A { 1, 1 } }, { "2020001", new A { 2, 2 } } } }, { "enhance_time", 86400 }, { "item_use", new J { { "1020001", new J { { "gold", 5000 } } } } },
+			{ "gifts", new J { { "4010001", new J { { "loot", new A { new J { { "item_code", "1010011" }, { "rate", 60 } }, new J { { "item_code", "1020011" }, { "rate", 30 } }, new J { { "item_code", "2010001" }, { "rate", 10 } } } } } } } }, { "gift_max", 5 },
 			{ "item_speedup", new J { { "2070001", 300 }, { "2070002", 3600 }, { "2070003", 28800 } } },
 			{ "item_recover", new J { { "2080003", 3600 }, { "2080004", 10800 }, { "2080005", 28800 } } },
 			{ "speedup_gem", 20 }, { "speedup_time", 7200 }, { "shield_after_attack", 43200 }, { "attack_time", 180 },
-			{ "sp_energy", 10 }, { "sp_interval", 1800 }, { "sp_energy_gem", 10 }, { "fa_energy", 5 }, { "fa_energy_gem", 20 }, { "challenge_times", 5 },
+			{ "sp_energy", 10 }, { "sp_interval", 1800 }, { "sp_energy_gem", 10 }, { "fa_energy", 5 }, { "fa_energy_gem", 10 }, { "challenge_times", 5 },
 			{ "union_max", 50 }, { "union_join_wait", 3600 }, { "union_level_star", 1000 }, { "union_max_level", 10 }, { "task_change_gem", 10 },
-			{ "task_buy_gem", 50 }, { "task_buy_star", 100 }, { "task_buy_gold", 10000 }, { "task_star", 10 }, { "recover_hp_gem", 10 }, { "city_life", 100 },
-			{ "shop", new J { { "2001", new J { { "gem", 100 } } }, { "2002", new J { { "gem", 150 } } }, { "2003", new J { { "gem", 250 } } } } },
-			{ "online", new A { new J { { "time", 300 }, { "gem", 5 } }, new J { { "time", 1800 }, { "gem", 10 } }, new J { { "time", 3600 }, { "gem", 20 } } } },
+			{ "task_buy_gem", 50 }, { "task_buy_star", 100 }, { "task_buy_gold", 10000 }, { "task_star", 10 }, { "union_task_ids", new A { 1048832, 1049088, 2097408, 3145984 } }, { "city_life", 100 },
+			{ "city_maps", new J { { "0", 5 } } }, { "cw_war", new A { 43200, 86400 } }, { "cw2_cities", 5 }, { "cw2_war", new A { 43200, 86400 } }, { "cw2_hp", 10000 }, { "cw2_hp_sec", 1 }, { "cw2_hp_gem", 100 },
+			{ "shop", new J { { "2001", new J { { "gem", 100 } } }, { "2002", new J { { "gem", 150 } } }, { "2003", new J { { "gem", 250 } } },
+				{ "6001", new J { { "gem", 20 }, { "items", new A { new J { { "item_code", "4010001" } } } } } },
+				{ "9012", new J { { "event_score", 50 }, { "items", new A { new J { { "item_code", "2070001" } } } } } },
+				{ "9501", new J { { "medal", 30 }, { "items", new A { new J { { "item_code", "2010001" } } } } } } } },
+			{ "packages", new J { { "310", new J { { "gem", 60 } } }, { "311", new J { { "gem", 320 } } }, { "312", new J { { "gem", 750 } } } } },
+			{ "online", new A { new J { { "time", 300 }, { "gem", 2 } }, new J { { "time", 900 }, { "gem", 5 } }, new J { { "time", 1800 }, { "gem", 10 } }, new J { { "time", 3600 }, { "gem", 20 } } } },
 			{ "daily", new A { new J { { "gold", 1000 }, { "oil", 1000 } }, new J { { "gold", 2000 }, { "oil", 2000 } }, new J { { "gem", 10 } } } },
+			{ "missions", new J { { "1", new J { { "gold", 500 }, { "oil", 500 }, { "gem", 5 } } }, { "2", new J { { "gold", 1000 }, { "oil", 1000 }, { "gem", 10 } } },
+				{ "3", new J { { "oil", 300 }, { "gem", 2 }, { "items", new A { new J { { "item_code", "1010001" } } } } } } } },
 		};
 
 		readonly Dictionary<string, Func<J, J, J>> m_Api = new Dictionary<string, Func<J, J, J>>();
@@ -112,6 +121,13 @@ namespace GameServer
 				change(Player(uid));
 		}
 
+		// a list the operators keep: "news" (the system news), "reports" (the players' feedback, answered in its "deal_result")
+		public A Board(string key)
+		{
+			lock (m_State)
+				return RootA(key);
+		}
+
 		void Loop()
 		{
 			while (true)
@@ -159,6 +175,8 @@ namespace GameServer
 					return Encoding.UTF8.GetBytes(OpenId(HttpUtility.ParseQueryString(text)));
 				case "/order":
 					return Encoding.UTF8.GetBytes(Order(HttpUtility.ParseQueryString(text)));
+				case "/order/callback":
+					return Encoding.UTF8.GetBytes(OrderPaid(HttpUtility.ParseQueryString(text)));
 				case "/gamedata":
 					return GameData();
 			}
@@ -250,6 +268,20 @@ namespace GameServer
 				order[k] = f[k];
 			orders.Add(order);
 			return f["paid_amount"];
+		}
+
+		// POST /order/callback (the payment platform): the unpaid order orderId paid in full (amount in cents) credits its package's gems, and the
+		// player's chat session hears SC_PAY_COMPLETE
+		string OrderPaid(System.Collections.Specialized.NameValueCollection f)
+		{
+			J order = RootA("orders").Cast<J>().FirstOrDefault(o => S(o, "transaction_id") == f["orderId"] && S(o, "status") == "unpaid");
+			J p = order == null ? null : Player(S(order, "uid"));
+			if (p == null || CfgJ("packages", S(order, "package_id")) is not J pack || f["amount"] != (I(order, "paid_amount") * 100).ToString())
+				return "error";
+			order["status"] = "paid";
+			Add(p, "gem", I(pack, "gem"));
+			ChatPush(o => o.Uid == S(p, "uid"), EventCode.SC_PAY_COMPLETE, Typed("SCPayComplete", "goodsID", I(order, "package_id")));
+			return "ok";
 		}
 
 		// GET /gamedata: a zip holding "data.bytes" = the inner bundle (an empty zip) XOR-ed with "Blo"

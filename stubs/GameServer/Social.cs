@@ -120,7 +120,7 @@ namespace GameServer
 			return Ok("gem", p["gem"]);
 		}
 
-		// "gift_codes": code -> reward, once per player; -2 used, -4 unknown (EGameRetCode)
+		// "gift_codes": code -> reward, mailed once per player; -2 used, -4 unknown (EGameRetCode)
 		J GetGiftCode(J q, J p)
 		{
 			J reward = CfgJ("gift_codes", S(q, "gift_code"));
@@ -129,9 +129,8 @@ namespace GameServer
 			if (List(p, "gift_codes").Contains(S(q, "gift_code")))
 				return Err(-2);
 			List(p, "gift_codes").Add(S(q, "gift_code"));
-			J r = Ok();
-			Reward(p, reward, r);
-			return r;
+			Mail(p, 2, S(q, "gift_code"), reward);
+			return Ok();
 		}
 
 		// the sender pays the shop price; the receiver gets the goods by mail; -11 receiver's town center too low, -12 too few achieve points

@@ -46,6 +46,12 @@ namespace GameServer
 			On("union.unlockItem", UnlockItem);
 		}
 
+		public void ChangeUnion(string uid, Action<J> change)
+		{
+			lock (m_State)
+				change(UnionOf(Player(uid)));
+		}
+
 		IEnumerable<J> Unions
 		{
 			get { return Root("unions").Values.Cast<J>(); }
@@ -117,7 +123,7 @@ namespace GameServer
 			Sub(u, "members")[S(t, "uid")] = new J { { "role_grade", grade }, { "add_ts", Now } };
 			t["union_id"] = u["union_id"];
 			Sub(t, "union_tasks").Remove("time");
-			ChatNotice(u, 10, t, t);
+			ChatNotice(u, grade == 4 ? 4 : 10, t, t);
 			return new J(UnionInfo(u, t)) { ["ret"] = true };
 		}
 

@@ -476,12 +476,71 @@ namespace UnityEngine
 			foreach (FieldInfo f in FieldsOf(from.GetType()))
 			{
 				object v = f.GetValue(from);
-				if (v is ICloneable && !(v is string) && f.FieldType.IsArray)
+				if (Serialized(f))
+					v = CopyValue(v, 0);
+				else if (v is ICloneable && !(v is string) && f.FieldType.IsArray)
 					v = ((ICloneable)v).Clone();
 				else if (v != null && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
 					v = Activator.CreateInstance(v.GetType(), v);
 				f.SetValue(to, v);
 			}
+		}
+
+		static bool Serialized(FieldInfo f)
+		{
+			return (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized;
+		}
+
+		// a [Serializable] class of the game held by value, as Unity serializes it
+		static bool Nested(object v)
+		{
+			Type t = v == null ? null : v.GetType();
+			return t != null && t.IsClass && t.IsSerializable && !(v is Object) && t.Assembly != typeof(object).Assembly;
+		}
+
+		// the copy Unity's Instantiate makes of a serialized value: arrays, lists and nested [Serializable] classes are new
+		static object CopyValue(object v, int depth)
+		{
+			if (depth > 7)
+				return v;
+			IList list = v as IList;
+			if (list != null && (v is Array || v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>)))
+			{
+				IList copy = v is Array ? (IList)((Array)v).Clone() : (IList)Activator.CreateInstance(v.GetType(), v);
+				for (int i = 0; i < copy.Count; i++)
+					copy[i] = CopyValue(copy[i], depth + 1);
+				return copy;
+			}
+			if (!Nested(v))
+				return v;
+			object c = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
+			foreach (FieldInfo f in v.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				if (Serialized(f))
+					f.SetValue(c, CopyValue(f.GetValue(v), depth + 1));
+			return c;
+		}
+
+		// v with the references to objects of the original replaced by their copies
+		static object RemapValue(object v, Dictionary<Object, Object> map, int depth)
+		{
+			Object o = v as Object;
+			Object mapped;
+			if (o != null)
+				return map.TryGetValue(o, out mapped) ? mapped : v;
+			IList list = v as IList;
+			if (depth <= 7 && list != null && !list.IsReadOnly)
+			{
+				for (int i = 0; i < list.Count; i++)
+					if (list[i] is Object || Nested(list[i]) || list[i] is IList)
+						list[i] = RemapValue(list[i], map, depth + 1);
+			}
+			else if (depth <= 7 && Nested(v))
+			{
+				foreach (FieldInfo f in v.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					if (Serialized(f))
+						f.SetValue(v, RemapValue(f.GetValue(v), map, depth + 1));
+			}
+			return v;
 		}
 
 		static void RemapFields(Component c, Dictionary<Object, Object> map)
@@ -493,6 +552,8 @@ namespace UnityEngine
 				Object mapped;
 				if (o != null && map.TryGetValue(o, out mapped))
 					f.SetValue(c, mapped);
+				else if (Serialized(f) && (Nested(v) || v is IList))
+					f.SetValue(c, RemapValue(v, map, 0));
 				else if (v is Array && typeof(Object).IsAssignableFrom(v.GetType().GetElementType()))
 				{
 					Array a = (Array)v;

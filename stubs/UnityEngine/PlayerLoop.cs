@@ -82,9 +82,9 @@ namespace UnityEngine
 			return t;
 		}
 
-		static MethodInfo Method(Type type, string name, int args)
+		static MethodInfo Method(Type type, string name, int args, Type arg = null)
 		{
-			string key = type.FullName + ":" + name + ":" + args;
+			string key = type.FullName + ":" + name + ":" + args + ":" + arg;
 			MethodInfo mi;
 			if (sMethods.TryGetValue(key, out mi))
 				return mi;
@@ -92,14 +92,14 @@ namespace UnityEngine
 			{
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (m.Name == name && m.GetParameters().Length == args && !m.IsGenericMethodDefinition)
+					if (m.Name == name && m.GetParameters().Length == args && !m.IsGenericMethodDefinition && (arg == null || m.GetParameters()[0].ParameterType.IsAssignableFrom(arg)))
 					{
 						mi = m;
 						break;
 					}
 				}
 			}
-			sMethods[key] = mi;
+			sMethods[key] = mi = mi ?? (arg != null ? Method(type, name, args) : null);
 			return mi;
 		}
 
@@ -131,7 +131,7 @@ namespace UnityEngine
 
 		internal static bool Deliver(MonoBehaviour target, string name, object value)
 		{
-			MethodInfo mi = Method(target.GetType(), name, value == null ? 0 : 1) ?? Method(target.GetType(), name, value == null ? 1 : 0);
+			MethodInfo mi = Method(target.GetType(), name, value == null ? 0 : 1, value == null ? null : value.GetType()) ?? Method(target.GetType(), name, value == null ? 1 : 0);
 			if (mi == null)
 				return false;
 			object[] args = mi.GetParameters().Length == 0 ? null : new object[] { value };

@@ -1,7 +1,11 @@
 // Stand-in for the platform SDK behind com.lanvenor.sdkproxy3.BaseProxy (init, sign-in, payment, toasts, sharing).
 // It answers through the same callbacks as the SDK, sent to the "_SDKProxy3" object one frame later,
-// for a local device account. Payments are refused (unpaid) unless a test sets PaymentAccepted.
+// for a local device account. Payments are refused (unpaid) unless a test sets PaymentAccepted; an accepted payment
+// is announced to the order's payCallback URL (orderId, amount) as the payment platform does.
 using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text.Json;
 using UnityEngine;
 
 namespace com.lanvenor.sdkproxy3
@@ -40,6 +44,13 @@ namespace com.lanvenor.sdkproxy3
 
 		public static int Pay(string json)
 		{
+			if (PaymentAccepted)
+			{
+				JsonElement o = JsonDocument.Parse(json).RootElement;
+				using (HttpClient http = new HttpClient())
+					http.PostAsync(o.GetProperty("payCallback").GetString(), new FormUrlEncodedContent(new Dictionary<string, string> {
+						{ "orderId", o.GetProperty("orderId").GetString() }, { "amount", o.GetProperty("amount").ToString() } })).Result.EnsureSuccessStatusCode();
+			}
 			Callback("CallbackPay", PaymentAccepted ? "{\"err\":0}" : "{\"err\":-1}");
 			return 0;
 		}

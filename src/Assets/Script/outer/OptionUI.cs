@@ -48,6 +48,13 @@ public class OptionUI : CocUIBase
         COCLocalization.L.SetLanguage(button.name);
     }
 
+    // 反馈界面常驻于全局UI，打开后提交反馈或查看答复
+    void OnFeedBackClick()
+    {
+        Close();
+        EFGlobal.instance.feedBack.SetActive(true);
+    }
+
     // 登录 Game Center，把账号绑定到当前游戏
     void OnGameCenterClick()
     {

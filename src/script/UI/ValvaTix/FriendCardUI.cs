@@ -69,7 +69,7 @@ public class FriendCardUI : FriendCardUIBase
 			}
 			else if (num < 10080)
 			{
-				this.m_LeftTime.text = string.Format(COCLocalization.L.IET_LeftTimeHour, num / 1440);
+				this.m_LeftTime.text = string.Format(COCLocalization.L.IET_LeftTimeDay, num / 1440);
 			}
 			else
 			{

@@ -227,12 +227,14 @@ class EvtFriendDelete : CommonWWWEvent
 class EvtFriendRequestOp : CommonWWWEvent
 {
     readonly FriendRequest _data;
+    readonly bool _accept;
 
     public EvtFriendRequestOp(FriendRequest data, bool accept) : base("invite.requestOp")
     {
         AddData("uid", data.Id);
         AddData("accept", accept ? 1 : 2);
         _data = data;
+        _accept = accept;
 
         ProcessingMask.Show(null);
     }
@@ -244,7 +246,7 @@ class EvtFriendRequestOp : CommonWWWEvent
         switch(code)
         {
             case 0:
-                FriendListUI.FriendRequestOp(_data, true);
+                FriendListUI.FriendRequestOp(_data, _accept);
                 return;
             case -1:
                 break;

@@ -4,7 +4,7 @@ using COCLocalization;
 
 /// <summary>
 /// 登录场景：取服务器列表交给SelectServerUI选服；选定后依次登录、同步服务器时间、
-/// 取背包、玩家数据、任务进度和家园建筑，然后进入主场景
+/// 取背包、玩家数据、任务与成就进度和家园建筑，然后进入主场景
 /// </summary>
 public class LoginMode : MonoBehaviour
 {
@@ -87,6 +87,13 @@ public class LoginMode : MonoBehaviour
         }
         else if (o is RuntimeTask.EvtGetTaskData)
         {
+            EvtGetAllMissions missions = new EvtGetAllMissions();
+            missions.setData();
+            WorseAgent.PushMessage(missions);
+        }
+        else if (o is EvtGetAllMissions)
+        {
+            ((EvtGetAllMissions)o).getData();
             // 自己的家园，不指定布局
             EvtGetAllBuildData evt = new EvtGetAllBuildData();
             evt.setData(true, (EvtGetAllBuildData.LayoutType)(-1));

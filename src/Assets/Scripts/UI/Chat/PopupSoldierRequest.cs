@@ -61,7 +61,7 @@ public class PopupSoldierRequest : MonoBehaviour
 		}
 		_sending = true;
 		MsgSendSoldier card = _card;
-		WorseAgent.PushMessage(new EvtSendSoldier(card, slot, ok => OnSent(card, slot, ok)));
+		new EvtSendSoldier(card, slot, ok => OnSent(card, slot, ok));
 	}
 
 	void OnSent(MsgSendSoldier card, SendSelectSoldier slot, bool ok)

@@ -249,11 +249,11 @@ public class XCChatManager : MonoBehaviour
 	void OnClickUnion() { ShowChannel(Channel.Union); }
 	void OnClickPrivate() { ShowChannel(Channel.Private); }
 
-	// 打开或收起聊天窗口
+	// 打开或收起聊天窗口；收起时菜单保留所选的卡片（拜访在收起后进行）
 	void OnClickMove()
 	{
 		m_Window.SetActive(!m_Window.activeSelf);
-		ClosePopup(true);
+		ClosePopup(m_Window.activeSelf);
 	}
 
 	// 发送输入框的文字到当前频道；私聊频道发给最近一条私聊的对方

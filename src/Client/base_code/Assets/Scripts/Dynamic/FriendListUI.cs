@@ -423,7 +423,8 @@ public class FriendListUI : CocUIBase
         frs.RemoveAt(idx);
         frs.Capacity = newCap;
         var fs = fd.Friends;
-        fs.Add(r);
+        if (accept)
+            fs.Add(r);
         fs.Sort();
         if (!_inst)
             return;

@@ -1,0 +1,373 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class EmpireTests
+{
+	const string Ui = "UIRoot/Pop/EmpireAndRankUIRoot/", Dialog = "/_Global/UI/Dialog/";
+
+	static MePlayerData Me
+	{
+		get { return XCPlayerManager.instance.Player; }
+	}
+
+	/// <summary>A new player named device with a built empire castle, 52000 gold and what change gives it on the server, in the base.</summary>
+	static void Enter(string device, Action<Dictionary<string, object>> change = null)
+	{
+		Game.Start(device);
+		Assert.True(Game.RunUntil(() => Game.InBase));
+		Game.Server.Change(Me.GUID, p =>
+		{
+			var castle = (Dictionary<string, object>)((Dictionary<string, object>)p["builds"])["3"];
+			castle["level"] = 1;
+			castle["is_complete"] = 1;
+			p["gold"] = 52000;
+			p["nickname"] = device;
+			if (change != null)
+				change(p);
+		});
+		Game.Start(device);
+		Assert.True(Game.RunUntil(() => Game.InBase));
+	}
+
+	/// <summary>A town center and gold storages that hold 52000 gold.</summary>
+	static void Storages(Dictionary<string, object> p)
+	{
+		var builds = (Dictionary<string, object>)p["builds"];
+		((Dictionary<string, object>)builds["1"])["level"] = 5;
+		for (int i = 0; i < 9; i++)
+			builds[(200 + i).ToString()] = new Dictionary<string, object> { { "build_id", 200 + i }, { "build_type", 4 }, { "position", 38 * 44 + 2 + 4 * i }, { "level", 2 }, { "status", 1 }, { "update_end_time", 0 } };
+	}
+
+	/// <summary>Opens the empire panel from the castle's View Empire button, once a closing panel is gone.</summary>
+	static void OpenEmpire()
+	{
+		int frames = 0;
+		Game.RunUntil(() => ++frames > 2 && GameObject.Find("UIRoot/Pop/EmpireAndRankUIRoot") == null, 3f);
+		GameObject root = EFCamera.instance.buildSceneManager.empireCastle.transform.Find("BuildingRoot").gameObject;
+		UICamera.Notify(root, "OnPress", true);
+		UICamera.Notify(root, "OnPress", false);
+		Assert.True(Game.RunUntil(() => GameObject.Find("UIRoot/CommomUI/Operates/Grid/BOViewEmpire") != null));
+		Game.Click("UIRoot/CommomUI/Operates/Grid/BOViewEmpire");
+		Wait();
+	}
+
+	/// <summary>Lets the panel's request come back (the guild manager takes one request at a time).</summary>
+	static void Wait()
+	{
+		Game.RunUntil(() => false, 0.5f);
+	}
+
+	static void Type(string path, string text)
+	{
+		GameObject input = GameObject.Find(Ui + path);
+		UICamera.selectedObject = input;
+		UICamera.Notify(input, "OnInput", new string('\b', 20) + text);
+	}
+
+	static string Text(string path)
+	{
+		return GameObject.Find(Ui + path).GetComponent<UILabel>().text;
+	}
+
+	static T OnServer<T>(Func<Dictionary<string, object>, T> read)
+	{
+		T v = default(T);
+		Game.Server.Change(Me.GUID, p => v = read(p));
+		return v;
+	}
+
+	[Fact]
+	public void APlayerCreatesAnEmpireAtTheCastle()
+	{
+		Enter("empire-create", Storages);
+		OpenEmpire();
+		Game.Click(Ui + "Tabs/NoEmpire/CreateEmpire3");
+		Type("Create/Name", "Sparta");
+		Type("Create/Description", "This is Sparta");
+		Game.Click(Ui + "Create/OK");
+		Assert.True(Game.RunUntil(() => Me.GuildInfo.HasGuild));
+		Assert.Equal("Sparta", Me.GuildInfo.GuildName);
+		Assert.Equal(4, Me.GuildInfo.Job);
+		Assert.Equal(2000, Me.GetGold());
+		Game.Server.ChangeUnion(Me.GUID, u => Assert.Equal("This is Sparta", u["slogan"]));
+	}
+
+	/// <summary>Enter(device) as a player who then founds the empire name (the request the create page sends).</summary>
+	static void Found(string device, string name, Action<Dictionary<string, object>> change = null)
+	{
+		Enter(device, change);
+		EvtCreateUnion create = new EvtCreateUnion();
+		create.setData(name, "", 2, -1);
+		WorseAgent.PushMessage(create);
+		Assert.True(Game.RunUntil(() => Me.GuildInfo.HasGuild));
+	}
+
+	[Fact]
+	public void APlayerFindsAnEmpireJoinsItAndLeavesIt()
+	{
+		Found("empire-join-a", "Athens");
+		string a = Me.GUID;
+		Enter("empire-join-b");
+		OpenEmpire();
+		Game.Click(Ui + "Tabs/NoEmpire/SearchEmpire3");
+		Type("Search/Name", "Athens");
+		Game.Click(Ui + "Search/OK");
+		Assert.True(Game.RunUntil(() => Card("SearchClip/Grid", "Athens") != null));
+		UICamera.Notify(Card("SearchClip/Grid", "Athens"), "OnClick", null);
+		Assert.True(Game.RunUntil(() => Text("Details/Empire/Name") == "Athens" && GameObject.Find(Ui + "Details/Grid/MemberCard") != null));
+		Game.Click(Ui + "Details/Empire/Join");
+		Assert.True(Game.RunUntil(() => Me.GuildInfo.HasGuild));
+		Assert.Equal(1, Me.GuildInfo.Job);
+		Game.Server.ChangeUnion(a, u => Assert.Equal(2, ((Dictionary<string, object>)u["members"]).Count));
+
+		OpenEmpire();
+		Assert.True(Game.RunUntil(() => GameObject.Find(Ui + "Details/Grid/MemberCard") != null));
+		Assert.Equal(COCLocalization.L.IET_LEAVE, Text("Details/Empire/Join/Label"));
+		Game.Click(Ui + "Details/Empire/Join");
+		Game.Click(Dialog + "OK");
+		Assert.True(Game.RunUntil(() => !Me.GuildInfo.HasGuild));
+		Game.Server.ChangeUnion(a, u => Assert.Single((Dictionary<string, object>)u["members"]));
+	}
+
+	/// <summary>The card in the grid whose name label shows name.</summary>
+	static GameObject Card(string grid, string name)
+	{
+		foreach (Transform t in GameObject.Find(Ui + grid).transform)
+			if (t.Find("Name").GetComponent<UILabel>().text == name)
+				return t.gameObject;
+		return null;
+	}
+
+	/// <summary>Founds the empire name as device, lets the new player member join it, then back in device's base; the member's id.</summary>
+	static string FoundWithMember(string device, string name, string member)
+	{
+		Found(device, name);
+		string union = Me.GuildInfo.GuildID;
+		Enter(member);
+		string id = Me.GUID;
+		Wait();
+		XCGuildManager.instance.JoinGuild(union);
+		Assert.True(Game.RunUntil(() => Me.GuildInfo.HasGuild));
+		Game.Start(device);
+		Assert.True(Game.RunUntil(() => Game.InBase));
+		return id;
+	}
+
+	[Fact]
+	public void TheLeaderEditsTheEmpireAndLevelsItUp()
+	{
+		Found("empire-edit", "Thebes");
+		Game.Server.ChangeUnion(Me.GUID, u => u["star"] = 1200);
+		OpenEmpire();
+		Assert.True(Game.RunUntil(() => Text("Details/Empire/Stars") == "1200"));
+		Assert.Equal(COCLocalization.L.IET_EDIT, Text("Details/Empire/Join/Label"));
+		Game.Click(Ui + "Details/Empire/Join");
+		Type("Edit/Description", "Seven gates");
+		Game.Click(Ui + "Edit/NextReq");
+		Game.Click(Ui + "Edit/Save");
+		Assert.True(Game.RunUntil(() => Me.GuildInfo.RequirementId == -2));
+		Game.Server.ChangeUnion(Me.GUID, u =>
+		{
+			Assert.Equal("Seven gates", u["slogan"]);
+			Assert.Equal(-2, Convert.ToInt32(u["restriction"]));
+		});
+
+		OpenEmpire();
+		Assert.True(Game.RunUntil(() => Text("Details/Empire/Description") == "Seven gates"));
+		Game.Click(Ui + "Details/Empire/Join");
+		Game.Click(Ui + "Edit/Levelup");
+		Game.Click("UIRoot/Pop/GemPromptBox/UseStar/OK");
+		Assert.True(Game.RunUntil(() => Me.GuildInfo.Level == 2));
+		Game.Server.ChangeUnion(Me.GUID, u => Assert.Equal(200, u["star"]));
+	}
+
+	[Fact]
+	public void TheLeaderPromotesAndKicksAMember()
+	{
+		string member = FoundWithMember("empire-roles", "Corinth", "empire-roles-m");
+		Func<int> grade = () => { int g = 0; Game.Server.ChangeUnion(Me.GUID, u => g = ((Dictionary<string, object>)u["members"]).TryGetValue(member, out object m) ? Convert.ToInt32(((Dictionary<string, object>)m)["role_grade"]) : 0); return g; };
+		OpenEmpire();
+		Assert.True(Game.RunUntil(() => GameObject.Find(Ui + "Details/Grid").transform.childCount == 2));
+		const string name = "empire-roles-m";
+		UICamera.Notify(Card("Details/Grid", name), "OnClick", null);
+		Game.Click(Ui + "Popup/Panel/Grid/Promote");
+		Assert.True(Game.RunUntil(() => grade() == 2));
+
+		OpenEmpire();
+		Assert.True(Game.RunUntil(() => Card("Details/Grid", name) != null));
+		Assert.Equal(CocUIUtility.ConvertJob(2), Card("Details/Grid", name).transform.Find("Job").GetComponent<UILabel>().text);
+		UICamera.Notify(Card("Details/Grid", name), "OnClick", null);
+		Game.Click(Ui + "Popup/Panel/Grid/Kick");
+		Game.Click(Dialog + "OK");
+		Assert.True(Game.RunUntil(() => grade() == 0));
+	}
+
+	[Fact]
+	public void TheRankingsListTheTopEmpiresAndPlayers()
+	{
+		Found("empire-rank", "Sparta Rank", p => p["achieve_point"] = 90000);
+		Game.Click("UIRoot/BuildUI/Rank");
+		Assert.True(Game.RunUntil(() => Card("Details/Grid", "Sparta Rank") != null));
+		Game.Click(Ui + "Tabs/Rank/TopPlayer2");
+		Assert.True(Game.RunUntil(() => Card("Details/Grid", "empire-rank") != null));
+		Assert.Equal("Sparta Rank", Card("Details/Grid", "empire-rank").transform.Find("Empire").GetComponent<UILabel>().text);
+	}
+
+	[Fact]
+	public void EmpireTasksAreClaimedChangedAndBought()
+	{
+		Found("empire-task", "Argos");
+		Assert.True(Game.RunUntil(() => OnServer(p => p.ContainsKey("union_tasks") && ((Dictionary<string, object>)p["union_tasks"]).ContainsKey("list"))));
+		Game.Server.Change(Me.GUID, p =>
+		{
+			var list = (List<object>)((Dictionary<string, object>)p["union_tasks"])["list"];
+			((Dictionary<string, object>)list[0])["id"] = 0x110100;
+			((Dictionary<string, object>)list[0])["value"] = 3;
+			((Dictionary<string, object>)list[1])["id"] = 0x120200;
+		});
+		Game.Server.ChangeUnion(Me.GUID, u => u["star"] = 150);
+		Game.Start("empire-task");
+		Assert.True(Game.RunUntil(() => Game.InBase));
+		OpenEmpire();
+		Game.Click(Ui + "Tabs/Joined/EmpireTask3");
+		Transform grid = GameObject.Find(Ui + "Task/Grid").transform;
+		Assert.True(Game.RunUntil(() => grid.childCount == 4));
+		Assert.Equal("3/3", grid.GetChild(0).Find("Progress/Num").GetComponent<UILabel>().text);
+		Game.Click(Ui + "Task/Grid/TaskCard/Claim");
+		Func<int, int> state = i => OnServer(p => Convert.ToInt32(((Dictionary<string, object>)((List<object>)((Dictionary<string, object>)p["union_tasks"])["list"])[i])["state"]));
+		Assert.True(Game.RunUntil(() => state(0) == 2));
+		Assert.Equal(10, OnServer(p => Convert.ToInt32(p["star"])));
+
+		UICamera.Notify(grid.GetChild(1).Find("Change").gameObject, "OnClick", null);
+		Game.Click("UIRoot/Pop/GemPromptBox/UseDiamond/OK");
+		Assert.True(Game.RunUntil(() => Me.GetGem() == 490 && OnServer(p => Convert.ToInt32(p["gem"])) == 490));
+
+		Assert.True(Game.RunUntil(() => grid.childCount == 4 && grid.GetChild(1).Find("Change/Gem").GetComponent<UILabel>().text == "20"));
+		UICamera.Notify(grid.GetChild(2).Find("BuyByPep").gameObject, "OnClick", null);
+		Game.Click("UIRoot/Pop/GemPromptBox/UseStar/OK");
+		Assert.True(Game.RunUntil(() => state(2) == 0));
+		Game.Server.ChangeUnion(Me.GUID, u => Assert.Equal(60, u["star"]));
+	}
+
+	[Fact]
+	public void TheLeaderRaisesAnEmpireTechnology()
+	{
+		Found("empire-tech", "Delphi");
+		Game.Server.ChangeUnion(Me.GUID, u =>
+		{
+			u["level"] = 2;
+			u["power_score"] = 1000;
+			u["contributes"] = 600;
+		});
+		Game.Start("empire-tech");
+		Assert.True(Game.RunUntil(() => Game.InBase));
+		OpenEmpire();
+		Assert.True(Game.RunUntil(() => Text("Details/Empire/Level") == "2"));
+		Game.Click(Ui + "Tabs/Joined/EmpireTeck");
+		Assert.Equal("500", Text("TeckPanel/Info/NeedPep"));
+		Game.Click(Ui + "TeckPanel/Info/LevelUp");
+		Game.Click(Dialog + "OK");
+		Assert.True(Game.RunUntil(() => Text("TeckPanel/Info/Level") == "Lv.1"));
+		Game.Server.ChangeUnion(Me.GUID, u =>
+		{
+			Assert.Equal(1, Convert.ToInt32(((Dictionary<string, object>)u["skill"])[((int)EmpireTeckType.TeckFood).ToString()]));
+			Assert.Equal(100, u["contributes"]);
+		});
+	}
+
+	[Fact]
+	public void AMemberDonatesGoldToTheEmpire()
+	{
+		Found("empire-donate", "Megara", Storages);
+		OpenEmpire();
+		Game.Click(Ui + "Tabs/Joined/EmpireShop");
+		Game.Click(Ui + "Shop/DonateGold");
+		Game.Click(Ui + "Shop/Donate/Donate1");
+		Game.Click(Dialog + "OK");
+		Assert.True(Game.RunUntil(() => Text("Shop/MyDonate") == "50000"));
+		Assert.Equal(2000, Me.GetGold());
+		Game.Server.ChangeUnion(Me.GUID, u => Assert.Equal(50000, u["contributes"]));
+		Assert.Equal(2000, OnServer(p => Convert.ToInt32(p["gold"])));
+	}
+
+	[Fact]
+	public void AMemberTakesAGiftOfTheEmpire()
+	{
+		Found("empire-gift", "Olympia");
+		Game.Server.ChangeUnion(Me.GUID, u => u["gifts"] = new List<object> { new Dictionary<string, object> { { "id", 7 }, { "sender", Me.GUID },
+			{ "rewards", new Dictionary<string, object> { { "gem", 5 } } }, { "count", 3 }, { "expiry", DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600 }, { "takers", new List<object>() } } });
+		OpenEmpire();
+		Game.Click(Ui + "Tabs/Joined/EmpireShop");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Ui + "Shop/Grid/00") != null));
+		Game.Click(Ui + "Shop/Grid/00/Get");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Ui + "Shop/GiftDetail") != null));
+		Assert.Equal("x5", Text("Shop/GiftDetail/Normal/Gem/Num"));
+		Assert.Equal(505, OnServer(p => Convert.ToInt32(p["gem"])));
+		Assert.True(Game.RunUntil(() => Me.GetGem() == 505));
+	}
+
+	[Fact]
+	public void TheLeaderInvitesARankedPlayer()
+	{
+		Enter("empire-invite-t", p => p["achieve_point"] = 99999);
+		Found("empire-invite", "Tiryns");
+		Game.Click("UIRoot/BuildUI/Rank");
+		Assert.True(Game.RunUntil(() => Card("Details/Grid", "Tiryns") != null));
+		Game.Click(Ui + "Tabs/Rank/TopPlayer2");
+		Assert.True(Game.RunUntil(() => Card("Details/Grid", "empire-invite-t") != null));
+		UICamera.Notify(Card("Details/Grid", "empire-invite-t"), "OnClick", null);
+		Game.Click(Ui + "Popup/Panel/Grid/Invite");
+		Assert.True(Game.RunUntil(() => Game.Server.PlayerOf("empire-invite-t").TryGetValue("mails", out object mails)
+			&& ((List<object>)mails).Exists(m => ((Dictionary<string, object>)m)["name"] as string == "Tiryns")));
+	}
+
+	static string Tip
+	{
+		get { return EFGlobal.instance.popupTips.GetComponent<UILabel>().text; }
+	}
+
+	[Fact]
+	public void AnEmpireWithoutEnoughStarsDoesNotLevelUp()
+	{
+		Found("empire-nostar", "Pylos");
+		OpenEmpire();
+		Assert.True(Game.RunUntil(() => Text("Details/Empire/Stars") == "0"));
+		Game.Click(Ui + "Details/Empire/Join");
+		Game.Click(Ui + "Edit/Levelup");
+		Assert.Equal(string.Format(COCLocalization.L.IET_DLG_LEVELUP_NEEDSTAR, 1000), EFGlobal.instance.dialogUI.m_Message.text);
+		Game.Server.ChangeUnion(Me.GUID, u => Assert.Equal(1, u["level"]));
+	}
+
+	[Fact]
+	public void ALeaderWhoDismissedTheEmpireWaitsBeforeFoundingAnother()
+	{
+		Found("empire-wait", "Elis", Storages);
+		OpenEmpire();
+		Assert.True(Game.RunUntil(() => GameObject.Find(Ui + "Details/Grid/MemberCard") != null));
+		Game.Click(Ui + "Details/Empire/Join");
+		Game.Click(Ui + "Edit/Dismiss");
+		Game.Click(Dialog + "OK");
+		Assert.True(Game.RunUntil(() => !Me.GuildInfo.HasGuild && OnServer(p => p.ContainsKey("union_left_ts"))));
+		OpenEmpire();
+		Game.Click(Ui + "Tabs/NoEmpire/CreateEmpire3");
+		Type("Create/Name", "Elis");
+		Game.Click(Ui + "Create/OK");
+		Assert.Contains(COCLocalization.L.MSG_JOINEMPIREWAIT.Substring(COCLocalization.L.MSG_JOINEMPIREWAIT.IndexOf('}') + 1), Tip);
+		Assert.Equal(52000, Me.GetGold());
+	}
+
+	[Fact]
+	public void AMemberCannotRaiseATechnology()
+	{
+		string member = FoundWithMember("empire-notech", "Sicyon", "empire-notech-m");
+		Game.Start("empire-notech-m");
+		Assert.True(Game.RunUntil(() => Game.InBase));
+		OpenEmpire();
+		Game.Click(Ui + "Tabs/Joined/EmpireTeck");
+		Game.Click(Ui + "TeckPanel/Info/LevelUp");
+		Assert.Contains(COCLocalization.L.IET_NoAuthority, Tip);
+		Game.Server.ChangeUnion(member, u => Assert.Empty((Dictionary<string, object>)u["skill"]));
+	}
+}

@@ -1,0 +1,139 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class TaskTests
+{
+	const string Brief = "UIRoot/Pop/TaskBriefBoxUI/Dialog/";
+
+	// a new player with a hero (item rewards need one) and a finished gold mine of the given level; the game starts with it and enters the base
+	static Dictionary<string, object> Enter(string device, int mine, System.Action<Dictionary<string, object>> setup = null)
+	{
+		Dictionary<string, object> p = Game.Server.PlayerOf(device);
+		if (mine > 0)
+			((Dictionary<string, object>)p["builds"])["7"] = new Dictionary<string, object> { { "build_id", 7 }, { "build_type", 2 }, { "position", 26 * 44 + 28 }, { "level", mine }, { "status", 1 }, { "update_end_time", 0 } };
+		((List<object>)p["hero_list"]).Add(new Dictionary<string, object> { { "hero_id", (int)EFObjectID.HID_Centurion }, { "level", 1 }, { "slot_index", 0 }, { "slot_attack_index", 0 }, { "star", 0 },
+			{ "hp", 0 }, { "exp", 0 }, { "recover_start_time", 0 }, { "position", -1 } });
+		setup?.Invoke(p);
+		Game.Start(device);
+		Assert.True(Game.RunUntil(() => Game.InBase));
+		return p;
+	}
+
+	static string Text(string path)
+	{
+		return GameObject.Find(path).GetComponent<UILabel>().text;
+	}
+
+	[Fact]
+	public void TheGuidedTaskIsClaimedFromItsBubbleAndTheNextTaskFollows()
+	{
+		Dictionary<string, object> p = Enter("task-guide", 1, q => q["gold"] = q["oil"] = 200);
+		Assert.True(Game.RunUntil(() => Text("UIRoot/BuildUI/TaskPopup/Text") == COCLocalization.L.TK_COMPLETED));
+		Game.Click("UIRoot/BuildUI/TaskPopup");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Brief + "Claim") != null));
+		Game.Click(Brief + "Claim");
+		Assert.True(Game.RunUntil(() => XCPlayerManager.instance.Player.GetGold() == 700));
+		Assert.Equal("1", p["finish"]);
+		Assert.Equal(5 + 500, System.Convert.ToInt32(p["gem"]));
+		Assert.True(Game.RunUntil(() => GameObject.Find(Brief + "Go") != null));
+		Assert.Equal(string.Format(COCLocalization.L.TK_DescUpgrade1, CocUIUtility.ConvertToObjectName(EFObjectID.BID_TownCenter), 2), Text(Brief + "Desc"));
+	}
+
+	[Fact]
+	public void AReachedAchievementStepIsClaimedFromItsCardAndTheServerKeepsIt()
+	{
+		Dictionary<string, object> p = Enter("task-achieve", 0, q => q["achievements"] = new Dictionary<string, object> { { "1", new Dictionary<string, object> { { "id", 1 }, { "compelete_lv", 0 }, { "value", 7 } } } });
+		int exp = XCPlayerManager.instance.Player.GetExp();
+		Game.Click("UIRoot/BuildUI/Stretch");
+		Game.Click("UIRoot/BuildUI/Extend/Achievement");
+		const string Card = "UIRoot/Pop/EmpireAndRankUIRoot/BattleLogClip/Grid/A0/";
+		Assert.True(Game.RunUntil(() => GameObject.Find(Card + "Claim") != null));
+		Assert.Equal("x1", Text(Card + "Reward/Gem"));
+		Game.Click(Card + "Claim");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Card + "Progress/Label") != null));
+		Assert.Equal("7/50", Text(Card + "Progress/Label"));
+		Assert.Equal(exp + 10, XCPlayerManager.instance.Player.GetExp());
+		Assert.True(Game.RunUntil(() => System.Convert.ToInt32(((Dictionary<string, object>)((Dictionary<string, object>)p["achievements"])["1"])["compelete_lv"]) == 1));
+	}
+
+	[Fact]
+	public void TheTaskListPutsClaimableTasksFirstAndClaimsFromItsCard()
+	{
+		Dictionary<string, object> p = Enter("task-list", 0, q => { q["finish"] = "1"; q["oil"] = 200; q["missions"] = new Dictionary<string, object> { { "3", 5 } }; });
+		Game.Click("UIRoot/BuildUI/Stretch");
+		Game.Click("UIRoot/BuildUI/Extend/Achievement");
+		Game.Click("UIRoot/Pop/EmpireAndRankUIRoot/Tabs/Achievement/DailyTask3");
+		Transform grid = GameObject.Find("UIRoot/Pop/EmpireAndRankUIRoot/BattleLogClip/Grid").transform;
+		Assert.True(Game.RunUntil(() => string.Join(" ", Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).name)) == "T003 T002"));
+		Game.Click("UIRoot/Pop/EmpireAndRankUIRoot/BattleLogClip/Grid/T003/Claim");
+		Assert.True(Game.RunUntil(() => XCItemDataManager.Instance.GetItemCount("1010001") == 1));
+		Assert.Equal("101", p["finish"]);
+		Assert.Equal(502, System.Convert.ToInt32(p["gem"]));
+	}
+
+	[Fact]
+	public void TrainingATroopMovesTheTrainingTaskOnAndTheServerKeepsItsProgress()
+	{
+		Dictionary<string, object> p = Enter("task-train", 0, q =>
+		{
+			q["finish"] = "1";
+			q["missions"] = new Dictionary<string, object> { { "3", 4 } };
+			foreach (int[] b in new[] { new[] { 6, 14 * 44 + 14 }, new[] { 7, 14 * 44 + 20 } })
+				((Dictionary<string, object>)q["builds"])[(b[0] + 100).ToString()] = new Dictionary<string, object> { { "build_id", b[0] + 100 }, { "build_type", b[0] }, { "position", b[1] },
+					{ "level", 1 }, { "status", 1 }, { "update_end_time", 0 } };
+		});
+		Game.RunUntil(() => false, 0.2f);
+		GameObject barracks = EFCamera.instance.buildSceneManager.GetBuilding(EFObjectID.BID_Barracks)[0].transform.Find("BuildingRoot").gameObject;
+		UICamera.Notify(barracks, "OnPress", true);
+		UICamera.Notify(barracks, "OnPress", false);
+		Assert.True(Game.RunUntil(() => GameObject.Find("UIRoot/CommomUI/Operates/Grid/BOTrain") != null));
+		Game.Click("UIRoot/CommomUI/Operates/Grid/BOTrain");
+		Game.Click("UIRoot/Pop/ArmyUIRoot/Parts/TrainPart/Cards/AID_Footman");
+		Game.Click("UIRoot/Pop/ArmyUIRoot/Close");
+		Assert.True(Game.RunUntil(() => Text("UIRoot/BuildUI/TaskPopup/Text") == COCLocalization.L.TK_COMPLETED));
+		Assert.True(Game.RunUntil(() => System.Convert.ToInt32(((Dictionary<string, object>)p["missions"])["3"]) == 5));
+	}
+
+	[Fact]
+	public void TheBubbleOpensTheFirstRequiredTaskBeforeAClaimableOptionalOne()
+	{
+		Enter("task-order", 0, q => { q["finish"] = "1"; q["missions"] = new Dictionary<string, object> { { "3", 5 } }; });
+		string upgrade = string.Format(COCLocalization.L.TK_DescUpgrade1, CocUIUtility.ConvertToObjectName(EFObjectID.BID_TownCenter), 2);
+		Assert.True(Game.RunUntil(() => Text("UIRoot/BuildUI/TaskPopup/Text") == upgrade));
+		Game.Click("UIRoot/BuildUI/TaskPopup");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Brief + "Go") != null));
+		Assert.Equal(upgrade, Text(Brief + "Desc"));
+	}
+
+	[Fact]
+	public void AGoldRewardOverTheVaultAsksFirstAndCancellingKeepsTheTask()
+	{
+		Dictionary<string, object> p = Enter("task-full", 1);
+		Assert.True(Game.RunUntil(() => Text("UIRoot/BuildUI/TaskPopup/Text") == COCLocalization.L.TK_COMPLETED));
+		Game.Click("UIRoot/BuildUI/TaskPopup");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Brief + "Claim") != null));
+		Game.Click(Brief + "Claim");
+		Assert.Equal(string.Format(COCLocalization.L.MSG_GoldFullTips, 500), Text("_Global/UI/Dialog/Message"));
+		Game.Click("_Global/UI/Dialog/Cancel");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Brief + "Claim") != null));
+		Assert.False(p.ContainsKey("finish"));
+	}
+
+	[Fact]
+	public void ATaskTheServerHasRewardedBeforeIsRefusedAndTheGameAsksToReset()
+	{
+		Dictionary<string, object> p = Enter("task-twice", 1, q => q["gold"] = q["oil"] = 200);
+		Assert.True(Game.RunUntil(() => Text("UIRoot/BuildUI/TaskPopup/Text") == COCLocalization.L.TK_COMPLETED));
+		Game.Server.Change(XCPlayerManager.instance.Player.GUID, q => q["finish"] = "1");
+		Game.Click("UIRoot/BuildUI/TaskPopup");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Brief + "Claim") != null));
+		Game.Click(Brief + "Claim");
+		Assert.True(Game.RunUntil(() => EFGlobal.isInResetMode));
+		Assert.EndsWith(COCLocalization.L.WM_SSOERROR, EFGlobal.instance.dialogUI.m_Message.text);
+		Assert.Equal(200, System.Convert.ToInt32(p["gold"]));
+		Game.Click("/_Global/UI/Dialog/OK");
+		Assert.True(Game.RunUntil(() => Game.InScene("Login") && Game.LoggedIn));
+	}
+}
