@@ -56,7 +56,9 @@ public class EmpireTests
 	/// <summary>Lets the panel's request come back (the guild manager takes one request at a time).</summary>
 	static void Wait()
 	{
-		Game.RunUntil(() => false, 0.5f);
+		System.Reflection.FieldInfo locked = typeof(XCGuildManager).GetField("isLocked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		int frames = 0;
+		Game.RunUntil(() => ++frames > 15 && !(bool)locked.GetValue(XCGuildManager.instance), 10f);
 	}
 
 	static void Type(string path, string text)
@@ -235,6 +237,7 @@ public class EmpireTests
 		Transform grid = GameObject.Find(Ui + "Task/Grid").transform;
 		Assert.True(Game.RunUntil(() => grid.childCount == 4));
 		Assert.Equal("3/3", grid.GetChild(0).Find("Progress/Num").GetComponent<UILabel>().text);
+		Wait();
 		Game.Click(Ui + "Task/Grid/TaskCard/Claim");
 		Func<int, int> state = i => OnServer(p => Convert.ToInt32(((Dictionary<string, object>)((List<object>)((Dictionary<string, object>)p["union_tasks"])["list"])[i])["state"]));
 		Assert.True(Game.RunUntil(() => state(0) == 2));
