@@ -40,9 +40,10 @@ public class EmpireTests
 			builds[(200 + i).ToString()] = new Dictionary<string, object> { { "build_id", 200 + i }, { "build_type", 4 }, { "position", 38 * 44 + 2 + 4 * i }, { "level", 2 }, { "status", 1 }, { "update_end_time", 0 } };
 	}
 
-	/// <summary>Opens the empire panel from the castle's View Empire button, once a closing panel is gone.</summary>
+	/// <summary>Opens the empire panel from the castle's View Empire button, once the last request is answered and a closing panel is gone.</summary>
 	static void OpenEmpire()
 	{
+		Wait();
 		int frames = 0;
 		Game.RunUntil(() => ++frames > 2 && GameObject.Find("UIRoot/Pop/EmpireAndRankUIRoot") == null, 3f);
 		GameObject root = EFCamera.instance.buildSceneManager.empireCastle.transform.Find("BuildingRoot").gameObject;
@@ -80,7 +81,7 @@ public class EmpireTests
 		return v;
 	}
 
-	[Fact(Skip = "the guild manager drops a request sent before the last answer; timing-dependent under load")]
+	[Fact]
 	public void APlayerCreatesAnEmpireAtTheCastle()
 	{
 		Enter("empire-create", Storages);
@@ -185,7 +186,7 @@ public class EmpireTests
 		Game.Server.ChangeUnion(Me.GUID, u => Assert.Equal(200, u["star"]));
 	}
 
-	[Fact(Skip = "the guild manager drops a request sent before the last answer; timing-dependent under load")]
+	[Fact]
 	public void TheLeaderPromotesAndKicksAMember()
 	{
 		string member = FoundWithMember("empire-roles", "Corinth", "empire-roles-m");
@@ -207,6 +208,22 @@ public class EmpireTests
 	}
 
 	[Fact]
+	public void AnOfficerImpeachesALeaderAwayForAWeek()
+	{
+		string member = FoundWithMember("empire-impeach", "Mycenae", "empire-impeach-m"), leader = Me.GUID;
+		Game.Server.ChangeUnion(leader, u => ((Dictionary<string, object>)((Dictionary<string, object>)u["members"])[member])["role_grade"] = 3);
+		Game.Start("empire-impeach-m");
+		Assert.True(Game.RunUntil(() => Game.InBase));
+		Game.Server.Change(leader, p => p["status"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 8 * 86400);
+		OpenEmpire();
+		Assert.True(Game.RunUntil(() => Card("Details/Grid", "empire-impeach") != null));
+		UICamera.Notify(Card("Details/Grid", "empire-impeach"), "OnClick", null);
+		Game.Click(Ui + "Popup/Panel/Grid/Impeach");
+		Assert.True(Game.RunUntil(() => Me.GuildInfo.Job == 4));
+		Game.Server.ChangeUnion(leader, u => Assert.Equal(3, Convert.ToInt32(((Dictionary<string, object>)((Dictionary<string, object>)u["members"])[leader])["role_grade"])));
+	}
+
+	[Fact]
 	public void TheRankingsListTheTopEmpiresAndPlayers()
 	{
 		Found("empire-rank", "Sparta Rank", p => p["achieve_point"] = 90000);
@@ -217,7 +234,7 @@ public class EmpireTests
 		Assert.Equal("Sparta Rank", Card("Details/Grid", "empire-rank").transform.Find("Empire").GetComponent<UILabel>().text);
 	}
 
-	[Fact(Skip = "the guild manager drops a request sent before the last answer; timing-dependent under load")]
+	[Fact]
 	public void EmpireTasksAreClaimedChangedAndBought()
 	{
 		Found("empire-task", "Argos");
@@ -234,21 +251,20 @@ public class EmpireTests
 		Assert.True(Game.RunUntil(() => Game.InBase));
 		OpenEmpire();
 		Game.Click(Ui + "Tabs/Joined/EmpireTask3");
-		Transform grid = GameObject.Find(Ui + "Task/Grid").transform;
-		Assert.True(Game.RunUntil(() => grid.childCount == 4));
-		Assert.Equal("3/3", grid.GetChild(0).Find("Progress/Num").GetComponent<UILabel>().text);
+		Func<Transform> grid = () => GameObject.Find(Ui + "Task/Grid").transform;
+		Assert.True(Game.RunUntil(() => grid().childCount == 4));
+		Assert.Equal("3/3", grid().GetChild(0).Find("Progress/Num").GetComponent<UILabel>().text);
 		Wait();
 		Game.Click(Ui + "Task/Grid/TaskCard/Claim");
 		Func<int, int> state = i => OnServer(p => Convert.ToInt32(((Dictionary<string, object>)((List<object>)((Dictionary<string, object>)p["union_tasks"])["list"])[i])["state"]));
 		Assert.True(Game.RunUntil(() => state(0) == 2));
 		Assert.Equal(10, OnServer(p => Convert.ToInt32(p["star"])));
 
-		UICamera.Notify(grid.GetChild(1).Find("Change").gameObject, "OnClick", null);
+		UICamera.Notify(grid().GetChild(1).Find("Change").gameObject, "OnClick", null);
 		Game.Click("UIRoot/Pop/GemPromptBox/UseDiamond/OK");
 		Assert.True(Game.RunUntil(() => Me.GetGem() == 490 && OnServer(p => Convert.ToInt32(p["gem"])) == 490));
-
-		Assert.True(Game.RunUntil(() => grid.childCount == 4 && grid.GetChild(1).Find("Change/Gem").GetComponent<UILabel>().text == "20"));
-		UICamera.Notify(grid.GetChild(2).Find("BuyByPep").gameObject, "OnClick", null);
+		Assert.True(Game.RunUntil(() => grid().childCount == 4 && grid().GetChild(1).Find("Change/Gem").GetComponent<UILabel>().text == "20"));
+		UICamera.Notify(grid().GetChild(2).Find("BuyByPep").gameObject, "OnClick", null);
 		Game.Click("UIRoot/Pop/GemPromptBox/UseStar/OK");
 		Assert.True(Game.RunUntil(() => state(2) == 0));
 		Game.Server.ChangeUnion(Me.GUID, u => Assert.Equal(60, u["star"]));
@@ -293,6 +309,31 @@ public class EmpireTests
 		Assert.Equal(2000, Me.GetGold());
 		Game.Server.ChangeUnion(Me.GUID, u => Assert.Equal(50000, u["contributes"]));
 		Assert.Equal(2000, OnServer(p => Convert.ToInt32(p["gold"])));
+	}
+
+	[Fact]
+	public void TheLeaderStocksTheEmpireShopAndBuysFromIt()
+	{
+		Found("empire-shop", "Eretria");
+		Game.Server.ChangeUnion(Me.GUID, u =>
+		{
+			u["contributes"] = 150;
+			((Dictionary<string, object>)((Dictionary<string, object>)u["members"])[Me.GUID])["contribute"] = 60;
+		});
+		Game.Start("empire-shop");
+		Assert.True(Game.RunUntil(() => Game.InBase));
+		OpenEmpire();
+		Game.Click(Ui + "Tabs/Joined/EmpireShop");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Ui + "Shop/Grid/10") != null));
+		Game.Click(Ui + "Shop/Grid/10/Unlock");
+		Game.Click(Dialog + "OK");
+		Assert.True(Game.RunUntil(() => Text("Shop/EmpireDonate") == "50"));
+		Game.Click(Ui + "Shop/Grid/10/Buy");
+		Game.Click(Dialog + "OK");
+		Assert.True(Game.RunUntil(() => Text("Shop/MyDonate") == "10"));
+		Assert.Equal(string.Format(COCLocalization.L.IET_LeftEmpireShopNumber, 4), Text("Shop/Grid/10/Left"));
+		Game.Server.ChangeUnion(Me.GUID, u => Assert.Equal(4, Convert.ToInt32(((Dictionary<string, object>)u["shop"])["6054"])));
+		Assert.True(OnServer(p => ((List<object>)p["items"]).Exists(i => (string)((Dictionary<string, object>)i)["item_code"] == "3020001")));
 	}
 
 	[Fact]

@@ -17,11 +17,36 @@ public class EventTests
 	const string Fortune = "UIRoot/Pop/UIFortune/";
 	static readonly string[] sLoot = { "1010011", "1020011", "2010001" };
 
-	// the player's shrine and a stack of prayer gifts
-	static void Pray(Dictionary<string, object> p, int gifts)
+	// the player's shrine and a stack of prayer gifts (or other items)
+	static void Pray(Dictionary<string, object> p, int gifts, string code = "4010001")
 	{
 		((Dictionary<string, object>)p["builds"])["7"] = new Dictionary<string, object> { { "build_id", 7 }, { "build_type", 11 }, { "position", 26 * 44 + 28 }, { "level", 1 }, { "status", 1 }, { "update_end_time", 0 } };
-		((List<object>)p["items"]).Add(new Dictionary<string, object> { { "item_guid", "pray" + p["uid"] }, { "item_code", "4010001" }, { "level", 0 }, { "exp", 0 }, { "place", 0 }, { "position", 0 }, { "stack", gifts } });
+		((List<object>)p["items"]).Add(new Dictionary<string, object> { { "item_guid", "pray" + p["uid"] }, { "item_code", code }, { "level", 0 }, { "exp", 0 }, { "place", 0 }, { "position", 0 }, { "stack", gifts } });
+	}
+
+	const string Lantern = "UIRoot/BuildUI/Lantern/";
+
+	// the player lights a lantern from the bag; answered: the riddles solved before
+	static Dictionary<string, object> LightLantern(string device, params object[] answered)
+	{
+		Dictionary<string, object> p = Enter(device, q =>
+		{
+			Pray(q, 1, "2040005");
+			q["answered"] = answered.ToList();
+			((List<object>)q["hero_list"]).Add(new Dictionary<string, object> { { "hero_id", 601 }, { "level", 1 }, { "slot_index", 0 }, { "slot_attack_index", 0 }, { "star", 0 }, { "hp", 0 }, { "exp", 0 }, { "recover_start_time", 0 }, { "position", -1 } });
+		});
+		Click("UIRoot/BuildUI/Heroes");
+		UIItemRef item = null;
+		Assert.True(Game.RunUntil(() => (item = Object.FindObjectsOfType<UIItemRef>().FirstOrDefault(i => i.itRef?.item_code == "2040005")) != null));
+		UICamera.Notify(item.gameObject, "OnClick", null);
+		Click("UIRoot/Pop/UIItemDialogBox/Root/Buttons/Confirm", "_Global/UI/Dialog/OK");
+		return p;
+	}
+
+	static void Answer(string text)
+	{
+		Assert.True(Game.RunUntil(() => GameObject.Find(Lantern + "Select") != null));
+		UICamera.Notify(GameObject.Find(Lantern + "Select/Grid").GetComponentsInChildren<UILabel>().First(l => l.text == text).transform.parent.gameObject, "OnClick", null);
 	}
 
 	static int Count(Dictionary<string, object> p, params string[] codes)
@@ -175,5 +200,77 @@ public class EventTests
 		Assert.Null(GameObject.Find(W + "Detail/Grid/a00/Get"));
 		Assert.Equal(60, (int)p["gem"]);
 		Assert.Equal(-1, ((Dictionary<string, object>)((Dictionary<string, object>)p["welfares"])["4108"])["status"]);
+	}
+
+	[Fact]
+	public void ALanternFromTheBagAsksARiddleWhoseRightAnswerIsRewarded()
+	{
+		Dictionary<string, object> p = LightLantern("ev-lantern");
+		Answer("A piano");
+		Assert.Equal("What has keys but opens no locks?", Text(Lantern + "Question"));
+		Assert.True(Game.RunUntil(() => Tip.Contains(string.Format(COCLocalization.L.ITEM_Lantern_AnswerOKScore, 10))));
+		Assert.Equal(0, Count(p, "2040005"));
+		Assert.Equal(1, Count(p, "1010001"));
+		Assert.Equal(1, XCItemDataManager.Instance.GetItemCount("1010001"));
+		Assert.Equal(10, System.Convert.ToInt32(p["event_score"]));
+		Assert.True(Game.RunUntil(() => GameObject.Find(Lantern + "Question") == null));
+	}
+
+	[Fact]
+	public void AWrongAnswerSpendsTheLanternForNothing()
+	{
+		Dictionary<string, object> p = LightLantern("ev-lantern-wrong");
+		Answer("A door");
+		Assert.True(Game.RunUntil(() => Tip.Contains(COCLocalization.L.ITEM_Lantern_AnswerWrong)));
+		Assert.Equal(0, Count(p, "2040005", "1010001"));
+		Assert.False(p.ContainsKey("riddle"));
+	}
+
+	[Fact]
+	public void AnEmptyFillInAnswerIsNotSent()
+	{
+		Dictionary<string, object> p = LightLantern("ev-lantern-fill", "1");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Lantern + "Fill/Submit") != null));
+		Assert.Equal("What gets wetter the more it dries?", Text(Lantern + "Question"));
+		Click(Lantern + "Fill/Submit");
+		Game.RunUntil(() => false, 0.3f);
+		Assert.NotNull(GameObject.Find(Lantern + "Fill/Submit"));
+		Assert.Equal("2", p["riddle"]);
+		Type(Lantern + "Fill/Input", "Towel");
+		Click(Lantern + "Fill/Submit");
+		Assert.True(Game.RunUntil(() => System.Convert.ToInt32(p.GetValueOrDefault("event_score", 0)) == 10));
+	}
+
+	[Fact]
+	public void ALanternIsKeptWhileThereIsNoRiddleLeft()
+	{
+		Dictionary<string, object> p = LightLantern("ev-lantern-none", "1", "2");
+		Assert.True(Game.RunUntil(() => Tip.Contains(COCLocalization.L.IET_LanternOpenFail)));
+		Assert.Equal(1, Count(p, "2040005"));
+		Assert.Null(GameObject.Find(Lantern + "Question"));
+	}
+
+	[Fact]
+	public void TheLotteryMachineOfTheFriendListSendsOnlyWithinItsLimits()
+	{
+		const string M = "UIRoot/Pop/Friend/LotteryMachine/";
+		Enter("ev-lottery");
+		Click("UIRoot/BuildUI/Friends", "UIRoot/Pop/Friend/Lottery");
+		Assert.True(Game.RunUntil(() => GameObject.Find(M + "Content/Grid")?.transform.childCount == 30));
+		Click(M + "Content/Grid/LotteryCard(Clone)");
+		Assert.Equal(30, GameObject.Find(M + "Detail/Grid").transform.childCount);
+		Assert.Null(GameObject.Find(M + "Content"));
+		COCLocalization.L.SetLanguage("CN"); // the lottery's texts are only in the Chinese table
+		try { Click(M + "Back", M + "Content/Send"); }
+		finally { COCLocalization.L.SetLanguage("EN"); }
+		Assert.Equal("红包个数(1-20)", Text(M + "Send/NumTips"));
+		Assert.Equal("总钻石数(10-1000)", Text(M + "Send/GemsTips"));
+		BoxCollider sendNow = GameObject.Find(M + "Send/SendNow").GetComponent<BoxCollider>();
+		Type(M + "Send/Num", "5\n");
+		Assert.False(sendNow.enabled);
+		Type(M + "Send/Gems", "5\n");
+		Assert.False(sendNow.enabled);
+		Type(M + "Send/Gems", "0\n");
+		Assert.True(sendNow.enabled);
 	}
 }

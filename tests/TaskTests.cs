@@ -136,4 +136,130 @@ public class TaskTests
 		Game.Click("/_Global/UI/Dialog/OK");
 		Assert.True(Game.RunUntil(() => Game.InScene("Login") && Game.LoggedIn));
 	}
+
+	const string Activity = "UIRoot/Pop/DailyTaskUI/Task/Grid/DailyTaskCard/";
+
+	// the server runs activity 5001 for an hour (a gem chest at 10 points, two gold chests at 50; rank 1-10 wins 30 gems and 20 event points), the player has the given score in it and plays in its panel
+	static void OpenActivities(string device, int score, System.Action<Dictionary<string, object>> play, string sales = null)
+	{
+		long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		Game.Server.Configure("activities", "[{\"id\":5001,\"end_time\":" + (now + 3600) + ",\"chests\":[{\"score\":10,\"num\":1,\"gem\":5},{\"score\":50,\"num\":2,\"gold\":100}],"
+			+ "\"rewards\":[{\"start\":1,\"end\":10,\"gem\":30,\"event_score\":20}]}]");
+		Game.Server.Configure("sales", sales?.Replace("NOW", now.ToString()).Replace("END", (now + 3600).ToString()));
+		try
+		{
+			Dictionary<string, object> p = Enter(device, 0, q => q["activities"] = new Dictionary<string, object> { { "5001", new Dictionary<string, object> { { "score", score } } } });
+			Game.Click("UIRoot/BuildUI/Stretch");
+			Game.Click("UIRoot/BuildUI/Extend/DailyTask");
+			Assert.True(Game.RunUntil(() => GameObject.Find(Activity + "GetRank") != null));
+			play(p);
+		}
+		finally
+		{
+			Game.Server.Configure("activities", null);
+			Game.Server.Configure("sales", null);
+		}
+	}
+
+	static Dictionary<string, object> Progress(Dictionary<string, object> p)
+	{
+		return (Dictionary<string, object>)((Dictionary<string, object>)p["activities"])["5001"];
+	}
+
+	[Fact]
+	public void TheActivitiesShowTheServersScoreAndAReachedChestIsOpened()
+	{
+		OpenActivities("task-activity", 20, p =>
+		{
+			Assert.Equal("20", Text(Activity + "Score"));
+			Assert.Equal("1", Text(Activity + "Rank"));
+			Assert.Equal("50", Text(Activity + "Chests/2/Score"));
+			Assert.Equal("X1", Text(Activity + "GetTask/Num"));
+			Game.Click(Activity + "GetTask");
+			Assert.True(Game.RunUntil(() => XCPlayerManager.instance.Player.GetGem() == 505));
+			Assert.Equal("X0", Text(Activity + "GetTask/Num"));
+			Assert.Equal(1, System.Convert.ToInt32(Progress(p)["get_score"]));
+			Assert.Equal(505, System.Convert.ToInt32(p["gem"]));
+		});
+	}
+
+	[Fact]
+	public void TheRankRewardIsClaimedOnceAndMailed()
+	{
+		OpenActivities("task-rank", 20, p =>
+		{
+			Assert.Equal("30", Text(Activity + "RankReward/Gem"));
+			Game.Click(Activity + "GetRank");
+			Assert.True(Game.RunUntil(() => Text(Activity + "GetRank/Label") == COCLocalization.L.TK_AleadyGetReward));
+			Assert.False(GameObject.Find(Activity + "GetRank").GetComponent<BoxCollider>().enabled);
+			Assert.Equal(1, System.Convert.ToInt32(Progress(p)["rank_taken"]));
+			Dictionary<string, object> mail = (Dictionary<string, object>)((List<object>)p["mails"]).Single();
+			Assert.Equal(new[] { 30, 20 }, ((List<object>)mail["attach"]).Select(a => System.Convert.ToInt32(((Dictionary<string, object>)a)["num"])));
+		});
+	}
+
+	[Fact]
+	public void TheGoButtonOfACurrentSaleLeadsToTheArmy()
+	{
+		OpenActivities("task-sale", 0, p =>
+		{
+			const string Sale = "UIRoot/Pop/DailyTaskUI/Task/Grid/DailyEventCard/Context/DailyEventSubCard(Clone)/";
+			Assert.Equal(COCLocalization.L.DAILY_ArmyUpDiscountTitle, Text(Sale + "Title"));
+			Game.Click(Sale + "Go");
+			Assert.True(Game.RunUntil(() => GameObject.Find("UIRoot/Pop/ArmyUIRoot") != null && GameObject.Find("UIRoot/Pop/DailyTaskUI") == null));
+		}, "[{\"type\":4,\"tar\":" + (int)EFObjectID.BID_Barracks + ",\"vt\":1,\"val\":50,\"start\":NOW,\"end\":END}]");
+	}
+
+	[Fact]
+	public void AChestOrRankRewardNotYetReachedIsRefused()
+	{
+		OpenActivities("task-early", 5, p =>
+		{
+			Assert.Equal(COCLocalization.L.TK_NotEnoughRank, Text(Activity + "GetRank/Label"));
+			Assert.False(GameObject.Find(Activity + "GetTask").GetComponent<BoxCollider>().enabled);
+			Game.Click(Activity + "GetTask");
+			Assert.True(Game.RunUntil(() => EFGlobal.instance.popupTips.GetComponent<UILabel>().text.Contains(COCLocalization.L.DAILY_GetRewardFail)));
+			Game.Click(Activity + "GetRank");
+			Assert.True(Game.RunUntil(() => EFGlobal.instance.popupTips.GetComponent<UILabel>().text.Contains(COCLocalization.L.DAILY_GetRankRewardFailureTips)));
+			Assert.Equal(0, System.Convert.ToInt32(Progress(p)["get_score"]));
+			Assert.False(Progress(p).ContainsKey("rank_taken"));
+			Assert.Equal(500, System.Convert.ToInt32(p["gem"]));
+		});
+	}
+
+	// a new player closes the attack log that greets them in the base; the day's login reward card follows
+	static Dictionary<string, object> DailyCard(string device)
+	{
+		Dictionary<string, object> p = Enter(device, 0);
+		Assert.True(Game.RunUntil(() => BrareVioManager.instance.FastLogUI.activeSelf));
+		Game.Click("UIRoot/FastLogUI/Close");
+		Assert.True(Game.RunUntil(() => GameObject.Find("UIRoot/Pop/DailyGiftUI/Day1/Accept") != null));
+		return p;
+	}
+
+	[Fact]
+	public void ANewPlayerAcceptsTheFirstDaysLoginReward()
+	{
+		Dictionary<string, object> p = DailyCard("task-daily");
+		int gold = XCPlayerManager.instance.Player.GetGold();
+		Assert.Null(GameObject.Find("UIRoot/Pop/DailyGiftUI/Day2/Accept"));
+		Assert.Equal(string.Format(COCLocalization.L.DAILY_Days, 1), Text("UIRoot/Pop/DailyGiftUI/Day1/Days"));
+		Game.Click("UIRoot/Pop/DailyGiftUI/Day1/Accept");
+		Assert.True(Game.RunUntil(() => XCPlayerManager.instance.Player.GetGold() == gold + 1000));
+		Assert.Null(GameObject.Find("UIRoot/Pop/DailyGiftUI"));
+		Assert.Equal(1, System.Convert.ToInt32(((Dictionary<string, object>)p["daily"])["day"]));
+		Assert.Equal(gold + 1000, System.Convert.ToInt32(p["gold"]));
+	}
+
+	[Fact]
+	public void TheLoginRewardIsRefusedWhenTodaysWasTakenAlready()
+	{
+		Dictionary<string, object> p = DailyCard("task-daily-twice");
+		int gold = System.Convert.ToInt32(p["gold"]);
+		Game.Server.Change(XCPlayerManager.instance.Player.GUID, q => q["daily"] = new Dictionary<string, object> { { "day", 1 }, { "time", System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() } });
+		Game.Click("UIRoot/Pop/DailyGiftUI/Day1/Accept");
+		Assert.True(Game.RunUntil(() => GameObject.Find("UIRoot/Pop/DailyGiftUI") == null));
+		Assert.Contains(COCLocalization.L.DAILY_GetRewardFail, EFGlobal.instance.popupTips.GetComponent<UILabel>().text);
+		Assert.Equal(gold, System.Convert.ToInt32(p["gold"]));
+	}
 }

@@ -90,6 +90,10 @@ public class EvtInvUseItem : WWWMessage
         {
             EFGlobal.instance.popupTips.PushTip(COCLocalization.L.ITEM_BoxGetItemConfigNotExit, Color.red);
         }
+        else if (code == -5)
+        {
+            EFGlobal.instance.popupTips.PushTip(COCLocalization.L.IET_LanternOpenFail, Color.red);
+        }
         else if (code == -6)
         {
             EFGlobal.instance.popupTips.PushTip(COCLocalization.L.ITEM_BoxGetBagFull, Color.red);
@@ -159,6 +163,14 @@ public class EvtInvUseItem : WWWMessage
                 EFBuilding building = EFCamera.instance.buildSceneManager.GetObjectFromID(mTarget) as EFBuilding;
                 if (building != null)
                     building.SetUpgradeEndTime(GetInteger("update_end_time"));
+                break;
+            case ToWhat.Lantern:
+                ArrayList answers = RecvData["answers"] as ArrayList;
+                LanternUI lantern = BrareVioManager.instance.buildUI.lanternPart;
+                if (answers != null)
+                    lantern.Init(GetInteger("id"), GetString("question"), (string[])answers.ToArray(typeof(string)));
+                else
+                    lantern.Init(GetInteger("id"), GetString("question"), GetString("answers"));
                 break;
         }
     }

@@ -19,17 +19,14 @@ namespace GameServer
 			On("event.getWelfareReward", (q, p) => Config("welfares", q) is J w && I(Progress(p, "welfares", w), "status") >= 0 && Tier(p, "welfares", w, "tiers") is J t
 				? Ok("get_score", Progress(p, "welfares", w)["get_score"] = I(t, "score"), "data", Gains(p, t)) : Err(NotFound));
 			On("event.getActivities", (q, p) => Ok("data", Configs("activities").Select(a => (object)new J(Progress(p, "activities", a)) { ["id"] = a["id"],
-				["end_time"] = L(a, "end_time") - Now, ["rank"] = ActivityRank(p, a), ["rank_status"] = I(Progress(p, "activities", a), "rank_taken"),
-				["rewards"] = RankReward(p, a), ["chest"] = Get(a, "chest") }).ToList()));
+				["end_time"] = L(a, "end_time"), ["rank"] = ActivityRank(p, a), ["rank_status"] = I(Progress(p, "activities", a), "rank_taken"), ["rewards"] = RankReward(p, a),
+				["chest"] = new J { ["scores"] = Each(a, "chests").Select(c => c["score"]).ToList(), ["nums"] = Each(a, "chests").Select(c => c["num"]).ToList() } }).ToList()));
 			On("event.getActivityRange", ActivityRange);
 			On("event.getActivityConfig", (q, p) => Config("activities", q) is J a ? Ok("id", a["id"], "data", List(a, "rewards")) : Err(NotFound));
-			On("event.getLeadboardReward", (q, p) => Config("activities", q) is J a && L(a, "end_time") <= Now && I(Progress(p, "activities", a), "rank_taken") == 0 && RankReward(p, a) is J t
-				? Ok("id", a["id"], "rank_taken", Progress(p, "activities", a)["rank_taken"] = 1, "data", Gains(p, t)) : Err(NotFound));
-			On("event.getScoreReward", (q, p) => Config("activities", q) is J a && Tier(p, "activities", a, "chests") is J t
-				? Ok("id", a["id"], "get_score", Progress(p, "activities", a)["get_score"] = I(t, "score"), "data", Gains(p, t),
-					"left", Each(a, "chests").Count(c => I(c, "score") > I(t, "score") && I(c, "score") <= I(Progress(p, "activities", a), "score"))) : Err(NotFound));
-			On("event.getLoginReward", (q, p) => Ok("day", I(Sub(p, "daily"), "day"), "time", L(Sub(p, "daily"), "time"),
-				"interval", L(Sub(p, "daily"), "time") / 86400 == Now / 86400 ? (Now / 86400 + 1) * 86400 - Now : 0));
+			On("event.getLeadboardReward", LeadboardReward);
+			On("event.getScoreReward", ScoreReward);
+			On("event.getLoginReward", (q, p) => Ok("day", LoginDay(p) > 0 ? LoginDay(p) : I(Sub(p, "daily"), "day"), "time", L(Sub(p, "daily"), "time"),
+				"interval", LoginDay(p) > 0 ? 0 : (Now / 86400 + 1) * 86400 - Now));
 			On("event.receiveLoginReward", ReceiveLoginReward);
 			On("event.getUnionReward", (q, p) => Ok("reward", Get(Cfg("union_reward") as J, "reward") ?? new A(), "reward_10", Get(Cfg("union_reward") as J, "reward_10") ?? new A(),
 				"player_count", Players.Count(t => UnionOf(t) != null)));
@@ -110,18 +107,46 @@ namespace GameServer
 				["score"] = I(Progress(t, "activities", a), "score"), ["name"] = S(UnionOf(t), "name") }).ToList());
 		}
 
-		// one reward a day, "daily"[day - 1]; the days count on while the player comes back the next day
-		J ReceiveLoginReward(J q, J p)
+		// while the event runs, once, when the score has reached the first chest: the rank's reward ("rewards" row) is mailed
+		J LeadboardReward(J q, J p)
+		{
+			J a = Config("activities", q), pr = a == null ? null : Progress(p, "activities", a), t = a == null ? null : RankReward(p, a);
+			if (t == null || L(a, "end_time") <= Now || I(pr, "rank_taken") != 0 || I(pr, "score") < I(Each(a, "chests").FirstOrDefault(), "score"))
+				return Err(NotFound);
+			pr["rank_taken"] = 1;
+			Mail(p, 2, S(a, "id"), t);
+			return Ok("id", a["id"]);
+		}
+
+		// one chest a claim while the event runs: "chests" [{score, num, the reward of each chest}]; get_score counts the chests opened
+		J ScoreReward(J q, J p)
+		{
+			J a = Config("activities", q), pr = a == null ? null : Progress(p, "activities", a);
+			J[] chests = Each(a, "chests").Where(c => I(c, "score") <= I(pr, "score")).SelectMany(c => Enumerable.Repeat(c, I(c, "num"))).ToArray();
+			int opened = I(pr, "get_score");
+			if (a == null || L(a, "end_time") <= Now || opened >= chests.Length)
+				return Err(NotFound);
+			pr["get_score"] = opened + 1;
+			return Ok("id", a["id"], "data", Gains(p, chests[opened]), "left", chests.Length - opened - 1);
+		}
+
+		// the day whose reward is due today, "daily"[day - 1] (0: taken today); the days count on while the player comes back the next day
+		int LoginDay(J p)
 		{
 			J daily = Sub(p, "daily");
-			A rewards = Cfg("daily") as A ?? new A();
+			int days = (Cfg("daily") as A ?? new A()).Count;
 			long last = L(daily, "time") / 86400, today = Now / 86400;
-			if (last == today || rewards.Count == 0)
+			return last == today || days == 0 ? 0 : last == today - 1 ? I(daily, "day") % days + 1 : 1;
+		}
+
+		J ReceiveLoginReward(J q, J p)
+		{
+			int day = LoginDay(p);
+			if (day == 0)
 				return Err(NotFound);
-			int day = last == today - 1 ? I(daily, "day") % rewards.Count + 1 : 1;
-			daily["day"] = day;
-			daily["time"] = Now;
-			J reward = (J)rewards[day - 1], r = Ok("day", day, "gold", I(reward, "gold"), "oil", I(reward, "oil"), "gem", I(reward, "gem"));
+			Sub(p, "daily")["day"] = day;
+			Sub(p, "daily")["time"] = Now;
+			J reward = (J)((A)Cfg("daily"))[day - 1], r = Ok("day", day, "gold", I(reward, "gold"), "oil", I(reward, "oil"), "gem", I(reward, "gem"));
 			J totals = new J();
 			Reward(p, reward, totals);
 			r["items"] = totals["items"];
@@ -148,16 +173,18 @@ namespace GameServer
 			return r;
 		}
 
-		// "riddles": id -> {answer, event_score, items}; -1 answered before, -2 bag full, -3 wrong
+		// "riddles": id -> {question, answers (none: a fill-in riddle), answer, event_score, items}, one handed out by a lantern (item.useItem);
+		// -1 not the player's riddle, -2 bag full, -3 wrong (the lantern's riddle is spent)
 		J Answer(J q, J p)
 		{
 			J riddle = CfgJ("riddles", S(q, "id"));
-			if (riddle == null || List(p, "answered").Contains(S(q, "id")))
+			if (riddle == null || S(p, "riddle") != S(q, "id"))
 				return Err(-1);
-			if (S(riddle, "answer") != S(q, "answer"))
-				return Err(-3);
 			if (BagFree(p) < Each(riddle, "items").Count())
 				return Err(-2);
+			p.Remove("riddle");
+			if (!S(riddle, "answer").Equals(S(q, "answer").Trim(), StringComparison.OrdinalIgnoreCase))
+				return Err(-3);
 			List(p, "answered").Add(S(q, "id"));
 			J r = Ok();
 			Reward(p, riddle, r);

@@ -176,11 +176,20 @@ namespace GameServer
 			int n = gift == null ? 1 : Math.Max(1, I(q, "num")), today = I(Sub(p, "gifts_opened"), (Now / 86400).ToString());
 			if (item == null || I(item, "stack") < n || I(q, "type") == 2 && (build == null || speedup <= 0) || I(q, "type") == 9 && (hero == null || I(Cfg("item_recover") as J, S(item, "item_code")) <= 0) || n * (gift != null && gift.ContainsKey("loot") ? 1 : Each(gift, "items").Count()) > BagFree(p) + (I(item, "stack") == n ? 1 : 0))
 				return Err(NotFound);
+			string riddle = I(q, "type") == 13 ? (Cfg("riddles") as J ?? new J()).Keys.FirstOrDefault(k => !List(p, "answered").Contains(k)) : null;
+			if (I(q, "type") == 13 && riddle == null)
+				return Err(-5);
 			if (gift != null && today + n > CfgI("gift_max"))
 				return Err(-100);
 			J r = Ok("item", TakeItem(p, S(item, "item_guid"), n));
 			if (build != null)
 				r["update_end_time"] = build["update_end_time"] = Math.Max(Now, L(build, "update_end_time") - speedup);
+			if (riddle != null)
+			{
+				p["riddle"] = r["id"] = riddle;
+				r["question"] = CfgJ("riddles", riddle)["question"];
+				r["answers"] = Get(CfgJ("riddles", riddle), "answers");
+			}
 			if (hero != null)
 				r["recover_start_time"] = hero["recover_start_time"] = L(hero, "recover_start_time") - I(Cfg("item_recover") as J, S(item, "item_code"));
 			for (int i = 0; i < n; i++)

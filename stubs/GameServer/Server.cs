@@ -37,7 +37,7 @@ namespace GameServer
 			{ "speedup_gem", 20 }, { "speedup_time", 7200 }, { "shield_after_attack", 43200 }, { "attack_time", 180 },
 			{ "sp_energy", 10 }, { "sp_interval", 1800 }, { "sp_energy_gem", 10 }, { "fa_energy", 5 }, { "fa_energy_gem", 10 }, { "challenge_times", 5 },
 			{ "union_max", 50 }, { "union_join_wait", 3600 }, { "union_level_star", 1000 }, { "union_max_level", 10 }, { "task_change_gem", 10 },
-			{ "task_buy_gem", 50 }, { "task_buy_star", 100 }, { "task_buy_gold", 10000 }, { "task_star", 10 }, { "union_task_ids", new A { 1048832, 1049088, 2097408, 3145984 } }, { "city_life", 100 },
+			{ "task_buy_gem", 50 }, { "task_buy_star", 100 }, { "task_buy_gold", 10000 }, { "task_star", 10 }, { "union_shop", new J { { "6054", new J { { "contribute", 50 }, { "unlock", 100 }, { "num", 5 }, { "items", new A { new J { { "item_code", "3020001" } } } } } } } }, { "union_task_ids", new A { 1048832, 1049088, 2097408, 3145984 } }, { "city_life", 100 },
 			{ "city_maps", new J { { "0", 5 } } }, { "cw_war", new A { 43200, 86400 } }, { "cw2_cities", 5 }, { "cw2_war", new A { 43200, 86400 } }, { "cw2_hp", 10000 }, { "cw2_hp_sec", 1 }, { "cw2_hp_gem", 100 },
 			{ "shop", new J { { "2001", new J { { "gem", 100 } } }, { "2002", new J { { "gem", 150 } } }, { "2003", new J { { "gem", 250 } } },
 				{ "6001", new J { { "gem", 20 }, { "items", new A { new J { { "item_code", "4010001" } } } } } },
@@ -45,9 +45,12 @@ namespace GameServer
 				{ "9501", new J { { "medal", 30 }, { "items", new A { new J { { "item_code", "2010001" } } } } } } } },
 			{ "packages", new J { { "310", new J { { "gem", 60 } } }, { "311", new J { { "gem", 320 } } }, { "312", new J { { "gem", 750 } } } } },
 			{ "online", new A { new J { { "time", 300 }, { "gem", 2 } }, new J { { "time", 900 }, { "gem", 5 } }, new J { { "time", 1800 }, { "gem", 10 } }, new J { { "time", 3600 }, { "gem", 20 } } } },
-			{ "daily", new A { new J { { "gold", 1000 }, { "oil", 1000 } }, new J { { "gold", 2000 }, { "oil", 2000 } }, new J { { "gem", 10 } } } },
+			{ "daily", new A { new J { { "gold", 1000 }, { "oil", 1000 } }, new J { { "gold", 2000 }, { "oil", 2000 } }, new J { { "gem", 10 } }, new J { { "gold", 5000 }, { "oil", 5000 } },
+				new J { { "items", new A { new J { { "item_code", "1010001" } } } } }, new J { { "gold", 10000 }, { "oil", 10000 } }, new J { { "gem", 20 }, { "items", new A { new J { { "item_code", "4010001" } } } } } } },
 			{ "missions", new J { { "1", new J { { "gold", 500 }, { "oil", 500 }, { "gem", 5 } } }, { "2", new J { { "gold", 1000 }, { "oil", 1000 }, { "gem", 10 } } },
 				{ "3", new J { { "oil", 300 }, { "gem", 2 }, { "items", new A { new J { { "item_code", "1010001" } } } } } } } },
+			{ "riddles", new J { { "1", new J { { "question", "What has keys but opens no locks?" }, { "answers", new A { "A door", "A piano", "A map", "A river" } }, { "answer", "2" }, { "event_score", 10 }, { "items", new A { new J { { "item_code", "1010001" } } } } } },
+				{ "2", new J { { "question", "What gets wetter the more it dries?" }, { "answer", "towel" }, { "event_score", 10 } } } } },
 		};
 
 		readonly Dictionary<string, Func<J, J, J>> m_Api = new Dictionary<string, Func<J, J, J>>();

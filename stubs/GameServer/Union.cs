@@ -18,7 +18,7 @@ namespace GameServer
 			On("union.unionOp", UnionOp);
 			On("union.updateUnionData", (q, p) => Job(p) < 3 ? Err(ErrTaskNoJob) : Set(UnionOf(p), q, "slogan", "restriction", "flag"));
 			On("union.updateMemberResponsibility", UpdateResponsibility);
-			On("union.exchangeRole", (q, p) => Member(UnionOf(p), Player(S(q, "change_uid"))) is J m && I(m, "role_grade") == 4 && Offline(Player(S(q, "change_uid"))) > 7 * 86400
+			On("union.exchangeRole", (q, p) => Member(UnionOf(p), Player(S(q, "change_uid"))) is J m && I(m, "role_grade") == Job(p) + 1 && Offline(Player(S(q, "change_uid"))) > 7 * 86400
 				? Ok("grade", Swap(Member(UnionOf(p), p), m)) : Err(NotFound));
 			On("union.updateSoldierVol", (q, p) => Castle(p) is J c ? Set(c, q, "cur_vol", "total_vol") : Err(NotFound));
 			On("union.sendSoldier", SendSoldier);

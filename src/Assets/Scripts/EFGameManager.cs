@@ -286,6 +286,8 @@ public class EFGameManager : MonoBehaviour
                 if (IsLoadDataComplete && NeedDailyAward && !NeedFastBattleLog && !NeedNews)
                 {
                     GetPreWelfares();
+                    if (GameSettingAssets.Instance.HasToggle(GameSettingAssets.ToggleConfig.TType.DailyGift))
+                        WorseAgent.PushMessage(new EvtDailyLoginReward());
 
                     NeedDailyAward = false;
                 }
@@ -585,6 +587,14 @@ public class EFGameManager : MonoBehaviour
             {
                 ((EvtGetWelfares)evt).getData();
             }
+            else if (evt is EvtDailyLoginReward)
+            {
+                ShowDailyCards(((EvtDailyLoginReward)evt).RecvReward);
+            }
+            else if (evt is EvtDailyReceiveReward)
+            {
+                OnDailyReceived(((EvtDailyReceiveReward)evt).RecvReward);
+            }
             else if (evt is EvtGetWelfareReward)
             {
                 ((EvtGetWelfareReward)evt).getData();
@@ -732,6 +742,52 @@ public class EFGameManager : MonoBehaviour
         EvtGetHeroPos eghp = new EvtGetHeroPos();
         eghp.setData();
         WorseAgent.PushMessage(eghp);
+    }
+
+    private void ShowDailyCards(EvtDailyLoginReward.Rewards reward)
+    {
+        if (reward.code != 0 || reward.interval > 0)
+            return;
+        UIGrid grid = CocUIUtility.CreateUI<UIGrid>("DailyGiftUI");
+        foreach (DailyConfig cfg in DailyAssets.Instance.dailyCfgs)
+        {
+            DailyCardUI card = CocUIUtility.CreateInstance(PrefabAssets.Instance.prefabDailyCard, grid.transform);
+            card.name = "Day" + cfg.day;
+            card.setDailyConfig(cfg);
+            if (card.initData(reward, reward.day, reward.day))
+                card.evtOnAcceptClick = OnDailyAccept;
+        }
+        grid.repositionNow = true;
+    }
+
+    private void OnDailyAccept(DailyCardUI card)
+    {
+        card.evtOnAcceptClick = null;
+        WorseAgent.PushMessage(new EvtDailyReceiveReward());
+    }
+
+    private void OnDailyReceived(EvtDailyReceiveReward.Rewards reward)
+    {
+        Destroy(TutWidgetReference.sInstance.m_RootPop.Find("DailyGiftUI").gameObject);
+        if (reward.code != 0)
+        {
+            PopupTips.Push(COCLocalization.L.DAILY_GetRewardFail, Color.red);
+            return;
+        }
+        MePlayerData player = XCPlayerManager.instance.Player;
+        player.InitGold(player.GetGold() + reward.gold);
+        player.InitFood(player.GetFood() + reward.oil);
+        player.InitGem(player.GetCheckGem() + reward.gem);
+        foreach (Item item in reward.items)
+            XCItemDataManager.Instance.setRecvItem(item);
+        if (reward.items.Count > 0)
+            EFGlobal.instance.popupItems.pushItems(reward.items, COCLocalization.L.DAILY_MailGet);
+        if (reward.gold > 0)
+            PopupTips.Push(string.Format(COCLocalization.L.DAILY_GetGold, reward.gold), Color.green);
+        if (reward.oil > 0)
+            PopupTips.Push(string.Format(COCLocalization.L.DAILY_GetFood, reward.oil), Color.green);
+        if (reward.gem > 0)
+            PopupTips.Push(string.Format(COCLocalization.L.DAILY_GetGem, reward.gem), Color.green);
     }
 
     private void GetPreWelfares()

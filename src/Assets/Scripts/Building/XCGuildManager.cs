@@ -58,6 +58,7 @@ public class XCGuildManager : MonoBehaviour
 			isLocked = false;
 			guildOperateCompleteDelegate = null;
 			EvtGetTopUnionsAwardsDetail.OnGameReset();
+			EmpireTaskExtraData.Clear();
 		}
 	}
 
