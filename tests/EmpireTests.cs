@@ -356,7 +356,7 @@ public class EmpireTests
 	public void TheLeaderInvitesARankedPlayer()
 	{
 		Enter("empire-invite-t", p => p["achieve_point"] = 99999);
-		Found("empire-invite", "Tiryns");
+		Found("empire-invite", "Tiryns", p => p["achieve_point"] = 99998);
 		Game.Click("UIRoot/BuildUI/Rank");
 		Assert.True(Game.RunUntil(() => Card("Details/Grid", "Tiryns") != null));
 		Game.Click(Ui + "Tabs/Rank/TopPlayer2");
