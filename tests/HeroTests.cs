@@ -95,6 +95,19 @@ public class HeroTests
 	}
 
 	[Fact]
+	public void WithoutAShrineTheHeroPanelSendsThePlayerToTheShopsArmyForOne()
+	{
+		Game.Start("hero-none");
+		Assert.True(Game.RunUntil(() => Game.InBase));
+		Game.Click("UIRoot/BuildUI/Heroes");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Panel + "Main/Message") != null));
+		Assert.Equal(COCLocalization.L.HM_TITLE, GameObject.Find(Panel + "Title").GetComponent<UILabel>().text);
+		Assert.Equal(COCLocalization.L.MSG_NeedShrine, GameObject.Find(Panel + "Main/Message/Label").GetComponent<UILabel>().text);
+		Game.Click(Panel + "Main/Message");
+		Assert.True(Game.RunUntil(() => GameObject.Find("UIRoot/Pop/ShopUIRoot/Items/Grid/BID_Barracks") != null));
+	}
+
+	[Fact]
 	public void AHeroGoesToAttackFromItsCardAndToDefenceAtARallyPointThePlayerPlaces()
 	{
 		NewPlayer("hero-assign", 1, 1, new[] { 601, 602 });
