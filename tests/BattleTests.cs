@@ -6,7 +6,7 @@ using J = System.Collections.Generic.Dictionary<string, object>;
 
 public class BattleTests
 {
-	const string Choose = "UIRoot/Pop/BattleChooseUI/", UI = "UIRoot/BattleUI/", Result = "UIRoot/Pop/ResultUIRoot/Result";
+	const string Choose = "UIRoot/Pop/BattleChooseUI/", UI = "UIRoot/BattleUI/", Result = "UIRoot/Pop/ResultUIRoot/Result", Reward = "UIRoot/Pop/ResultUIRoot/Reward/Content/";
 	// server troop ids: footman, tornado spell
 	const long Footman = 2, Tornado = 132;
 
@@ -181,6 +181,8 @@ public class BattleTests
 		Assert.Equal("X1", Card(0).m_Count.text);
 		Assert.Equal(2, Scene.aliveArmyCount);
 		Assert.True(Game.RunUntil(() => N(opponent, "attacked_until") > 0));
+		// the attack lasts as long as the server holds the defender
+		Assert.InRange(N(opponent, "attacked_until") - Now - EFGameManager.instance.GetBattleCountDownTime(), -2, 2);
 
 		EFBuilding center = Scene.townCenter;
 		Deploy(2, 1, center.gameObject);
@@ -198,7 +200,7 @@ public class BattleTests
 	public void EndingTheAttackShowsItsStarsAndLootAndTheDefenderLosesThem()
 	{
 		J opponent = Player("battle-end-d", 5000);
-		J me = Play("battle-end", 5000, Army(Footman, 20));
+		J me = Play("battle-end", 5000, p => { Army(Footman, 20)(p); p["league"] = 1L; });
 		Find();
 		Deploy(0, 20);
 		Assert.True(Game.RunUntil(() => Scene.star >= 2, 60));
@@ -207,6 +209,11 @@ public class BattleTests
 		Assert.Equal(COCLocalization.L.IRT_VICTORY, Text(Result + "/Text"));
 		Assert.True(Game.RunUntil(() => Text(Result + "/Normal/Gold") == loot.ToString()));
 		Assert.Equal(stars, GameObject.Find(Result).GetComponentsInChildren<UISprite>().Count(s => s.name.StartsWith("Star")));
+		// the league's reward: 20000 gold and half as much food, in full for three stars, half for two
+		Assert.True(Game.RunUntil(() => GameObject.Find(Reward + "Gold") != null));
+		Assert.Equal(stars == 3 ? "+20000" : "+10000", Text(Reward + "Gold"));
+		Assert.Equal(stars == 3 ? "+10000" : "+5000", Text(Reward + "Food"));
+		Assert.Equal(TournamentAssets.Instance.GetRankText(1), Text(Reward + "Rank"));
 
 		ReturnHome();
 		Assert.True(loot > 0);

@@ -235,6 +235,42 @@ public class EmpireTests
 	}
 
 	[Fact]
+	public void TheChallengeTabListsTheRankedPlayersWhoAreChallengedFromTheirCardAndLogged()
+	{
+		Dictionary<string, object> rival = Game.Server.PlayerOf("empire-challenge-d");
+		rival["achieve_point"] = 99990;
+		rival["nickname"] = "empire-challenge-d";
+		Enter("empire-challenge", p => p["achieve_point"] = 99991);
+		Game.Click("UIRoot/BuildUI/Rank");
+		Wait();
+		Game.Click(Ui + "Tabs/Rank/TopChallenge2");
+		Assert.Equal(COCLocalization.L.IET_TAB_EMPIRECHALLENGE, Text("Tabs/Rank/TopChallenge2/Label"));
+		Assert.True(Game.RunUntil(() => Card("Details/Grid", "empire-challenge-d") != null));
+		Assert.False(Card("Details/Grid", "empire-challenge").transform.Find("Challenge").gameObject.activeSelf);
+		UICamera.Notify(Card("Details/Grid", "empire-challenge-d").transform.Find("Challenge").gameObject, "OnClick", null);
+		Game.Click(Dialog + "OK");
+		Assert.True(Game.RunUntil(() => GameObject.Find("UIRoot/BattleUI/NormalAndSingle/End") != null && !EFGameManager.instance.isLock));
+		Assert.Equal(rival["uid"], XCPlayerManager.instance.Opponent.GUID);
+		Game.Click("UIRoot/BattleUI/NormalAndSingle/End");
+		Game.Click(Dialog + "OK");
+		Assert.True(Game.RunUntil(() =>
+		{
+			if (GameObject.Find("UIRoot/Pop/ResultUIRoot/ReturnHome") != null && CloudFadeUI.instance.animEndDelegate == null)
+				Game.Click("UIRoot/Pop/ResultUIRoot/ReturnHome");
+			return Game.InBase && BrareVioManager.instance.currentMode == GameMode.MODE_Build && !EFGameManager.instance.isLock;
+		}));
+
+		Game.Click("UIRoot/BuildUI/Rank");
+		Wait();
+		Game.Click(Ui + "Tabs/Rank/TopChallenge2");
+		Wait();
+		Game.Click(Ui + "Details/TopList/TopChallenge/Log");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Ui + "Details/Grid/ChallengeLogCard") != null));
+		Assert.Equal("empire-challenge", Text("Details/Grid/ChallengeLogCard/Attack/Name"));
+		Assert.Equal("empire-challenge-d", Text("Details/Grid/ChallengeLogCard/Defence/Name"));
+	}
+
+	[Fact]
 	public void EmpireTasksAreClaimedChangedAndBought()
 	{
 		Found("empire-task", "Argos");
@@ -303,7 +339,8 @@ public class EmpireTests
 		OpenEmpire();
 		Game.Click(Ui + "Tabs/Joined/EmpireShop");
 		Game.Click(Ui + "Shop/DonateGold");
-		Game.Click(Ui + "Shop/Donate/Donate1");
+		Type("Shop/Donate/Input", "5\n");
+		Game.Click(Ui + "Shop/Donate/Donate4");
 		Game.Click(Dialog + "OK");
 		Assert.True(Game.RunUntil(() => Text("Shop/MyDonate") == "50000"));
 		Assert.Equal(2000, Me.GetGold());

@@ -59,6 +59,24 @@ public class TaskTests
 	}
 
 	[Fact]
+	public void GoldCollectedUpToAnAchievementStepPopsTheAchievementUpWithItsStar()
+	{
+		Enter("task-popup", 1, q =>
+		{
+			q["gold"] = 100;
+			q["achievements"] = new Dictionary<string, object> { { "7", new Dictionary<string, object> { { "id", 7 }, { "compelete_lv", 0 }, { "value", 19999 } } } };
+		});
+		Assert.True(Game.RunUntil(() => GameObject.Find("InGameUI/CollectResource(Clone)") != null));
+		Game.Click("InGameUI/CollectResource(Clone)");
+		PopupAchievementUI popup = EFGlobal.instance.popupAchievement;
+		Assert.True(Game.RunUntil(() => popup.gameObject.activeSelf && !popup.m_Stars[0].gameObject.activeSelf));
+		Assert.Equal(AchievementPreData.GetData(7).Name, popup.m_Title.text);
+		Assert.True(Game.RunUntil(() => popup.m_Stars[0].gameObject.activeSelf && popup.m_Stars[0].alpha == 1f));
+		Assert.False(popup.m_Stars[1].gameObject.activeSelf);
+		Assert.True(Game.RunUntil(() => !popup.gameObject.activeSelf));
+	}
+
+	[Fact]
 	public void TheTaskListPutsClaimableTasksFirstAndClaimsFromItsCard()
 	{
 		Dictionary<string, object> p = Enter("task-list", 0, q => { q["finish"] = "1"; q["oil"] = 200; q["missions"] = new Dictionary<string, object> { { "3", 5 } }; });
