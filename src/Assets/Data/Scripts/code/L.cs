@@ -1198,11 +1198,11 @@ namespace COCLocalization
 			IET_DISMISS_MSG= @"This action can not be undone !";		
 			IET_DLG_LEVELUP= @"Use {0} stars to level up your empire?";		
 			IET_DLG_LEVELUP_NEEDSTAR= @"Still need {0} stars";		
-			IET_DonateConfirmTips= @"Donate {0} million  resource to Empire?";		
+			IET_DonateConfirmTips= @"Donate {0}0 thousand resources to Empire?";		
 			IET_DonateDesp= @"Donated resources will be given the corresponding contribution";		
 			IET_DonateFood= @"Donate Food";		
 			IET_DonateGold= @"Donate Gold";		
-			IET_DonateNum= @"Donate {0} million";		
+			IET_DonateNum= @"Donate {0}0 thousand";		
 			IET_DonateResourceError= @"Resource donation failed";		
 			IET_EDIT= @"Edit";		
 			IET_EDIT_BANNER= @"Badge:";		
@@ -1273,7 +1273,7 @@ namespace COCLocalization
 			IET_LeftEmpireResource= @"Remaining resources";		
 			IET_LeftEmpireShopNumber= @"Left:{0}";		
 			IET_LeftMedal= @"Left Empire Honor:";		
-			IET_LeftNum= @"Left:{0}M";		
+			IET_LeftNum= @"Left:{0}0K";		
 			IET_LeftResource= @"Left Empire Resource:";		
 			IET_LeftTimeDay= @"Offline {0} days";		
 			IET_LeftTimeHour= @"Offline {0} hours";		
