@@ -126,6 +126,26 @@ public class ChatTests
 	}
 
 	[Fact]
+	public void APlayerNamedInTheSessionSpeaksUnderTheNameAndFace()
+	{
+		Game.Start("chat-named");
+		Assert.True(Game.RunUntil(() => Game.InBase && GameObject.Find("UIRoot/Pop/InputNameRoot") != null && XCSocketMessageCenter.instance.mStatus == XCSocketMessageCenter.SK_STATUS.normal));
+		GameObject.Find("UIRoot/Pop/InputNameRoot/Name").GetComponent<UIInput>().text = "Lion";
+		Game.Click("UIRoot/Pop/InputNameRoot/ChangeName");
+		Game.Click(Dialog + "OK");
+		Assert.True(Game.RunUntil(() => "Lion".Equals(Game.Server.PlayerOf("chat-named")["nickname"])));
+		Game.Click("UIRoot/ChatUI/Show");
+		Say("Global", "named");
+		Tap("Global", "Lion");
+		Found();
+		Say("Union", "my empire");
+		MsgBase card = null;
+		Assert.True(Game.RunUntil(() => (card = Cards("Union", 1).Last()).m_Message.text == "my empire"));
+		Assert.Equal("Lion", card.m_PlayerName.text);
+		Assert.Equal("HeadPic001", card.m_Avatar.spriteName);
+	}
+
+	[Fact]
 	public void TextsOfTheForceAndTheEmpireReachTheirChannels()
 	{
 		Enter("chat-force", p => p["power"] = 3L);

@@ -115,6 +115,8 @@ namespace GameServer
 			string text = arg is byte[] ? Encoding.UTF8.GetString((byte[])arg) : arg as string;
 			J m = string.IsNullOrEmpty(text) ? new J() : (J)Plain(JsonDocument.Parse(text).RootElement);
 			J p = Player(s.Uid);
+			if (p != null)
+				s.Name = S(p, "nickname");
 			switch (op)
 			{
 				case OperationCode.OP_JOIN:
@@ -228,7 +230,7 @@ namespace GameServer
 		// a message of the session's player: the fields of GeneralMessage, then pairs
 		J Said(ChatSession s, J p, string type, params object[] pairs)
 		{
-			J m = Typed(type, "a_type", 0, "b_sendTime", Now, "c0_player_id", s.Uid, "c1_player_name", s.Name, "c2_player_rank", Job(p), "d_message_id", NewId(), "z_player_exp", I(p, "exp"));
+			J m = Typed(type, "a_type", HeadOf(p) << 16, "b_sendTime", Now, "c0_player_id", s.Uid, "c1_player_name", s.Name, "c2_player_rank", Job(p), "d_message_id", NewId(), "z_player_exp", I(p, "exp"));
 			for (int i = 0; i + 1 < pairs.Length; i += 2)
 				m[(string)pairs[i]] = pairs[i + 1];
 			return m;
