@@ -63,14 +63,14 @@ public class ReplayTests
 		return outcome;
 	}
 
-	// the player finds the player device-d (of the same points) and takes two stars
-	static int[] Attack(string device, int points)
+	// the player finds the player device-d (of the same points) and takes two stars (or the stars given)
+	static int[] Attack(string device, int points, int stars = 2)
 	{
 		Game.Server.PlayerOf(device + "-d")["achieve_point"] = (long)points;
 		Play(device, p => { Army(p)["achieve_point"] = (long)points; p["gold"] = 100L; });
 		Game.Click("UIRoot/BuildUI/Battle");
 		Game.Click("UIRoot/Pop/BattleChooseUI/Multi/Grid/Find");
-		return Fight(2);
+		return Fight(stars);
 	}
 
 	static void OpenLog(string tab)
@@ -117,6 +117,20 @@ public class ReplayTests
 		Assert.Equal(battle.Take(2), Replay());
 		Game.Click("UIRoot/ReplayUI/End/Home");
 		Assert.True(Game.RunUntil(() => Home));
+	}
+
+	[Fact]
+	public void DefencesAfterTheFirstReadJoinTheDefendersLog()
+	{
+		Attack("replay-more", 2700, 0);
+		Play("replay-more-d");
+		OpenLog("0-BattleLogD");
+		Attack("replay-more", 2700, 0);
+		Attack("replay-more", 2700, 0);
+		Play("replay-more-d");
+		OpenLog("0-BattleLogD");
+		Transform grid = GameObject.Find(Log + "BattleLogClip/Grid").transform;
+		Assert.True(Game.RunUntil(() => grid.childCount == 3));
 	}
 
 	[Fact]

@@ -291,13 +291,13 @@ namespace GameServer
 			return r;
 		}
 
-		// type: 0 defences, 1 attacks; ids: the battles wanted (all of the type when empty): battle id -> the other side and the result
+		// type: 0 defences, 1 attacks; ids: the battles the client holds in full already, left out: battle id -> the other side and the result
 		J GetResult(J q, J p)
 		{
 			string side = I(q, "type") == 0 ? "def" : "atk", other = side == "def" ? "atk" : "def";
 			A ids = Get(q, "ids") as A ?? new A();
 			J r = Ok();
-			foreach (J b in Root("battles").Values.Cast<J>().Where(b => S(b, side) == S(p, "uid") && b.ContainsKey("end") && (ids.Count == 0 || ids.Contains(S(b, "id")))))
+			foreach (J b in Root("battles").Values.Cast<J>().Where(b => S(b, side) == S(p, "uid") && b.ContainsKey("end") && !ids.Contains(S(b, "id"))))
 			{
 				J e = Side(Player(S(b, other)));
 				e["data"] = S(b, "result");
