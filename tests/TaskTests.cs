@@ -45,7 +45,7 @@ public class TaskTests
 	public void AReachedAchievementStepIsClaimedFromItsCardAndTheServerKeepsIt()
 	{
 		Dictionary<string, object> p = Enter("task-achieve", 0, q => q["achievements"] = new Dictionary<string, object> { { "1", new Dictionary<string, object> { { "id", 1 }, { "compelete_lv", 0 }, { "value", 7 } } } });
-		int exp = XCPlayerManager.instance.Player.GetExp();
+		int exp = XCPlayerManager.instance.Player.GetExp(), gem = XCPlayerManager.instance.Player.GetGem();
 		Game.Click("UIRoot/BuildUI/Stretch");
 		Game.Click("UIRoot/BuildUI/Extend/Achievement");
 		const string Card = "UIRoot/Pop/EmpireAndRankUIRoot/BattleLogClip/Grid/A0/";
@@ -56,6 +56,8 @@ public class TaskTests
 		Assert.Equal("7/50", Text(Card + "Progress/Label"));
 		Assert.Equal(exp + 10, XCPlayerManager.instance.Player.GetExp());
 		Assert.True(Game.RunUntil(() => System.Convert.ToInt32(((Dictionary<string, object>)((Dictionary<string, object>)p["achievements"])["1"])["compelete_lv"]) == 1));
+		Assert.Equal(gem + 1, System.Convert.ToInt32(p["gem"]));
+		Assert.True(Game.RunUntil(() => XCPlayerManager.instance.Player.GetGem() == gem + 1));
 	}
 
 	[Fact]

@@ -206,8 +206,14 @@ namespace GameServer
 			J r = Ok();
 			if (!PutBuilds(p, Get(q, "build_list") as A, Get(q, "build_ids") as A))
 				return Err(NotFound);
+			// each achievement step claimed since the last one kept credits its gems ("achievement_gem": id -> gems of the steps)
 			foreach (J m in Each(q, "mission_list"))
+			{
+				A gems = Get(Cfg("achievement_gem") as J, S(m, "id")) as A ?? new A();
+				for (int step = I(Get(Sub(p, "achievements"), S(m, "id")) as J, "compelete_lv"); step < Math.Min(I(m, "compelete_lv"), gems.Count); step++)
+					Add(p, "gem", Convert.ToInt32(gems[step]));
 				Sub(p, "achievements")[S(m, "id")] = m;
+			}
 			if (q.ContainsKey("timestamp"))
 				p["shield_end_time"] = L(q, "timestamp");
 			foreach (string k in sClientVars)
