@@ -157,6 +157,12 @@ public class FriendTests
 		Assert.Equal(350, XCPlayerManager.instance.Player.GetGem());
 		Assert.Equal("350", Text("UIRoot/Pop/SendGiftUI/Gem"));
 		Assert.Equal(me["uid"], ((Dictionary<string, object>)((List<object>)bob["mails"]).Single())["send_id"]);
+
+		OpenInbox("fr-gift-bob", true, null);
+		Assert.Equal("x1", Text(Card + "/Items/SystemGiftBlock/Count"));
+		Game.Click(Card + "/Accept");
+		Assert.True(Game.RunUntil(() => ((List<object>)bob["mails"]).Count == 0));
+		Assert.InRange(System.Convert.ToInt64(bob["shield_end_time"]) - System.DateTimeOffset.UtcNow.ToUnixTimeSeconds(), 172700, 172800);
 	}
 
 	[Fact]
@@ -232,7 +238,7 @@ public class FriendTests
 			{ "attach", new List<object> { new Dictionary<string, object> { { "id", 401 }, { "num", 500 } } } }, { "items", new List<object>() } }; }
 	}
 
-	// the player, with 200 gold and a hero or not (the bag comes with the first hero), opens the mail in the inbox
+	// the player, with 200 gold and a hero or not (the bag comes with the first hero), opens the mail (or the mail sent them) in the inbox
 	static Dictionary<string, object> OpenInbox(string device, bool hero, Dictionary<string, object> mail)
 	{
 		Dictionary<string, object> me = Player(device, "Me");
@@ -240,7 +246,8 @@ public class FriendTests
 		if (hero)
 			((List<object>)me["hero_list"]).Add(new Dictionary<string, object> { { "hero_id", 601 }, { "level", 1 }, { "slot_index", 0 }, { "slot_attack_index", 0 }, { "star", 0 },
 				{ "hp", 0 }, { "exp", 0 }, { "recover_start_time", 0 }, { "position", -1 } });
-		me["mails"] = new List<object> { mail };
+		if (mail != null)
+			me["mails"] = new List<object> { mail };
 		Enter(device);
 		Assert.True(Game.RunUntil(() => XCPlayerManager.instance.mails.Count == 1));
 		Game.Click("UIRoot/BuildUI/Empire");

@@ -39,7 +39,7 @@ namespace GameServer
 			{ "union_max", 50 }, { "union_join_wait", 3600 }, { "union_level_star", 1000 }, { "union_max_level", 10 }, { "task_change_gem", 10 },
 			{ "task_buy_gem", 50 }, { "task_buy_star", 100 }, { "task_buy_gold", 10000 }, { "task_star", 10 }, { "union_shop", new J { { "6054", new J { { "contribute", 50 }, { "unlock", 100 }, { "num", 5 }, { "items", new A { new J { { "item_code", "3020001" } } } } } } } }, { "union_task_ids", new A { 1048832, 1049088, 2097408, 3145984 } }, { "city_life", 100 },
 			{ "city_maps", new J { { "0", 5 } } }, { "cw_war", new A { 43200, 86400 } }, { "cw2_cities", 5 }, { "cw2_war", new A { 43200, 86400 } }, { "cw2_hp", 10000 }, { "cw2_hp_sec", 1 }, { "cw2_hp_gem", 100 },
-			{ "shop", new J { { "2001", new J { { "gem", 100 } } }, { "2002", new J { { "gem", 150 } } }, { "2003", new J { { "gem", 250 } } },
+			{ "shop", new J { { "2001", new J { { "gem", 100 }, { "give_shield", 86400 } } }, { "2002", new J { { "gem", 150 }, { "give_shield", 172800 } } }, { "2003", new J { { "gem", 250 }, { "give_shield", 604800 } } },
 				{ "6001", new J { { "gem", 20 }, { "items", new A { new J { { "item_code", "4010001" } } } } } },
 				{ "9012", new J { { "event_score", 50 }, { "items", new A { new J { { "item_code", "2070001" } } } } } },
 				{ "9501", new J { { "medal", 30 }, { "items", new A { new J { { "item_code", "2010001" } } } } } } } },

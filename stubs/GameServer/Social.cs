@@ -44,7 +44,7 @@ namespace GameServer
 			List(t, "mails").Add(mail);
 		}
 
-		// the mails' attachments are collected and the mails go; return 1 = collected
+		// the mails' attachments are collected (a shield of the shop adds its seconds to the shield) and the mails go; return 1 = collected
 		J ReadMessages(J q, J p)
 		{
 			A ids = Get(q, "ids") as A ?? new A();
@@ -56,7 +56,10 @@ namespace GameServer
 			{
 				J reward = new J { { "items", Get(m, "items") } };
 				foreach (J a in Each(m, "attach"))
-					reward[sAttach[Math.Clamp(I(a, "id") - 400, 0, 3)]] = I(a, "num");
+					if (I(CfgJ("shop", S(a, "id")), "give_shield") > 0)
+						p["shield_end_time"] = Math.Max(L(p, "shield_end_time"), Now) + I(CfgJ("shop", S(a, "id")), "give_shield") * I(a, "num");
+					else
+						reward[sAttach[Math.Clamp(I(a, "id") - 400, 0, 3)]] = I(a, "num");
 				Reward(p, reward, r);
 				List(p, "mails").Remove(m);
 			}
@@ -133,7 +136,7 @@ namespace GameServer
 			return Ok();
 		}
 
-		// the sender pays the shop price; the receiver gets the goods by mail; -11 receiver's town center too low, -12 too few achieve points
+		// the sender pays the shop price; the receiver gets the goods by mail (its items, give_gem gems and the give_shield shield); -11 receiver's town center too low, -12 too few achieve points
 		J SendGift(J q, J p)
 		{
 			J t = Player(S(q, "receive_id")), price = CfgJ("shop", S(q, "shop_code"));
@@ -146,6 +149,8 @@ namespace GameServer
 			if (Charge(p, price, 1, new J()) != 0)
 				return Err(NoGem, "gem", p["gem"]);
 			Mail(t, 2, S(p, "nickname"), new J { { "items", Get(price, "items") }, { "gem", I(price, "give_gem") } }, "send_id", p["uid"], "send_name", S(p, "nickname"));
+			if (I(price, "give_shield") > 0)
+				List((J)List(t, "mails").Last(), "attach").Add(new J { { "id", I(q, "shop_code") }, { "num", 1 } });
 			return Ok("gem", p["gem"]);
 		}
 	}
