@@ -17,11 +17,12 @@ public class EventTests
 	const string Fortune = "UIRoot/Pop/UIFortune/";
 	static readonly string[] sLoot = { "1010011", "1020011", "2010001" };
 
-	// the player's shrine and a stack of prayer gifts (or other items)
+	// the player's shrine and a stack of prayer gifts (or other items), if any
 	static void Pray(Dictionary<string, object> p, int gifts, string code = "4010001")
 	{
 		((Dictionary<string, object>)p["builds"])["7"] = new Dictionary<string, object> { { "build_id", 7 }, { "build_type", 11 }, { "position", 26 * 44 + 28 }, { "level", 1 }, { "status", 1 }, { "update_end_time", 0 } };
-		((List<object>)p["items"]).Add(new Dictionary<string, object> { { "item_guid", "pray" + p["uid"] }, { "item_code", code }, { "level", 0 }, { "exp", 0 }, { "place", 0 }, { "position", 0 }, { "stack", gifts } });
+		if (gifts > 0)
+			((List<object>)p["items"]).Add(new Dictionary<string, object> { { "item_guid", "pray" + p["uid"] }, { "item_code", code }, { "level", 0 }, { "exp", 0 }, { "place", 0 }, { "position", 0 }, { "stack", gifts } });
 	}
 
 	const string Lantern = "UIRoot/BuildUI/Lantern/";
@@ -109,6 +110,24 @@ public class EventTests
 		Assert.True(Game.RunUntil(() => Text(Fortune + "Lottery/Left") == "LeftEmpty"));
 		Assert.Equal(4, Count(p, sLoot));
 		Assert.Equal(4, sLoot.Sum(XCItemDataManager.Instance.GetItemCount));
+	}
+
+	[Fact]
+	public void GiftsBoughtOneByOneArePrayedForAllAtOnce()
+	{
+		Dictionary<string, object> p = Enter("ev-pray-bought", q => Pray(q, 0));
+		for (int i = 1; i <= 4; i++)
+		{
+			Assert.True(Game.RunUntil(() => XCPlayerManager.instance.GetItemData(EFObjectID.PRAY_PrayCopper)?.lastBuyTime < (int)EFGlobal.ServerTimeStamp)); // a gift a second
+			Click("UIRoot/BuildUI/Shop", "UIRoot/Pop/ShopUIRoot/Menu1/Market");
+			UICamera.Notify(GameObject.Find("UIRoot/Pop/ShopUIRoot/Items/Grid").transform.Cast<Transform>().First(t => t.gameObject.activeSelf).gameObject, "OnClick", null);
+			Click("UIRoot/Pop/GemPromptBox/UseDiamond/OK");
+			Assert.True(Game.RunUntil(() => XCItemDataManager.Instance.GetItemCount("4010001") == i));
+		}
+		Click("UIRoot/BuildUI/Stretch", "UIRoot/BuildUI/Extend/Fortune", Fortune + "Main/Grid/PrayIcon(Clone)", Fortune + "Lottery/Buttons/Ten");
+		Assert.True(Game.RunUntil(() => Text(Fortune + "Lottery/Left") == "LeftEmpty"));
+		Assert.Equal(0, Count(p, "4010001"));
+		Assert.Equal(4, Count(p, sLoot));
 	}
 
 	[Fact]

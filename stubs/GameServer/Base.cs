@@ -148,10 +148,14 @@ namespace GameServer
 				items.Add(AddItem(p, S(it, "item_code"), I(it, "stack", I(it, "num", 1)), I(it, "level")));
 		}
 
-		static J AddItem(J p, string code, int stack, int level = 0)
+		// a bag stack of the item takes them while it stays within the item's "max_stack" (1 when not configured)
+		J AddItem(J p, string code, int stack, int level = 0)
 		{
-			J item = new J { { "item_guid", NewId() }, { "item_code", code }, { "level", level }, { "exp", 0 }, { "isNew", true }, { "place", 0 }, { "position", 0 }, { "stack", stack } };
-			List(p, "items").Add(item);
+			J item = Each(p, "items").FirstOrDefault(it => S(it, "item_code") == code && I(it, "place") == 0 && I(it, "stack") + stack <= I(Cfg("max_stack") as J, code, 1));
+			if (item != null)
+				Add(item, "stack", stack);
+			else
+				List(p, "items").Add(item = new J { { "item_guid", NewId() }, { "item_code", code }, { "level", level }, { "exp", 0 }, { "isNew", true }, { "place", 0 }, { "position", 0 }, { "stack", stack } });
 			return item;
 		}
 
