@@ -131,6 +131,34 @@ public class EventTests
 	}
 
 	[Fact]
+	public void AGoldBagAPrayerGivesIsUsedForItsGold()
+	{
+		Game.Server.Configure("gifts", "{\"4010001\": {\"loot\": [{\"item_code\": \"1020011\", \"rate\": 1}]}}");
+		try
+		{
+			Dictionary<string, object> p = Enter("ev-pray-gold", q => { Pray(q, 1); ((List<object>)q["hero_list"]).Add(new Dictionary<string, object> { { "hero_id", 601 }, { "level", 1 }, { "slot_index", 0 },
+				{ "slot_attack_index", 0 }, { "star", 0 }, { "hp", 0 }, { "exp", 0 }, { "recover_start_time", 0 }, { "position", -1 } }); });
+			Click("UIRoot/BuildUI/Stretch", "UIRoot/BuildUI/Extend/Fortune", Fortune + "Main/Grid/PrayIcon(Clone)", Fortune + "Lottery/Buttons/Open", "UIRoot/Pop/UIItemDialogBox/Root/GetButtons/ViewBag");
+			UIItemRef bag = null;
+			Assert.True(Game.RunUntil(() => (bag = GameObject.Find("UIRoot/Pop/HeroUI")?.GetComponentsInChildren<UIItemRef>().FirstOrDefault(i => i.itRef?.item_code == "1020011")) != null));
+			UICamera.Notify(bag.gameObject, "OnClick", null);
+			Click("UIRoot/Pop/UIItemDialogBox/Root/Buttons/Confirm");
+			Assert.True(Game.RunUntil(() =>
+			{
+				if (GameObject.Find("/_Global/UI/Dialog/OK") != null)
+					Game.Click("/_Global/UI/Dialog/OK");
+				return XCPlayerManager.instance.Player.GetGold() == 6000;
+			}));
+			Assert.Equal(6000, System.Convert.ToInt32(p["gold"]));
+			Assert.Equal(0, Count(p, "1020011"));
+		}
+		finally
+		{
+			Game.Server.Configure("gifts", null);
+		}
+	}
+
+	[Fact]
 	public void AGiftCodeFromTheOptionsGivesItsRewardOnce()
 	{
 		Game.Server.Configure("gift_codes", "{\"IRON777\": {\"gem\": 50}}");

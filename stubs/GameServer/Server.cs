@@ -30,7 +30,7 @@ namespace GameServer
 			{ "data_version", 1 }, { "latest_version", "1.0.0" }, { "download_url", "http://127.0.0.1/download" }, { "min_version", 0 },
 			{ "servers", new A { new J { { "server_id", 1 }, { "name", "Server#1" } } } },
 			{ "start_gold", 1000 }, { "start_oil", 1000 }, { "start_gem", 500 }, { "capacity", 50 }, { "bag_step", 10 }, { "bag_max", 200 }, { "bag_gem", 50 },
-			{ "iron", "3010001" }, { "item_iron", new J { { "2010001", new A { 1, 1 } }, { "2020001", new A { 2, 2 } } } }, { "enhance_time", 86400 }, { "item_use", new J { { "1020001", new J { { "gold", 5000 } } } } },
+			{ "iron", "3010001" }, { "item_iron", new J { { "2010001", new A { 1, 1 } }, { "2020001", new A { 2, 2 } } } }, { "enhance_time", 86400 }, { "item_use", new J { { "1020001", new J { { "gold", 5000 } } }, { "1020011", new J { { "gold", 5000 } } } } },
 			{ "gifts", new J { { "4010001", new J { { "loot", new A { new J { { "item_code", "1010011" }, { "rate", 60 } }, new J { { "item_code", "1020011" }, { "rate", 30 } }, new J { { "item_code", "2010001" }, { "rate", 10 } } } } } } } }, { "gift_max", 5 },
 			{ "max_stack", new J { { "1010001", 99 }, { "1020001", 99 }, { "1010011", 99 }, { "1020011", 99 }, { "2080003", 99 }, { "2080004", 99 }, { "2080005", 99 }, { "2070001", 99 }, { "2070002", 99 },
 				{ "2070003", 99 }, { "2040003", 99 }, { "2040005", 99 }, { "6010001", 99 }, { "4010001", 99 }, { "3010001", 999 }, { "3020001", 999 }, { "3020002", 999 }, { "3020003", 999 },
