@@ -1,7 +1,12 @@
 // The host's console program: starts the player against the game server stand-in and takes what a person does
-// with the mouse as typed commands: click/press/drag <object path>, type <object path> <text>, frames N, quit.
+// with the mouse as typed commands: click/press/release/drag <object path>, type <object path> <text>, show [path],
+// frames N, quit. A path names active objects from a root; "Name[N]" is the Nth active child of that name (from 1),
+// and a path with spaces is written in double quotes. Quitting (or the end of the input) quits as Unity does.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Threading;
 using UnityEngine;
@@ -10,6 +15,8 @@ static class Program
 {
 	const float FrameTime = 1f / 30f;
 	static readonly Stopwatch sClock = Stopwatch.StartNew();
+	// verb, then the path (in double quotes if it holds spaces), then the rest
+	static readonly Regex sCommand = new Regex("^(\\S+)\\s*(?:\"([^\"]*)\"|(\\S*))\\s*(.*)$");
 
 	static int Main(string[] args)
 	{
@@ -29,13 +36,12 @@ static class Program
 		while (!PlayerLoop.QuitRequested)
 		{
 			string command;
-			while (commands.TryTake(out command))
-			{
-				if (!Run(command.Trim()))
-					return 0;
-			}
-			Frame();
+			while (!PlayerLoop.QuitRequested && commands.TryTake(out command))
+				Run(command.Trim());
+			if (!PlayerLoop.QuitRequested)
+				Frame();
 		}
+		PlayerLoop.Quit();
 		return 0;
 	}
 
@@ -48,51 +54,115 @@ static class Program
 		sClock.Restart();
 	}
 
-	static bool Run(string command)
+	static void Run(string command)
 	{
-		string[] parts = command.Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-		if (parts.Length == 0)
-			return true;
-		if (parts[0] == "quit")
-			return false;
-		if (parts[0] == "frames")
+		Match m = sCommand.Match(command);
+		if (!m.Success)
+			return;
+		string verb = m.Groups[1].Value, path = m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value, rest = m.Groups[4].Value;
+		if (verb == "quit")
 		{
-			for (int i = parts.Length > 1 ? int.Parse(parts[1]) : 1; i > 0 && !PlayerLoop.QuitRequested; i--)
-				Frame();
-			return true;
+			Application.Quit();
+			return;
 		}
-		GameObject go = parts.Length > 1 ? GameObject.Find(parts[1]) : null;
+		if (verb == "frames")
+		{
+			for (int i = path != "" ? int.Parse(path) : 1; i > 0 && !PlayerLoop.QuitRequested; i--)
+				Frame();
+			return;
+		}
+		if (verb == "show" && path == "")
+		{
+			foreach (Transform root in Roots())
+				Show(root, 0);
+			return;
+		}
+		if (Array.IndexOf(new[] { "click", "press", "release", "drag", "type", "show" }, verb) < 0)
+		{
+			Debug.Log("Commands: click|press|release|drag <path> [dx dy]|type <path> <text>|show [path]|frames N|quit");
+			return;
+		}
+		GameObject go = Find(path);
 		if (go == null)
 		{
-			Debug.Log("No active object " + (parts.Length > 1 ? parts[1] : ""));
-			return true;
+			Debug.Log("No active object " + path);
+			return;
 		}
-		switch (parts[0])
+		switch (verb)
 		{
+		case "show":
+			Show(go.transform, 0);
+			break;
 		case "click":
+			Input.Press(true);
+			Input.Press(false);
 			UICamera.Notify(go, "OnPress", true);
 			UICamera.Notify(go, "OnPress", false);
 			UICamera.Notify(go, "OnClick", null);
 			break;
 		case "press":
+			Input.Press(true);
 			UICamera.Notify(go, "OnPress", true);
 			break;
 		case "release":
+			Input.Press(false);
 			UICamera.Notify(go, "OnPress", false);
 			break;
 		case "drag":
-			string[] d = parts.Length > 2 ? parts[2].Split(' ') : new string[] { "0", "0" };
+			string[] d = rest != "" ? rest.Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[] { "0", "0" };
 			UICamera.Notify(go, "OnDrag", new Vector2(float.Parse(d[0]), float.Parse(d[1])));
 			break;
 		case "type":
 			UICamera.selectedObject = go;
-			UICamera.Notify(go, "OnInput", parts.Length > 2 ? parts[2] : "");
+			UICamera.Notify(go, "OnInput", rest);
 			UICamera.Notify(go, "OnInput", "\n");
 			break;
-		default:
-			Debug.Log("Commands: click|press|release|drag <path> [dx dy]|type <path> <text>|frames N|quit");
-			break;
 		}
-		return true;
+	}
+
+	static IEnumerable<Transform> Roots()
+	{
+		return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null);
+	}
+
+	static GameObject Find(string path)
+	{
+		Transform found = null;
+		IEnumerable<Transform> level = Roots();
+		foreach (string part in path.Trim('/').Split('/'))
+		{
+			Match m = Regex.Match(part, "^(.*)\\[(\\d+)\\]$");
+			string name = m.Success ? m.Groups[1].Value : part;
+			found = level.Where(t => t.name == name && t.gameObject.activeInHierarchy).Skip(m.Success ? int.Parse(m.Groups[2].Value) - 1 : 0).FirstOrDefault();
+			if (found == null)
+				return null;
+			level = found.Cast<Transform>();
+		}
+		return found.gameObject;
+	}
+
+	// an active object and those under it, one a line, indented, with what a person sees of each: a label's or an
+	// input's text, a sprite's name, a slider's value; a name shared by active siblings gets its [N]
+	static void Show(Transform t, int depth)
+	{
+		if (!t.gameObject.activeInHierarchy)
+			return;
+		Transform[] same = (t.parent != null ? t.parent.Cast<Transform>() : Roots()).Where(s => s.name == t.name && s.gameObject.activeInHierarchy).ToArray();
+		string line = new string(' ', 2 * depth) + t.name + (same.Length > 1 ? "[" + (Array.IndexOf(same, t) + 1) + "]" : "");
+		UILabel label = t.GetComponent<UILabel>();
+		UISprite sprite = t.GetComponent<UISprite>();
+		UIInput input = t.GetComponent<UIInput>();
+		UISlider slider = t.GetComponent<UISlider>();
+		if (label != null && label.enabled && label.alpha > 0f)
+			line += " \"" + label.text.Replace("\n", "\\n") + "\"";
+		if (sprite != null && sprite.enabled && sprite.alpha > 0f && !string.IsNullOrEmpty(sprite.spriteName))
+			line += " sprite " + sprite.spriteName;
+		if (input != null)
+			line += " input \"" + input.text + "\"";
+		if (slider != null)
+			line += " slider " + slider.sliderValue;
+		Console.WriteLine(line);
+		foreach (Transform c in t.Cast<Transform>().ToArray())
+			Show(c, depth + 1);
 	}
 }

@@ -100,7 +100,7 @@ public class AccountTests
 	[Fact]
 	public void ASocialAccountIsBoundAndAnotherDeviceLoadsItsGame()
 	{
-		UnityEngine.Social.Account = "gc-acct";
+		Environment.SetEnvironmentVariable("UNITY_GAME_CENTER_ACCOUNT", "gc-acct");
 		try
 		{
 			EnterBase("acct-sns-a");
@@ -117,10 +117,11 @@ public class AccountTests
 			Assert.Equal(L.SBM_LOSTDATA, DialogText);
 			Game.Click(Dialog + "OK");
 			Assert.True(Game.RunUntil(() => Game.InBase && XCPlayerManager.instance.Player.GUID == guid));
+			Assert.Equal(guid, Game.Server.PlayerOf("acct-sns-b")["uid"]);
 		}
 		finally
 		{
-			UnityEngine.Social.Account = null;
+			Environment.SetEnvironmentVariable("UNITY_GAME_CENTER_ACCOUNT", null);
 		}
 	}
 
@@ -135,11 +136,14 @@ public class AccountTests
 		Assert.Contains(rnd.preName, pre => name.text.StartsWith(pre) && rnd.afterNameMale.Contains(name.text.Substring(pre.Length)));
 
 		Type(Names + "/Name", "Hero Max");
+		LogoDataPreDefineData face = LogoData.Instance.NormalLogo[1];
+		UICamera.Notify(GameObject.Find(Names + "/Faces").transform.GetChild(1).gameObject, "OnClick", null);
 		Game.Click(Names + "/ChangeName");
 		Assert.Equal(string.Format(L.WM_NickNameTips, "Hero Max"), DialogText);
 		Game.Click(Dialog + "OK");
 		Assert.Null(GameObject.Find(Names));
 		Assert.True(Game.RunUntil(() => "Hero Max".Equals(Game.Server.PlayerOf("acct-name")["nickname"])));
+		Assert.True(Game.RunUntil(() => Head("acct-name") == (int)face.logoID && Find<UISprite>("/UIRoot/BuildUI/Player/Logo/Icon").spriteName == face.spriteIcon));
 	}
 
 	[Fact]

@@ -236,6 +236,27 @@ public class BaseJobTests
 	}
 
 	[Fact]
+	public void LeavingTheGameSendsItsLastChangesAndGoesOffline()
+	{
+		J p = Start("base-quit", 100, 1000, new[] { 2, 30, 24, 1 });
+		Assert.True(Game.RunUntil(() => Ready("InGameUI/CollectResource(Clone)")));
+		Game.Click("InGameUI/CollectResource(Clone)");
+		Func<string, long> server = key => { long v = 0; Game.Server.Change((string)p["uid"], x => v = Convert.ToInt64(x[key])); return v; };
+		Assert.Equal(1000, Me.GetGold());
+		Assert.Equal(100, server("gold"));
+		try
+		{
+			PlayerLoop.Quit();
+			Assert.Equal(1000, server("gold"));
+			Assert.True(System.Threading.SpinWait.SpinUntil(() => server("status") != 1, 5000));
+		}
+		finally
+		{
+			PlayerLoop.QuitRequested = false;
+		}
+	}
+
+	[Fact]
 	public void TheInfoPanelAndTheHudButtonsOpenTheirPanels()
 	{
 		Start("base-info", 1000, 1000);

@@ -26,6 +26,12 @@ public class TaskTests
 		return GameObject.Find(path).GetComponent<UILabel>().text;
 	}
 
+	// the counts of the rewards that a task card shows
+	static string Rewards(Transform card)
+	{
+		return string.Join(" ", card.Find("Rewards").GetComponentsInChildren<UIUniItem>().Select(i => i.transform.Find("Count").GetComponent<UILabel>().text));
+	}
+
 	[Fact]
 	public void TheGuidedTaskIsClaimedFromItsBubbleAndTheNextTaskFollows()
 	{
@@ -67,6 +73,8 @@ public class TaskTests
 		Game.Click("UIRoot/Pop/EmpireAndRankUIRoot/Tabs/Achievement/DailyTask3");
 		Transform grid = GameObject.Find("UIRoot/Pop/EmpireAndRankUIRoot/BattleLogClip/Grid").transform;
 		Assert.True(Game.RunUntil(() => string.Join(" ", Enumerable.Range(0, grid.childCount).Select(i => grid.GetChild(i).name)) == "T003 T002"));
+		Assert.Equal("x300 x2 x1", Rewards(grid.Find("T003")));
+		Assert.Equal("x1000 x1000 x10", Rewards(grid.Find("T002")));
 		Game.Click("UIRoot/Pop/EmpireAndRankUIRoot/BattleLogClip/Grid/T003/Claim");
 		Assert.True(Game.RunUntil(() => XCItemDataManager.Instance.GetItemCount("1010001") == 1));
 		Assert.Equal("101", p["finish"]);

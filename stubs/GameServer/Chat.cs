@@ -99,7 +99,15 @@ namespace GameServer
 			{
 			}
 			lock (m_State)
+			{
 				m_Sessions.Remove(s);
+				// the game sends api.offline only when its socket is down: a player whose last session closes goes offline here
+				if (Player(s.Uid) is J p && I(p, "status") == 1 && !m_Sessions.Any(o => o.Uid == s.Uid))
+				{
+					Offline(null, p);
+					Save();
+				}
+			}
 			s.Client.Close();
 		}
 
@@ -212,6 +220,11 @@ namespace GameServer
 			}
 			if (!m_Sessions.Contains(s))
 				m_Sessions.Add(s);
+			if (Player(s.Uid) is J p && I(p, "status") != 1)
+			{
+				p["status"] = 1;
+				List(p, "online")[2] = Now;
+			}
 			ChatReply(s, OperationCode.OP_LOGIN, null);
 		}
 

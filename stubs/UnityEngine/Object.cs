@@ -176,7 +176,10 @@ namespace UnityEngine
 				int index = go.m_Components.IndexOf(c);
 				return copy.m_Components[index];
 			}
-			Object clone = (Object)original.MemberwiseClone();
+			// a ScriptableObject copy is a fresh instance with the serialized fields, as a component's
+			Object clone = original is ScriptableObject ? (Object)Activator.CreateInstance(original.GetType(), true) : (Object)original.MemberwiseClone();
+			if (original is ScriptableObject)
+				GameObject.CopyFields(original, clone);
 			clone.m_InstanceID = sNextId++;
 			clone.name = original.name + "(Clone)";
 			return clone;
@@ -471,24 +474,27 @@ namespace UnityEngine
 			}
 		}
 
-		static void CopyFields(Component from, Component to)
+		// as Unity's Instantiate: the copy (a fresh instance, its field initializers run) takes only the serialized fields
+		internal static void CopyFields(object from, object to)
 		{
 			foreach (FieldInfo f in FieldsOf(from.GetType()))
-			{
-				object v = f.GetValue(from);
 				if (Serialized(f))
-					v = CopyValue(v, 0);
-				else if (v is ICloneable && !(v is string) && f.FieldType.IsArray)
-					v = ((ICloneable)v).Clone();
-				else if (v != null && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
-					v = Activator.CreateInstance(v.GetType(), v);
-				f.SetValue(to, v);
-			}
+					f.SetValue(to, CopyValue(f.GetValue(from), 0));
 		}
 
+		// Unity's rule: a public or [SerializeField] field, neither [NonSerialized] nor readonly, of a type Unity serializes
 		static bool Serialized(FieldInfo f)
 		{
-			return (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized;
+			return (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && !f.IsInitOnly && SerializedType(f.FieldType, false);
+		}
+
+		// primitives, enums, strings, Unity objects and structs, [Serializable] classes of the game, and one-level arrays and lists of them
+		static bool SerializedType(Type t, bool element)
+		{
+			if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+				return !element && (!t.IsArray || t.GetArrayRank() == 1) && SerializedType(t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0], true);
+			return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsValueType && t.Namespace == "UnityEngine"
+				|| t.IsSerializable && !t.IsAbstract && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
 		}
 
 		// a [Serializable] class of the game held by value, as Unity serializes it
@@ -513,8 +519,10 @@ namespace UnityEngine
 			}
 			if (!Nested(v))
 				return v;
-			object c = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
-			foreach (FieldInfo f in v.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			Type t = v.GetType();
+			object c = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				if (Serialized(f))
 					f.SetValue(c, CopyValue(f.GetValue(v), depth + 1));
 			return c;
@@ -554,26 +562,6 @@ namespace UnityEngine
 					f.SetValue(c, mapped);
 				else if (Serialized(f) && (Nested(v) || v is IList))
 					f.SetValue(c, RemapValue(v, map, 0));
-				else if (v is Array && typeof(Object).IsAssignableFrom(v.GetType().GetElementType()))
-				{
-					Array a = (Array)v;
-					for (int i = 0; i < a.Length; i++)
-					{
-						Object e = a.GetValue(i) as Object;
-						if (e != null && map.TryGetValue(e, out mapped))
-							a.SetValue(mapped, i);
-					}
-				}
-				else if (v is IList && v.GetType().IsGenericType && typeof(Object).IsAssignableFrom(v.GetType().GetGenericArguments()[0]))
-				{
-					IList l = (IList)v;
-					for (int i = 0; i < l.Count; i++)
-					{
-						Object e = l[i] as Object;
-						if (e != null && map.TryGetValue(e, out mapped))
-							l[i] = mapped;
-					}
-				}
 			}
 		}
 

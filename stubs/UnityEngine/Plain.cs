@@ -277,12 +277,12 @@ namespace UnityEngine
 	{
 		Material m_Material;
 
-		public bool enabled { get; set; } = true;
-		public Material sharedMaterial { get; set; }
-		public Material[] sharedMaterials { get; set; } = new Material[0];
-		public int sortingOrder { get; set; }
-		public bool castShadows { get; set; }
-		public bool receiveShadows { get; set; }
+		[field: SerializeField] public bool enabled { get; set; } = true;
+		[field: SerializeField] public Material sharedMaterial { get; set; }
+		[field: SerializeField] public Material[] sharedMaterials { get; set; } = new Material[0];
+		[field: SerializeField] public int sortingOrder { get; set; }
+		[field: SerializeField] public bool castShadows { get; set; }
+		[field: SerializeField] public bool receiveShadows { get; set; }
 
 		public Material material
 		{
@@ -322,7 +322,7 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		public int positionCount { get; set; }
+		[field: SerializeField] public int positionCount { get; set; }
 
 		public void SetVertexCount(int count)
 		{
@@ -344,15 +344,15 @@ namespace UnityEngine
 
 	public class MeshFilter : Component
 	{
-		public Mesh mesh { get; set; }
-		public Mesh sharedMesh { get; set; }
+		[field: SerializeField] public Mesh mesh { get; set; }
+		[field: SerializeField] public Mesh sharedMesh { get; set; }
 	}
 
 	public class GUITexture : Behaviour
 	{
-		public Texture texture { get; set; }
-		public Color color { get; set; }
-		public Rect pixelInset { get; set; }
+		[field: SerializeField] public Texture texture { get; set; }
+		[field: SerializeField] public Color color { get; set; }
+		[field: SerializeField] public Rect pixelInset { get; set; }
 	}
 
 	public class Camera : Behaviour
@@ -375,16 +375,16 @@ namespace UnityEngine
 			get { return Object.FindObjectsOfType<Camera>(); }
 		}
 
-		public float depth { get; set; }
-		public float orthographicSize { get; set; } = 5f;
-		public bool orthographic { get; set; }
-		public float fieldOfView { get; set; } = 60f;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
-		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; }
-		public RenderTexture targetTexture { get; set; }
-		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+		[field: SerializeField] public float depth { get; set; }
+		[field: SerializeField] public float orthographicSize { get; set; } = 5f;
+		[field: SerializeField] public bool orthographic { get; set; }
+		[field: SerializeField] public float fieldOfView { get; set; } = 60f;
+		[field: SerializeField] public float nearClipPlane { get; set; } = 0.3f;
+		[field: SerializeField] public float farClipPlane { get; set; } = 1000f;
+		[field: SerializeField] public int cullingMask { get; set; } = -1;
+		[field: SerializeField] public Color backgroundColor { get; set; }
+		[field: SerializeField] public RenderTexture targetTexture { get; set; }
+		[field: SerializeField] public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
 		public float aspect
 		{
@@ -445,14 +445,14 @@ namespace UnityEngine
 
 	public class Collider : Component
 	{
-		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
+		[field: SerializeField] public bool enabled { get; set; } = true;
+		[field: SerializeField] public bool isTrigger { get; set; }
 	}
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center { get; set; }
-		public Vector3 size { get; set; } = Vector3.one;
+		[field: SerializeField] public Vector3 center { get; set; }
+		[field: SerializeField] public Vector3 size { get; set; } = Vector3.one;
 	}
 
 	public struct RaycastHit
@@ -490,9 +490,9 @@ namespace UnityEngine
 		readonly List<AnimationState> m_States = new List<AnimationState>();
 		AnimationState m_Playing;
 
-		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
-		public WrapMode wrapMode { get; set; }
+		[field: SerializeField] public AnimationClip clip { get; set; }
+		[field: SerializeField] public bool playAutomatically { get; set; } = true;
+		[field: SerializeField] public WrapMode wrapMode { get; set; }
 
 		public AnimationState this[string name]
 		{
@@ -571,8 +571,8 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, object> m_Params = new Dictionary<string, object>();
 
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-		public float speed { get; set; } = 1f;
+		[field: SerializeField] public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+		[field: SerializeField] public float speed { get; set; } = 1f;
 
 		public void Play(string stateName)
 		{
@@ -591,11 +591,11 @@ namespace UnityEngine
 
 		public bool isPlaying { get { return m_Playing; } }
 		public bool isStopped { get { return !m_Playing; } }
-		public bool loop { get; set; }
-		public float duration { get; set; }
-		public float startSize { get; set; }
-		public Color startColor { get; set; }
-		public float playbackSpeed { get; set; } = 1f;
+		[field: SerializeField] public bool loop { get; set; }
+		[field: SerializeField] public float duration { get; set; }
+		[field: SerializeField] public float startSize { get; set; }
+		[field: SerializeField] public Color startColor { get; set; }
+		[field: SerializeField] public float playbackSpeed { get; set; } = 1f;
 
 		public void Play() { m_Playing = true; }
 		public void Play(bool withChildren) { m_Playing = true; }
@@ -608,7 +608,7 @@ namespace UnityEngine
 
 	public class ParticleEmitter : Component
 	{
-		public bool emit { get; set; }
+		[field: SerializeField] public bool emit { get; set; }
 		public int particleCount { get { return 0; } }
 	}
 
@@ -628,13 +628,13 @@ namespace UnityEngine
 	{
 		bool m_Playing;
 
-		public AudioClip clip { get; set; }
-		public float volume { get; set; } = 1f;
-		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public float pitch { get; set; } = 1f;
+		[field: SerializeField] public AudioClip clip { get; set; }
+		[field: SerializeField] public float volume { get; set; } = 1f;
+		[field: SerializeField] public bool loop { get; set; }
+		[field: SerializeField] public bool mute { get; set; }
+		[field: SerializeField] public float pitch { get; set; } = 1f;
 		public float time { get; set; }
-		public bool playOnAwake { get; set; } = true;
+		[field: SerializeField] public bool playOnAwake { get; set; } = true;
 
 		public bool isPlaying { get { return m_Playing; } }
 
@@ -656,13 +656,13 @@ namespace UnityEngine
 
 	public class NavMeshAgent : Behaviour
 	{
-		public float speed { get; set; }
-		public float radius { get; set; }
-		public float stoppingDistance { get; set; }
-		public ObstacleAvoidanceType obstacleAvoidanceType { get; set; }
-		public int avoidancePriority { get; set; }
+		[field: SerializeField] public float speed { get; set; }
+		[field: SerializeField] public float radius { get; set; }
+		[field: SerializeField] public float stoppingDistance { get; set; }
+		[field: SerializeField] public ObstacleAvoidanceType obstacleAvoidanceType { get; set; }
+		[field: SerializeField] public int avoidancePriority { get; set; }
 		public Vector3 destination { get; set; }
-		public bool updateRotation { get; set; } = true;
+		[field: SerializeField] public bool updateRotation { get; set; } = true;
 		public bool isStopped { get; set; }
 
 		public bool SetDestination(Vector3 target)
@@ -700,17 +700,30 @@ namespace UnityEngine
 		B = 98
 	}
 
+	// the host's press and release: one touch (the left mouse button), down from the next frame until the frame after its release
 	public static class Input
 	{
-		public static int touchCount { get { return 0; } }
-		public static bool anyKey { get { return false; } }
-		public static bool anyKeyDown { get { return false; } }
+		static int sDown = -1, sUp = -1;
+
+		public static void Press(bool down)
+		{
+			if (down)
+				sDown = PlayerLoop.FrameCount + 1;
+			if (down || sUp == int.MaxValue)
+				sUp = down ? int.MaxValue : PlayerLoop.FrameCount + 1;
+		}
+
+		static bool Held { get { return sDown <= PlayerLoop.FrameCount && PlayerLoop.FrameCount <= sUp; } }
+
+		public static int touchCount { get { return Held ? 1 : 0; } }
+		public static bool anyKey { get { return Held; } }
+		public static bool anyKeyDown { get { return sDown == PlayerLoop.FrameCount; } }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
 		public static bool GetKey(KeyCode key) { return false; }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		public static bool GetMouseButton(int button) { return button == 0 && Held; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && sDown == PlayerLoop.FrameCount; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && sUp == PlayerLoop.FrameCount; }
 	}
 }

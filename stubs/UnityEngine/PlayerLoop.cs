@@ -42,6 +42,15 @@ namespace UnityEngine
 		/// <summary>Set when the game calls Application.Quit.</summary>
 		public static bool QuitRequested;
 
+		/// <summary>Quits as the Unity player does: OnApplicationQuit reaches the behaviours of the active objects.</summary>
+		public static void Quit()
+		{
+			QuitRequested = true;
+			foreach (Behaviour b in sBehaviours.ToArray())
+				if (Live(b))
+					Call(b, "OnApplicationQuit");
+		}
+
 		internal static void Register(Behaviour b)
 		{
 			sBehaviours.Add(b);
