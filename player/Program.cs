@@ -114,7 +114,7 @@ static class Program
 			break;
 		case "type":
 			UICamera.selectedObject = go;
-			UICamera.Notify(go, "OnInput", rest);
+			UICamera.Notify(go, "OnInput", rest.Replace("\\b", "\b"));
 			UICamera.Notify(go, "OnInput", "\n");
 			break;
 		}
