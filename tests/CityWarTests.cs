@@ -168,11 +168,18 @@ public class CityWarTests : System.IDisposable
 	[Fact]
 	public void TaxesOfTheHeldCityAreCollectedAfterTheWar()
 	{
-		J me = Enter("cw-tax", false, "CwTaxers", Hold(5, 100));
+		J me = Enter("cw-tax", false, null, Hold(3, 100));
 		Assert.True(GameObject.Find(Map + "Tax").activeSelf);
+		Assert.Equal("460", Text(Map + "Tax/Gold"));
+		Assert.Equal("460", Text(Map + "Tax/Food"));
+		int gold = XCPlayerManager.Me.GetGold(), food = XCPlayerManager.Me.GetFood();
 		Game.Click(Map + "Tax/TaxAll");
 		Assert.True(Game.RunUntil(() => EmpireTaskExtraData.Instance.EventScore == 20));
 		Assert.Equal(20L, System.Convert.ToInt64(me["event_score"]));
+		Assert.Equal(gold + 460, XCPlayerManager.Me.GetGold());
+		Assert.Equal(food + 460, XCPlayerManager.Me.GetFood());
+		Assert.Equal(gold + 460, System.Convert.ToInt32(me["gold"]));
+		Assert.Equal(food + 460, System.Convert.ToInt32(me["oil"]));
 		Assert.True(GameObject.Find(Map + "Tax/TaxAll/Cooldown").activeSelf);
 	}
 
@@ -199,8 +206,8 @@ public class CityWarTests : System.IDisposable
 
 	const string War = "UIRoot/Pop/BattleChooseUI/CityWar2/", Tasks = "UIRoot/Pop/Cw2RankAndTaskUI/Task/Context/";
 
-	// the empire's leader opens the world war and, when the player has no force yet, picks the first
-	static J EnterWorld(string device, bool war, System.Action<J> change = null)
+	// the empire's leader opens the world war and, when the player has no force yet, picks one (the first unless named)
+	static J EnterWorld(string device, bool war, System.Action<J> change = null, int force = 1)
 	{
 		J p = Game.Server.PlayerOf(device);
 		Game.Server.Configure("cw2_war", war ? "[0, 86400]" : "[0, 0]");
@@ -215,10 +222,10 @@ public class CityWarTests : System.IDisposable
 		Assert.True(Game.RunUntil(() => GameObject.Find(War + "Select/Force1") != null || GameObject.Find(War + "Panel/Cities") != null));
 		if (XCPlayerManager.Me.FORCE_ID == EFObjectID.FCID_NONE)
 		{
-			Game.Click(War + "Select/Force1");
+			Game.Click(War + "Select/Force" + force);
 			Game.Click(Dialog + "OK");
 		}
-		Assert.True(Game.RunUntil(() => GameObject.Find(War + "Panel/Cities") is GameObject c && c.transform.childCount == 5 && !ProcessingMask.IsActive));
+		Assert.True(Game.RunUntil(() => GameObject.Find(War + "Panel/Cities") is GameObject c && c.transform.childCount == 96 && !ProcessingMask.IsActive));
 		return p;
 	}
 
@@ -237,6 +244,17 @@ public class CityWarTests : System.IDisposable
 		Assert.Equal(EFUtility.GetForceName(EFObjectID.FCID_ONE), GameObject.Find(War + "PlayerInfo/ForceName").GetComponent<UILabel>().text);
 	}
 
+	[Fact]
+	public void TheThirdForceStartsAtItsCapitalOnTheMap()
+	{
+		J me = EnterWorld("cw2-force3", true, null, 3);
+		Assert.Equal(3L, System.Convert.ToInt64(me["power"]));
+		Assert.Equal(96, (int)CityWar2Data.Instance.mPlayerData.mCurPosCityID);
+		Assert.True(CityWar2Data.Instance.CheckIsMyHome());
+		Assert.Equal(EFObjectID.FCID_THREE, City2(96).m_Data.mForceID);
+		Assert.Equal(City2(96).transform.localPosition.x, BattleChooseUI.instance.m_CityWar2Root.AvaterObject.transform.localPosition.x);
+	}
+
 	static void Act2(int city, string button)
 	{
 		UICamera.Notify(City2(city).gameObject, "OnClick", null);
@@ -253,16 +271,16 @@ public class CityWarTests : System.IDisposable
 	{
 		J me = EnterWorld("cw2-walk", true);
 		Assert.True(Game.RunUntil(() => CityWar2Data.Instance.mPlayerData.GetHPPercent() == 1f));
-		Act2(3, "Walk");
-		Assert.True(Game.RunUntil(() => CityWar2Data.Instance.mPlayerData.mCurPosCityID == 3 && BattleChooseUI.instance.m_CityWar2Root.mLocalAvaterStatus == CW2CityManager.LocalAvaterStatus.Idle));
-		Assert.True(Game.RunUntil(() => System.Convert.ToInt32(Warrior(me)["pos"]) == 3));
-		Act2(3, "Attack");
+		Act2(2, "Walk");
+		Assert.True(Game.RunUntil(() => CityWar2Data.Instance.mPlayerData.mCurPosCityID == 2 && BattleChooseUI.instance.m_CityWar2Root.mLocalAvaterStatus == CW2CityManager.LocalAvaterStatus.Idle));
+		Assert.True(Game.RunUntil(() => System.Convert.ToInt32(Warrior(me)["pos"]) == 2));
+		Act2(2, "Attack");
 		Assert.True(Game.RunUntil(() => GameObject.Find(War + "BattleSelect/A1") is GameObject a && a.GetComponentInChildren<CW2WaitCard>() != null));
-		Assert.Contains(me["uid"], (List<object>)Game.Server.PowerCity(3)["pa"]);
+		Assert.Contains(me["uid"], (List<object>)Game.Server.PowerCity(2)["pa"]);
 		Assert.True(Game.RunUntil(() => GameObject.Find(War + "BattleSelect/Left").GetComponent<BoxCollider>().enabled));
 		Game.Click(War + "BattleSelect/Left");
 		Game.Click(Dialog + "OK");
-		Assert.True(Game.RunUntil(() => !((List<object>)Game.Server.PowerCity(3)["pa"]).Contains(me["uid"])));
+		Assert.True(Game.RunUntil(() => !((List<object>)Game.Server.PowerCity(2)["pa"]).Contains(me["uid"])));
 		Assert.True(Game.RunUntil(() => BattleChooseUI.instance.m_CityWar2Root.mLocalAvaterStatus == CW2CityManager.LocalAvaterStatus.Idle, 8));
 		Game.RunUntil(() => false, 6);
 		Assert.Equal(CW2CityManager.LocalAvaterStatus.Idle, BattleChooseUI.instance.m_CityWar2Root.mLocalAvaterStatus);
@@ -302,7 +320,7 @@ public class CityWarTests : System.IDisposable
 		EnterWorld("cw2-mini", true);
 		Game.Click(War + "MiniMapButton");
 		CW2MiniMapIcon[] icons = GameObject.Find(War + "MiniMap/Root/Icons").GetComponentsInChildren<CW2MiniMapIcon>();
-		Assert.Equal(5, icons.Length);
+		Assert.Equal(96, icons.Length);
 		Assert.Equal(Color.red, icons.First(i => i.mCityID == 1).iconSprite.color);
 		Assert.Equal(Color.gray, icons.First(i => i.mCityID == 5).iconSprite.color);
 	}
@@ -352,8 +370,11 @@ public class CityWarTests : System.IDisposable
 		Game.Click(Dialog + "OK");
 		Assert.True(Game.RunUntil(() => GameObject.Find("UIRoot/Pop/CW2ResultUIRoot/Result/ReturnHome") != null));
 		Assert.Empty((List<object>)city["vs"]);
-		Assert.True(System.Convert.ToInt32(((List<object>)me["medal"])[1]) > 0);
+		int left = System.Convert.ToInt32(Warrior(foe)["hp"]);
+		Assert.Equal(10000 - left, System.Convert.ToInt32(((List<object>)me["medal"])[1]));
 		Assert.Equal((int)CityWar2Data.Instance.mPlayerData.mGetMedal, System.Convert.ToInt32(((List<object>)me["medal"])[1]));
+		Assert.Contains(foe["uid"], (List<object>)city["ph"]);
+		Assert.Equal(2L, System.Convert.ToInt64(city["power_id"]));
 		Game.Click("UIRoot/Pop/CW2ResultUIRoot/Result/ReturnHome");
 		Assert.True(Game.RunUntil(() => BrareVioManager.instance.currentMode == GameMode.MODE_Build && Game.InBase));
 	}

@@ -227,11 +227,16 @@ public class EmpireTests
 	public void TheRankingsListTheTopEmpiresAndPlayers()
 	{
 		Found("empire-rank", "Sparta Rank", p => p["achieve_point"] = 90000);
+		Game.Server.ChangeUnion(Me.GUID, u => u["star"] = 90000);
 		Game.Click("UIRoot/BuildUI/Rank");
 		Assert.True(Game.RunUntil(() => Card("Details/Grid", "Sparta Rank") != null));
 		Game.Click(Ui + "Tabs/Rank/TopPlayer2");
 		Assert.True(Game.RunUntil(() => Card("Details/Grid", "empire-rank") != null));
 		Assert.Equal("Sparta Rank", Card("Details/Grid", "empire-rank").transform.Find("Empire").GetComponent<UILabel>().text);
+		Wait();
+		Game.Click(Ui + "Tabs/Rank/TopEmpireAvtiev2");
+		Assert.True(Game.RunUntil(() => Card("Details/Grid", "Sparta Rank") != null));
+		Assert.Equal(1, XCPlayerManager.instance.actieveRank.Find(r => r.GuildName == "Sparta Rank").Rank);
 	}
 
 	[Fact]
@@ -258,7 +263,9 @@ public class EmpireTests
 		Game.Click(Ui + "Task/Grid/TaskCard/Claim");
 		Func<int, int> state = i => OnServer(p => Convert.ToInt32(((Dictionary<string, object>)((List<object>)((Dictionary<string, object>)p["union_tasks"])["list"])[i])["state"]));
 		Assert.True(Game.RunUntil(() => state(0) == 2));
-		Assert.Equal(10, OnServer(p => Convert.ToInt32(p["star"])));
+		Assert.Equal(5, OnServer(p => Convert.ToInt32(p["star"])));
+		Assert.True(Game.RunUntil(() => EmpireTaskExtraData.Instance.EventScore == 5));
+		Assert.Equal(5, OnServer(p => Convert.ToInt32(p["event_score"])));
 
 		UICamera.Notify(grid().GetChild(1).Find("Change").gameObject, "OnClick", null);
 		Game.Click("UIRoot/Pop/GemPromptBox/UseDiamond/OK");
@@ -267,7 +274,23 @@ public class EmpireTests
 		UICamera.Notify(grid().GetChild(2).Find("BuyByPep").gameObject, "OnClick", null);
 		Game.Click("UIRoot/Pop/GemPromptBox/UseStar/OK");
 		Assert.True(Game.RunUntil(() => state(2) == 0));
-		Game.Server.ChangeUnion(Me.GUID, u => Assert.Equal(60, u["star"]));
+		Game.Server.ChangeUnion(Me.GUID, u => Assert.Equal(115, u["star"]));
+	}
+
+	[Fact]
+	public void ATaskBoughtWithGoldCostsTheGoldItShowsOnce()
+	{
+		Found("empire-taskgold", "Naxos", Storages);
+		OpenEmpire();
+		Game.Click(Ui + "Tabs/Joined/EmpireTask3");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Ui + "Task/Grid").transform.childCount == 4));
+		Transform card = GameObject.Find(Ui + "Task/Grid").transform.GetChild(2);
+		Assert.Equal("20000", card.Find("BuyByGold/Num").GetComponent<UILabel>().text);
+		UICamera.Notify(card.Find("BuyByGold").gameObject, "OnClick", null);
+		Game.Click(Dialog + "OK");
+		Assert.True(Game.RunUntil(() => OnServer(p => Convert.ToInt32(((Dictionary<string, object>)((List<object>)((Dictionary<string, object>)p["union_tasks"])["list"])[2])["state"])) == 0));
+		Assert.Equal(32000, Me.GetGold());
+		Assert.Equal(32000, OnServer(p => Convert.ToInt32(p["gold"])));
 	}
 
 	[Fact]
@@ -400,6 +423,30 @@ public class EmpireTests
 		Game.Click(Ui + "Create/OK");
 		Assert.Contains(COCLocalization.L.MSG_JOINEMPIREWAIT.Substring(COCLocalization.L.MSG_JOINEMPIREWAIT.IndexOf('}') + 1), Tip);
 		Assert.Equal(52000, Me.GetGold());
+	}
+
+	[Fact]
+	public void AnInvitationAcceptedWithinADayOfLeavingWaits()
+	{
+		Enter("empire-rejoin", p => p["union_left_ts"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 7200);
+		string me = Me.GUID;
+		Found("empire-rejoin-a", "Samos");
+		string leader = Me.GUID;
+		EvtSendUnionMail invite = new EvtSendUnionMail();
+		invite.setData(me);
+		WorseAgent.PushMessage(invite);
+		Assert.True(Game.RunUntil(() => Game.Server.PlayerOf("empire-rejoin").ContainsKey("mails")));
+		Game.Start("empire-rejoin");
+		Assert.True(Game.RunUntil(() => Game.InBase && XCPlayerManager.instance.mails.Count == 1));
+		Game.Click("UIRoot/BuildUI/Empire");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Ui + "Tabs/Mail/2-Inbox2") != null));
+		Game.Click(Ui + "Tabs/Mail/2-Inbox2");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Ui + "BattleLogClip/Grid/card 00") != null));
+		Wait();
+		Game.Click(Ui + "BattleLogClip/Grid/card 00/Accept");
+		Assert.True(Game.RunUntil(() => Tip.Contains(COCLocalization.L.MSG_JOINEMPIREWAIT.Substring(COCLocalization.L.MSG_JOINEMPIREWAIT.IndexOf('}') + 1))));
+		Assert.False(Me.GuildInfo.HasGuild);
+		Game.Server.ChangeUnion(leader, u => Assert.Single((Dictionary<string, object>)u["members"]));
 	}
 
 	[Fact]

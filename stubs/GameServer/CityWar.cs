@@ -178,16 +178,30 @@ namespace GameServer
 			return Ok("event_score", gained, "curr_life", life, "shield_end_ts", L(c, "shield_end_ts"), "hold_flag", S(c, "hold_uid") == S(p, "uid") ? 1 : 0);
 		}
 
-		// a held city gives 10 event score an hour
+		static readonly J sTaxes = new J { { "RESOURCE_Gold", "gold" }, { "RESOURCE_Food", "oil" } };
+
+		// a held city gives 10 event score an hour; the cities of the player or of its empire (not NPC) give the gold and food of their tier in CityWar.asset
+		// for each interval since the last tax, the joining of the empire and a day ago, the others' cities at its colleague scale, as the city panel counts them
 		J CityRewards(J q, J p)
 		{
-			J cw = Sub(p, "cw"), c = City(I(cw, "city"));
+			J cw = Sub(p, "cw"), c = City(I(cw, "city")), u = UnionOf(p), table = Table("CityWar"), r = Ok("event_score", 0);
+			J map = Each(table, "m_Maps").ElementAt(I(Each(table, "m_AvailableWorlds").ElementAt(I(q, "map")), "m_MapId"));
+			long interval = L(table, "m_ProductInterval"), from = Math.Max(Math.Max(L(cw, "tax_ts"), L(Member(u, p), "add_ts")), Now - 86400);
 			if (c == null || S(c, "hold_uid") != S(p, "uid") || I(c, "id") >> 16 != I(q, "map"))
-				return Ok("event_score", 0);
-			int gained = (int)((Now - L(cw, "tax_ts")) / 3600) * 10;
-			cw["tax_ts"] = L(cw, "tax_ts") + gained / 10 * 3600;
-			Add(p, "event_score", gained);
-			return Ok("event_score", gained);
+				c = null;
+			foreach (J held in Cities(I(q, "map")).Where(h => I(h, "is_npc") == 0 && (u == null ? h == c : Get(h, "union_info") is A ui && ui.Count > 0 && Convert.ToString(ui[0]) == S(u, "union_id"))))
+				for (long t = Math.Max(from, L(held, "hold_ts")) + interval; t <= Now; t += interval)
+					foreach (J product in Each((J)((A)table["m_CityTierData"])[I(Each(map, "m_Cities").ElementAt((I(held, "id") & 0xffff) - 1), "m_Tier")], "m_Products"))
+						if (S(product, "m_ItemId") == "" && sTaxes.TryGetValue(S(product, "m_ResourceType"), out object res))
+						{
+							int amount = Math.Min(I(product, "m_Base") + (int)((t - L(held, "hold_ts")) / interval) * I(product, "m_Add"), I(product, "m_Max"));
+							r[(string)res] = Add(p, (string)res, held == c ? amount : (int)Math.Floor(Convert.ToSingle(table["m_ColleagueTaxScale"]) * amount));
+						}
+			if (c != null)
+				r["event_score"] = (int)((Now - L(cw, "tax_ts")) / 3600) * 10;
+			Add(p, "event_score", (int)r["event_score"]);
+			cw["tax_ts"] = Now;
+			return r;
 		}
 
 		// -1 not the empire's city, -2 full life, -3 built within the hour
@@ -279,7 +293,7 @@ namespace GameServer
 			return Ok("hp", Warrior(p)["hp"], "defend_hp", Warrior(t)["hp"]);
 		}
 
-		// each side loses the other's score in life; the attacker's medals grow by its score; a city without defenders goes to the attacker's power
+		// the scores are each side's life left (of 10000, PvPBattleUI); the attacker's medals grow by the life it took; a city without defenders goes to the attacker's power
 		J EndPowerAttack(J q, J p)
 		{
 			J c = PowerCity(I(q, "city_id")), t = Player(S(q, "defend_uid"));
@@ -288,18 +302,19 @@ namespace GameServer
 				return Err(-1);
 			List(c, "vs").Remove(fight);
 			Warrior(p)["status"] = Warrior(t)["status"] = 1;
-			Warrior(p)["hp"] = Math.Max(0, I(Warrior(p), "hp") - I(q, "defend_score"));
-			if ((int)(Warrior(t)["hp"] = Math.Max(0, I(Warrior(t), "hp") - I(q, "attack_score"))) == 0)
+			int taken = Math.Clamp(I(Warrior(t), "hp") - I(q, "defend_score"), 0, I(Warrior(t), "hp"));
+			Warrior(p)["hp"] = Math.Clamp(I(q, "attack_score"), 0, I(Warrior(p), "hp"));
+			if ((int)(Warrior(t)["hp"] = I(Warrior(t), "hp") - taken) == 0)
 				List(c, "ph").Remove(t["uid"]);
 			if (List(c, "ph").Count == 0)
 				c["power_id"] = I(p, "power");
 			A medal = List(p, "medal");
-			medal[0] = Convert.ToInt32(medal[0]) + I(q, "attack_score");
-			medal[1] = Convert.ToInt32(medal[1]) + I(q, "attack_score");
-			Add(Sub(Root("cw2"), "powers"), I(p, "power").ToString(), I(q, "attack_score"));
+			medal[0] = Convert.ToInt32(medal[0]) + taken;
+			medal[1] = Convert.ToInt32(medal[1]) + taken;
+			Add(Sub(Root("cw2"), "powers"), I(p, "power").ToString(), taken);
 			if (UnionOf(p) is J u)
-				Add(u, "power_score", I(q, "attack_score"));
-			return Ok("score", I(q, "attack_score"), "total_score", medal[1]);
+				Add(u, "power_score", taken);
+			return Ok("score", taken, "total_score", medal[1]);
 		}
 	}
 }

@@ -36,9 +36,9 @@ namespace GameServer
 			{ "item_recover", new J { { "2080003", 3600 }, { "2080004", 10800 }, { "2080005", 28800 } } },
 			{ "speedup_gem", 20 }, { "speedup_time", 7200 }, { "shield_after_attack", 43200 }, { "attack_time", 180 },
 			{ "sp_energy", 10 }, { "sp_interval", 1800 }, { "sp_energy_gem", 10 }, { "fa_energy", 5 }, { "fa_energy_gem", 10 }, { "challenge_times", 5 },
-			{ "union_max", 50 }, { "union_join_wait", 3600 }, { "union_level_star", 1000 }, { "union_max_level", 10 }, { "task_change_gem", 10 },
-			{ "task_buy_gem", 50 }, { "task_buy_star", 100 }, { "task_buy_gold", 10000 }, { "task_star", 10 }, { "union_shop", new J { { "6054", new J { { "contribute", 50 }, { "unlock", 100 }, { "num", 5 }, { "items", new A { new J { { "item_code", "3020001" } } } } } } } }, { "union_task_ids", new A { 1048832, 1049088, 2097408, 3145984 } }, { "city_life", 100 },
-			{ "city_maps", new J { { "0", 5 } } }, { "cw_war", new A { 43200, 86400 } }, { "cw2_cities", 5 }, { "cw2_war", new A { 43200, 86400 } }, { "cw2_hp", 10000 }, { "cw2_hp_sec", 1 }, { "cw2_hp_gem", 100 },
+			{ "union_max", 50 }, { "union_level_star", 1000 }, { "union_max_level", 10 }, { "task_change_gem", 10 },
+			{ "union_shop", new J { { "6054", new J { { "contribute", 50 }, { "unlock", 100 }, { "num", 5 }, { "items", new A { new J { { "item_code", "3020001" } } } } } } } }, { "union_task_ids", new A { 1048832, 1049088, 2097408, 3145984 } }, { "city_life", 100 },
+			{ "city_maps", new J { { "0", 5 } } }, { "cw_war", new A { 43200, 86400 } }, { "cw2_cities", 96 }, { "cw2_war", new A { 43200, 86400 } }, { "cw2_hp", 10000 }, { "cw2_hp_sec", 1 }, { "cw2_hp_gem", 100 },
 			{ "shop", new J { { "2001", new J { { "gem", 100 } } }, { "2002", new J { { "gem", 150 } } }, { "2003", new J { { "gem", 250 } } },
 				{ "6001", new J { { "gem", 20 }, { "items", new A { new J { { "item_code", "4010001" } } } } } },
 				{ "9012", new J { { "event_score", 50 }, { "items", new A { new J { { "item_code", "2070001" } } } } } },
@@ -353,6 +353,12 @@ namespace GameServer
 		J CfgJ(string key, string sub)
 		{
 			return (Cfg(key) as J)?.GetValueOrDefault(sub) as J;
+		}
+
+		// a table of the game as the client reads it (src/Resources/GameData/<name>.asset, copied beside the server)
+		static J Table(string name)
+		{
+			return (J)Plain(JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "GameData", name + ".asset"))).RootElement);
 		}
 
 		// plain values: J, A, string, long, double, bool

@@ -141,7 +141,7 @@ namespace GameServer
 
 		bool CanJoin(J p)
 		{
-			return UnionOf(p) == null && L(p, "union_left_ts") + CfgI("union_join_wait") <= Now;
+			return UnionOf(p) == null && L(p, "union_left_ts") + I(Table("GameSettingAssets"), "m_JoinEmpireInterval") <= Now;
 		}
 
 		J CreateUnion(J q, J p)
@@ -285,7 +285,7 @@ namespace GameServer
 			return Ok("gem", p["gem"]);
 		}
 
-		// type 1 gems, 2 empire stars, 3 gold
+		// type 1 gems, 2 empire stars at the prices of EmpireTask.asset; 3 gold, which the client takes itself and sends by api.cmdsCall
 		J BuyTask(J q, J p)
 		{
 			J u = UnionOf(p), task = Task(p, I(q, "index")), before = Task(p, I(q, "index") - 1);
@@ -302,7 +302,8 @@ namespace GameServer
 				return Err(ErrTaskType);
 			if (type == 2 && Job(p) < 3)
 				return Err(ErrTaskNoJob);
-			if (type == 2 ? !Pay(u, "star", CfgI("task_buy_star")) : !Pay(p, type == 1 ? "gem" : "gold", CfgI(type == 1 ? "task_buy_gem" : "task_buy_gold")))
+			J price = Each(Table("EmpireTask"), "m_PurchaseData").ElementAt(I(q, "index") - 1);
+			if (type == 2 ? !Pay(u, "star", I(price, "m_Pep")) : type == 1 && !Pay(p, "gem", I(price, "m_Diamond")))
 				return type == 2 ? Err(ErrPopularity, "star", I(u, "star")) : Err(ErrDiamond, "gem", p["gem"]);
 			task["state"] = 0;
 			task["nickname"] = S(p, "nickname");
@@ -311,10 +312,11 @@ namespace GameServer
 			return Ok("gem", p["gem"], "star", I(u, "star"), "gold", p["gold"]);
 		}
 
-		// tasks: [{index, id, value, claimed}]; a claimed task gives empire stars to the player and to the empire
+		// tasks: [{index, id, value, claimed}]; a claimed task gives what its card shows from EmpireTask.asset: empire stars to the player and to the empire,
+		// event score and gems
 		J UpdateTask(J q, J p)
 		{
-			J u = UnionOf(p), r = Ok();
+			J u = UnionOf(p), r = Ok(), table = Table("EmpireTask");
 			if (u == null)
 				return Err(NoUnion);
 			foreach (J t in Each(q, "tasks"))
@@ -329,13 +331,31 @@ namespace GameServer
 				task["value"] = I(t, "value");
 				if (t["claimed"] is bool claimed && claimed)
 				{
+					J difficulty = TaskDifficulty(table, I(task, "id"));
+					int star = Convert.ToInt32(((A)table["m_RewardPep"])[I(difficulty, "m_Difficulty") - 1]);
 					task["state"] = 2;
-					r["star"] = Add(p, "star", CfgI("task_star"));
-					r["empire_star"] = Add(u, "star", CfgI("task_star"));
-					r["gem"] = p["gem"];
+					r["star"] = Add(p, "star", star);
+					r["empire_star"] = Add(u, "star", star);
+					Add(p, "event_score", RewardScore(table, difficulty, I(task, "achieve")));
+					r["gem"] = Add(p, "gem", I(difficulty, "m_RewardDiamond"));
 				}
 			}
 			return r;
+		}
+
+		// the difficulty of the task id in the table (EmpireTaskPredefinedData.GetConfigData)
+		static J TaskDifficulty(J table, int id)
+		{
+			return Each(table, "m_TaskData").Where(t => I(t, "m_Id") == (id & 0x7FF0FFFF)).SelectMany(t => Each(t, "m_DifficultyData")).FirstOrDefault(d => I(d, "m_Difficulty") == (id >> 16 & 0x0F));
+		}
+
+		// the event score of a task for the achievement points its player had when it came (EmpireTaskSingleData.RewardScore)
+		static int RewardScore(J table, J difficulty, int honor)
+		{
+			A n = (A)table["m_IntFactor"], f = (A)table["m_SingleFactor"];
+			float share = honor < Convert.ToInt32(n[6]) ? Convert.ToSingle(f[7])
+				: honor < Convert.ToInt32(n[7]) ? (honor - Convert.ToInt32(n[6])) / Convert.ToInt32(n[5]) * Convert.ToSingle(f[8]) + Convert.ToSingle(f[7]) : 1f;
+			return (int)Math.Floor(share * I(difficulty, "m_RewardScore"));
 		}
 
 		// -2 not enough empire stars, -11 no empire, -24 the level changed, -25 top level, -31 not the leader

@@ -17,6 +17,10 @@ namespace ValvaTix
 
 			int score = GetInteger("event_score");
 			EmpireTaskExtraData.Instance.EventScore += score;
+			if (RecvData.ContainsKey("gold"))
+				XCPlayerManager.instance.Player.InitGold(GetInteger("gold"));
+			if (RecvData.ContainsKey("oil"))
+				XCPlayerManager.instance.Player.InitFood(GetInteger("oil"));
 			CityWarData.Instance.mPlayerData.mLastTaxAllTime = EFGlobal.ServerTimeStamp;
 			CWCityManager manager = BattleChooseUI.instance.m_CityWarRoot;
 			manager.OnTaxedAll(score);
