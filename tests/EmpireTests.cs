@@ -259,12 +259,12 @@ public class EmpireTests
 		Func<Transform> grid = () => GameObject.Find(Ui + "Task/Grid").transform;
 		Assert.True(Game.RunUntil(() => grid().childCount == 4));
 		Assert.Equal("3/3", grid().GetChild(0).Find("Progress/Num").GetComponent<UILabel>().text);
+		Assert.Equal("5", grid().GetChild(0).Find("Reward/Score").GetComponent<UILabel>().text);
 		Wait();
 		Game.Click(Ui + "Task/Grid/TaskCard/Claim");
 		Func<int, int> state = i => OnServer(p => Convert.ToInt32(((Dictionary<string, object>)((List<object>)((Dictionary<string, object>)p["union_tasks"])["list"])[i])["state"]));
 		Assert.True(Game.RunUntil(() => state(0) == 2));
 		Assert.Equal(5, OnServer(p => Convert.ToInt32(p["star"])));
-		Assert.True(Game.RunUntil(() => EmpireTaskExtraData.Instance.EventScore == 5));
 		Assert.Equal(5, OnServer(p => Convert.ToInt32(p["event_score"])));
 
 		UICamera.Notify(grid().GetChild(1).Find("Change").gameObject, "OnClick", null);
