@@ -94,6 +94,60 @@ public class HeroTests
 		Assert.Contains(((List<object>)p["hero_list"]).Cast<Dictionary<string, object>>(), h => System.Convert.ToInt32(h["hero_id"]) == 602);
 	}
 
+	// waits until the button is shown and takes clicks (operation buttons fly in with their colliders off), then clicks it
+	static void Press(string path)
+	{
+		Assert.True(Game.RunUntil(() => GameObject.Find(path) is GameObject go && (go.GetComponent<Collider>() == null || go.GetComponent<Collider>().enabled)), path);
+		Game.Click(path);
+		Game.RunUntil(() => false, 0.2f);
+	}
+
+	// the building's upgrade (null: the building of the shop tab's card) is started, the missing resources bought and its time finished with gems
+	static void Upgrade(EFBuilding building, string tab = null, string card = null)
+	{
+		if (building == null)
+		{
+			Press("UIRoot/BuildUI/Shop");
+			Press("UIRoot/Pop/ShopUIRoot/Menu1/" + tab);
+			Press("UIRoot/Pop/ShopUIRoot/Items/Grid/" + card);
+			Press("InGameUI/BuildOrNot(Clone)/Confirm");
+		}
+		else
+		{
+			if (EFCamera.instance.buildSceneManager.Selected != building.gameObject)
+			{
+				UICamera.Notify(building.transform.Find("BuildingRoot").gameObject, "OnPress", true);
+				UICamera.Notify(building.transform.Find("BuildingRoot").gameObject, "OnPress", false);
+			}
+			Press("UIRoot/CommomUI/Operates/Grid/BOUpgrade");
+			Press("UIRoot/Pop/BuildingInfoUI/Upgrade");
+		}
+		if (GameObject.Find("UIRoot/Pop/GemPromptBox/NeedMoreRes/Buy") != null)
+			Press("UIRoot/Pop/GemPromptBox/NeedMoreRes/Buy");
+		Press("UIRoot/CommomUI/Operates/Grid/BOFinishNow");
+		Press("UIRoot/Pop/GemPromptBox/UseDiamond/OK");
+	}
+
+	[Fact]
+	public void ANewPlayerBuildsAShrineBoughtInTheShopAndHiresItsHero()
+	{
+		Game.Start("hero-shop-shrine");
+		Assert.True(Game.RunUntil(() => Game.InBase));
+		Game.RunUntil(() => false, 1);
+		XCBuildSceneManager scene = EFCamera.instance.buildSceneManager;
+		Upgrade(scene.townCenter);
+		Assert.Equal(2, scene.townCenter.level);
+		Upgrade(null, "Resources", "BID_Barn");
+		Upgrade(scene.GetBuildingList().First(b => b.objectID == EFObjectID.BID_Barn));
+		Upgrade(null, "Army", "BID_Shrine");
+		Assert.Equal(1, Shrine.level);
+		ConfirmRallyPoint();
+		Assert.True(Game.RunUntil(() => Shrine.heroDict.ContainsKey(EFObjectID.HID_Centurion)));
+		EFGameManager.ForceSync();
+		List<object> heroes = (List<object>)Game.Server.PlayerOf("hero-shop-shrine")["hero_list"];
+		Assert.True(Game.RunUntil(() => heroes.Cast<Dictionary<string, object>>().Any(h => System.Convert.ToInt32(h["hero_id"]) == 601)));
+	}
+
 	[Fact]
 	public void AHeroGoesToAttackFromItsCardAndToDefenceAtARallyPointThePlayerPlaces()
 	{
