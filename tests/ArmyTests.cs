@@ -117,7 +117,7 @@ public class ArmyTests
 		Game.Click(Parts + "TrainPart/SpeedUp");
 		Game.Click("/_Global/UI/Dialog/OK");
 		Assert.True(Game.RunUntil(() => GameObject.Find(Parts + "TrainPart/SpeedInfo") != null));
-		Assert.Equal(480, Me.GetGem());
+		Assert.Equal(488, Me.GetGem());
 		Assert.True(OnServer(p => Convert.ToInt64(((Dictionary<string, object>)p["tr"])["as"])) > DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 7000);
 	}
 

@@ -170,7 +170,7 @@ public class BaseJobTests
 		Click(Op + "Speedup");
 		Click(Ok);
 		Assert.True(Game.RunUntil(() => XCPlayerManager.instance.mArmyData.boostEndTime > EFGlobal.ServerTimeStamp));
-		Assert.Equal(480, Me.GetGem());
+		Assert.Equal(488, Me.GetGem());
 
 		Click(Op + "Upgrade");
 		Click(Pop + "BuildingInfoUI/Upgrade");
@@ -188,8 +188,8 @@ public class BaseJobTests
 		Click(Op + "FinishNow");
 		Click(Pop + "GemPromptBox/UseDiamond/OK");
 		Assert.Equal(2, town.level);
-		Assert.Equal(478, Me.GetGem());
-		Assert.True(Synced(p, x => Convert.ToInt32(Build(x, 1)["level"]) == 2 && Convert.ToInt32(Build(x, 7)["level"]) == 2 && Convert.ToInt32(x["gem"]) == 478));
+		Assert.Equal(486, Me.GetGem());
+		Assert.True(Synced(p, x => Convert.ToInt32(Build(x, 1)["level"]) == 2 && Convert.ToInt32(Build(x, 7)["level"]) == 2 && Convert.ToInt32(x["gem"]) == 486));
 	}
 
 	[Fact]

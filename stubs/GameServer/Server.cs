@@ -34,7 +34,7 @@ namespace GameServer
 			{ "gifts", new J { { "4010001", new J { { "loot", new A { new J { { "item_code", "1010011" }, { "rate", 60 } }, new J { { "item_code", "1020011" }, { "rate", 30 } }, new J { { "item_code", "2010001" }, { "rate", 10 } } } } } } } }, { "gift_max", 5 },
 			{ "item_speedup", new J { { "2070001", 300 }, { "2070002", 3600 }, { "2070003", 28800 } } },
 			{ "item_recover", new J { { "2080003", 3600 }, { "2080004", 10800 }, { "2080005", 28800 } } },
-			{ "speedup_gem", 20 }, { "speedup_time", 7200 }, { "shield_after_attack", 43200 }, { "attack_time", 180 },
+			{ "speedup_gem", 12 }, { "speedup_time", 7200 }, { "shield_after_attack", 43200 }, { "attack_time", 180 },
 			{ "sp_energy", 10 }, { "sp_interval", 1800 }, { "sp_energy_gem", 10 }, { "fa_energy", 5 }, { "fa_energy_gem", 10 }, { "challenge_times", 5 },
 			{ "union_max", 50 }, { "union_join_wait", 3600 }, { "union_level_star", 1000 }, { "union_max_level", 10 }, { "task_change_gem", 10 },
 			{ "task_buy_gem", 50 }, { "task_buy_star", 100 }, { "task_buy_gold", 10000 }, { "task_star", 10 }, { "union_shop", new J { { "6054", new J { { "contribute", 50 }, { "unlock", 100 }, { "num", 5 }, { "items", new A { new J { { "item_code", "3020001" } } } } } } } }, { "union_task_ids", new A { 1048832, 1049088, 2097408, 3145984 } }, { "city_life", 100 },
