@@ -25,6 +25,7 @@ public class ShopTests
 	static GameObject Card(int i)
 	{
 		Transform grid = GameObject.Find(Shop + "Items/Grid").transform;
+		Assert.True(Game.RunUntil(() => Enumerable.Range(0, grid.childCount).Count(c => grid.GetChild(c).gameObject.activeSelf) > i)); // the cards after the sixth are made on later frames
 		return Enumerable.Range(0, grid.childCount).Select(grid.GetChild).Where(c => c.gameObject.activeSelf).ElementAt(i).gameObject;
 	}
 
@@ -132,7 +133,7 @@ public class ShopTests
 	public void GoldBoughtWithGemsFillsTheStoragesAfterTheGemPrompt()
 	{
 		J p = Start("shop-gold", p => p["gold"] = 100);
-		Buy("Shop", "Market", 2, null);
+		Buy("Shop", "Market", 7, null);
 		string cost = Text(Prompt + "UseDiamond/Gem");
 		Game.Click(Prompt + "UseDiamond/OK");
 		Assert.Equal(Me.GetGoldMax(), Me.GetGold());

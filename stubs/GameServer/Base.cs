@@ -77,7 +77,7 @@ namespace GameServer
 		{
 			J skill = Sub(p, "skill");
 			A use = Get(q, "skill_list") as A ?? new A();
-			if (use.Any(c => !List(skill, "skills").OfType<A>().Any(s => Convert.ToString(s[0]) == Convert.ToString(c))))
+			if (use.Any(c => !List(skill, "skills").OfType<A>().Any(s => Convert.ToString(s[0]) == Convert.ToString(c)) && !Each(p, "items").Any(it => S(it, "item_code") == Convert.ToString(c))))
 				return Err(NotFound);
 			skill["use"] = use;
 			return Ok();
