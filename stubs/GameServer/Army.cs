@@ -50,7 +50,7 @@ namespace GameServer
 			On("leaderboard.startbattle", (q, p) => Colosseum(p) is J fa && I(fa, "energy") > 0
 				? Ok("b_id", (fa["b_id"] = NewId().Substring(0, 16)), "energy", Add(fa, "energy", -1)) : Err(-1));
 			On("leaderboard.endbattle", (q, p) => S(Colosseum(p), "b_id") != S(q, "b_id") || S(q, "b_id") == "" ? Err(-1) : EndColosseum(q, p));
-			On("leaderboard.buyenergy", (q, p) => Pay(p, "gem", CfgI("fa_energy_gem")) ? Ok("energy", Colosseum(p)["energy"] = CfgI("fa_energy"), "gem", p["gem"]) : Err(-1, "gem", p["gem"]));
+			On("leaderboard.buyenergy", (q, p) => Pay(p, "gem", I(Table("PVPAssets"), "buyDiamondCount")) ? Ok("energy", Colosseum(p)["energy"] = I(Table("PVPAssets"), "buyChallengeCount"), "gem", p["gem"]) : Err(-1, "gem", p["gem"]));
 			On("leaderboard.searchHero", (q, p) => Ok("list", Players.Where(t => t != p).OrderBy(t => Math.Abs(I(Colosseum(t), "score") - I(Colosseum(p), "score")))
 				.Take(5).Select(t => (object)ColosseumEntry(t)).ToList()));
 			On("api.singlePlay", SinglePlay);
@@ -339,7 +339,7 @@ namespace GameServer
 			if (L(c, "day") != Now / 86400)
 			{
 				c["day"] = Now / 86400;
-				c["left"] = CfgI("challenge_times");
+				c["left"] = I(Table("GameSettingAssets"), "ChallengeMax");
 			}
 			return I(c, "left");
 		}
@@ -416,7 +416,7 @@ namespace GameServer
 			J fa = Sub(p, "fa");
 			if (L(fa, "time") <= Now)
 			{
-				fa["energy"] = CfgI("fa_energy");
+				fa["energy"] = I(Table("PVPAssets"), "buyChallengeCount");
 				fa["time"] = (Now / 86400 + 1) * 86400;
 			}
 			return fa;
@@ -465,7 +465,7 @@ namespace GameServer
 					sp[key] = stars.Substring(0, I(q, "id")) + (char)('0' + Math.Max(stars[I(q, "id")] - '0', Math.Clamp(I(q, "star"), 0, 3))) + stars.Substring(I(q, "id") + 1);
 					return Ok("gold", Add(p, "gold", I(q, "gold")), "oil", Add(p, "oil", I(q, "oil")));
 				case 3:
-					if (!Pay(p, "gem", CfgI("sp_energy_gem")))
+					if (!Pay(p, "gem", I(Table("SinglePlayData"), "EnergyCost")))
 						return Err(-2, "gem", p["gem"]);
 					sp["ecu"] = max;
 					return Ok("ecu", max, "gem", p["gem"]);

@@ -83,15 +83,15 @@ namespace GameServer
 			return Ok();
 		}
 
-		// online: [reward step, seconds online before the session, session start]; stage n needs the n-th configured time online
+		// online: [reward step, seconds online before the session, session start]; stage n needs the n-th bounsTime of GameSettingAssets' onlineBounsData online
 		J RewardOnline(J q, J p)
 		{
-			A online = List(p, "online"), steps = (A)Cfg("online");
+			A online = List(p, "online"), steps = List(Table("GameSettingAssets"), "onlineBounsData");
 			int stage = I(q, "stage"), step = Convert.ToInt32(online[0]);
-			if (stage != step + 1 || stage > steps.Count || Convert.ToInt64(online[1]) + Now - Convert.ToInt64(online[2]) < I((J)steps[stage - 1], "time"))
+			if (stage != step + 1 || stage > steps.Count || Convert.ToInt64(online[1]) + Now - Convert.ToInt64(online[2]) < I((J)steps[stage - 1], "bounsTime"))
 				return Err(NotFound);
 			online[0] = stage;
-			return Ok("gem", Add(p, "gem", I((J)steps[stage - 1], "gem")));
+			return Ok("gem", Add(p, "gem", I((J)steps[stage - 1], "bounsGem")));
 		}
 
 		// the player that a device's login (through the passport of its token) reaches, made when missing: a host or a test gives it buildings, items or heroes
@@ -148,10 +148,10 @@ namespace GameServer
 				items.Add(AddItem(p, S(it, "item_code"), I(it, "stack", I(it, "num", 1)), I(it, "level")));
 		}
 
-		// a bag stack of the item takes them while it stays within the item's "max_stack" (1 when not configured)
+		// a bag stack of the item takes them while it stays within the item's max_stack in ItemAssets.asset (1 when not there)
 		J AddItem(J p, string code, int stack, int level = 0)
 		{
-			J item = Each(p, "items").FirstOrDefault(it => S(it, "item_code") == code && I(it, "place") == 0 && I(it, "stack") + stack <= I(Cfg("max_stack") as J, code, 1));
+			J item = Each(p, "items").FirstOrDefault(it => S(it, "item_code") == code && I(it, "place") == 0 && I(it, "stack") + stack <= I(ItemCfg(code), "max_stack", 1));
 			if (item != null)
 				Add(item, "stack", stack);
 			else

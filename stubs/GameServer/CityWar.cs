@@ -1,5 +1,5 @@
-// Stand-in for the game's server: the city war (cities held by players, "city_maps": map -> number of cities) and the war of the
-// powers (forces 1-3 and 4 = NPC over "cw2_cities" cities), kept as plain lists in the state.
+// Stand-in for the game's server: the city war (cities held by players on the maps of CityWar.asset) and the war of the
+// powers (forces 1-3 and 4 = NPC over the cities of CityWar2.asset), kept as plain lists in the state.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +18,7 @@ namespace GameServer
 			On("union.attackCity", AttackCity);
 			On("union.endAttack", EndAttack);
 			On("union.getCityBattle", (q, p) => City(I(q, "city_id")) is J c && List(c, "logs").Count > 0 ? Ok("battle", List(c, "logs")) : Err(-1));
-			On("union.getNextTime", (q, p) => (Cfg("city_maps") as J)?.Count > 0 ? Err(AtWar() ? ErrCwInvalidCity : ErrCwNoTime, "end_ts", WarEdge(AtWar() ? 1 : 0), "season_end", NextWeek) : Ok());
+			On("union.getNextTime", (q, p) => Each(Table("CityWar"), "m_AvailableWorlds").Any() ? Err(AtWar() ? ErrCwInvalidCity : ErrCwNoTime, "end_ts", WarEdge(AtWar() ? 1 : 0), "season_end", NextWeek) : Ok());
 			On("union.getCityRewards", CityRewards);
 			On("union.getCityOwnerId", (q, p) => City(I(q, "city_id")) is J c ? Ok("uid", S(c, "hold_uid")) : Err(ErrCwInvalidCity));
 			On("union.addCityLife", AddCityLife);
@@ -27,9 +27,9 @@ namespace GameServer
 			On("leaderboard.getCWOccupy", (q, p) => Ok("unions", Unions.Select(u => new { u, held = Cities(I(q, "map")).Where(c => Get(c, "union_info") is A ui && ui.Count > 0 && Convert.ToString(ui[0]) == S(u, "union_id")).ToList() })
 				.Where(e => e.held.Count > 0).Select(e => new J { { "name", e.u["name"] }, { "level", I(e.u, "level", 1) }, { "flag", I(e.u, "flag") }, { "score", e.held.Sum(c => Now - L(c, "hold_ts")) }, { "extra", e.held.Max(c => I(c, "id")) } })
 				.OrderByDescending(e => L(e, "score")).Take(50).ToList<object>()));
-			On("union.getPowerTimes", (q, p) => CfgI("cw2_cities") <= 0 ? Ok("status", 0, "power_ts_status", 0, "end_ts", -1, "power_ts", -1)
+			On("union.getPowerTimes", (q, p) => PowerCityCount <= 0 ? Ok("status", 0, "power_ts_status", 0, "end_ts", -1, "power_ts", -1)
 				: Ok("status", AtWar("cw2_war") ? -1 : -2, "power_ts_status", 0, "end_ts", WarEdge(AtWar("cw2_war") ? 1 : 0, "cw2_war"), "power_ts", NextWeek));
-			On("union.getPowerCities", (q, p) => CfgI("cw2_cities") <= 0 ? Err(-1) : Ok("cities", PowerCities().Select(c => (object)new J { { "id", c["id"] }, { "power_id", c["power_id"] },
+			On("union.getPowerCities", (q, p) => PowerCityCount <= 0 ? Err(-1) : Ok("cities", PowerCities().Select(c => (object)new J { { "id", c["id"] }, { "power_id", c["power_id"] },
 				{ "status", c["status"] } }).ToList(), "user", Warrior(p)));
 			On("union.getPowers", (q, p) => Ok("powers", Enumerable.Range(1, 3).Select(i => (object)new J { { "score", I(Sub(Root("cw2"), "powers"), i.ToString()) }, { "status", 1 } }).ToList(),
 				"u_power_id", I(UnionOf(p), "power_id", -1)));
@@ -44,7 +44,7 @@ namespace GameServer
 			On("union.leftCity", (q, p) => PowerCity(I(q, "city_id")) is J c && (List(c, "ph").Remove(p["uid"]) | List(c, "pa").Remove(p["uid"]))
 				? Ok("status", c["status"], "power_id", c["power_id"]) : Err(-1));
 			On("union.getCityById", GetPowerCity);
-			On("union.recoverHp", (q, p) => CfgI("cw2_hp") > I(Warrior(p), "hp") && Pay(p, "gem", (CfgI("cw2_hp") - I(Warrior(p), "hp")) / CfgI("cw2_hp_gem"))
+			On("union.recoverHp", (q, p) => CfgI("cw2_hp") > I(Warrior(p), "hp") && Pay(p, "gem", (CfgI("cw2_hp") - I(Warrior(p), "hp")) / I(Table("CityWar2"), "m_ChangeRate"))
 				? Ok("gem", p["gem"], "hp", Warrior(p)["hp"] = CfgI("cw2_hp"), "rc_ts", Warrior(p)["rc_ts"] = Now) : Err(NoGem, "gem", p["gem"]));
 			On("union.attack", PowerAttack);
 			On("union.endPowerAttack", EndPowerAttack);
@@ -94,15 +94,27 @@ namespace GameServer
 			get { J n = PlayerOf("npc"); n["nickname"] = "NPC"; return S(n, "uid"); }
 		}
 
+		// a city war map of CityWar.asset by its index in m_AvailableWorlds, and a city's full life: its tier's m_MaxDefense
+		static J CityMap(J table, int map)
+		{
+			return Each(table, "m_AvailableWorlds").ElementAtOrDefault(map) is J w ? Each(table, "m_Maps").ElementAtOrDefault(I(w, "m_MapId")) : null;
+		}
+
+		static int CityLife(int id)
+		{
+			J table = Table("CityWar");
+			return I((J)List(table, "m_CityTierData")[I(Each(CityMap(table, id >> 16), "m_Cities").ElementAt((id & 0xffff) - 1), "m_Tier")], "m_MaxDefense");
+		}
+
 		// the cities of a map: id = map << 16 | n, NPC held at first
 		List<J> Cities(int map)
 		{
 			J all = Root("cities");
-			int count = I(Cfg("city_maps") as J, map.ToString());
+			int count = Each(CityMap(Table("CityWar"), map), "m_Cities").Count();
 			for (int n = 1; n <= count; n++)
 				if (!all.ContainsKey(((map << 16) | n).ToString()))
 					all[((map << 16) | n).ToString()] = new J { { "id", (map << 16) | n }, { "hold_uid", Npc }, { "hold_name", "" }, { "hold_town", 1 }, { "union_info", new A() },
-						{ "shield_end_ts", 0 }, { "curr_life", CfgI("city_life") }, { "hold_ts", 0 }, { "attacker", "" }, { "attack_ts", 0 }, { "last_rebuild_ts", 0 },
+						{ "shield_end_ts", 0 }, { "curr_life", CityLife((map << 16) | n) }, { "hold_ts", 0 }, { "attacker", "" }, { "attack_ts", 0 }, { "last_rebuild_ts", 0 },
 						{ "rebuild_times", 0 }, { "is_npc", 1 }, { "attacker_uid", "" } };
 			return all.Values.Cast<J>().Where(c => I(c, "id") >> 16 == map).ToList();
 		}
@@ -141,7 +153,7 @@ namespace GameServer
 				return Err(ErrCwWrongTime);
 			if (L(c, "shield_end_ts") > Now)
 				return Err(ErrCwInProtect);
-			if (S(c, "attacker") != "" && L(c, "attack_ts") + CfgI("attack_time") > Now)
+			if (S(c, "attacker") != "" && L(c, "attack_ts") + I(Table("CityWar"), "m_AttackProtectDuration") > Now)
 				return Err(ErrCwWrongTime);
 			Release(p);
 			c["attacker"] = S(p, "nickname");
@@ -164,7 +176,7 @@ namespace GameServer
 				foreach (var kv in new J { { "hold_uid", p["uid"] }, { "hold_name", S(p, "nickname") }, { "hold_town", I(p, "town", 1) }, { "hold_ts", Now }, { "is_npc", 0 },
 					{ "union_info", u == null ? new A() : new A { u["union_id"], u["name"], u["flag"] } }, { "shield_end_ts", Now + 3600 } })
 					c[kv.Key] = kv.Value;
-				life = CfgI("city_life");
+				life = CityLife(I(c, "id"));
 				Sub(p, "cw")["city"] = c["id"];
 				Sub(p, "cw")["tax_ts"] = Now;
 			}
@@ -172,7 +184,7 @@ namespace GameServer
 			Add(p, "event_score", gained);
 			if (u != null)
 				Add(u, "cw_score", I(q, "score"));
-			List(c, "logs").Add(Json(new A { life == CfgI("city_life") && S(c, "hold_uid") == S(p, "uid") ? 1 : 0, S(p, "uid"), S(p, "nickname"), S(u, "name"),
+			List(c, "logs").Add(Json(new A { life == CityLife(I(c, "id")) && S(c, "hold_uid") == S(p, "uid") ? 1 : 0, S(p, "uid"), S(p, "nickname"), S(u, "name"),
 				u == null ? "" : S(u, "flag"), life, Now }));
 			ChatCity(c, 4, S(c, "hold_uid") == S(p, "uid") ? 1 : 0);
 			return Ok("event_score", gained, "curr_life", life, "shield_end_ts", L(c, "shield_end_ts"), "hold_flag", S(c, "hold_uid") == S(p, "uid") ? 1 : 0);
@@ -210,11 +222,11 @@ namespace GameServer
 			J c = City(I(q, "city_id"));
 			if (c == null || S(c, "hold_uid") != S(p, "uid") && !(Get(c, "union_info") is A ui && ui.Count > 0 && Convert.ToString(ui[0]) == S(UnionOf(p), "union_id")))
 				return Err(-1);
-			if (I(c, "curr_life") >= CfgI("city_life"))
+			if (I(c, "curr_life") >= CityLife(I(c, "id")))
 				return Err(-2);
 			if (L(c, "last_rebuild_ts") + 3600 > Now)
 				return Err(-3);
-			c["curr_life"] = Math.Min(CfgI("city_life"), I(c, "curr_life") + 10);
+			c["curr_life"] = Math.Min(CityLife(I(c, "id")), I(c, "curr_life") + 10);
 			Add(c, "rebuild_times", 1);
 			c["last_rebuild_ts"] = Now;
 			ChatCity(c, 1);
@@ -224,11 +236,17 @@ namespace GameServer
 		// the home cities of the powers 1-3
 		static readonly int[] sHomes = { 0, 1, 66, 96 };
 
+		// the world war's cities: those of the first map of CityWar2.asset, as the client lays them out
+		static int PowerCityCount
+		{
+			get { return Each(Each(Table("CityWar2"), "m_Maps").FirstOrDefault(), "m_Cities").Count(); }
+		}
+
 		// the powers' cities: {id, power_id (4 = NPC), status (time of the last fight), ph: defenders, pa: attackers, vs: [[attacker, defender]]}
 		List<J> PowerCities()
 		{
 			J cities = Sub(Root("cw2"), "cities");
-			for (int n = 1; n <= CfgI("cw2_cities"); n++)
+			for (int n = 1; n <= PowerCityCount; n++)
 				if (!cities.ContainsKey(n.ToString()))
 					cities[n.ToString()] = new J { { "id", n }, { "power_id", Array.IndexOf(sHomes, n) > 0 ? Array.IndexOf(sHomes, n) : 4 }, { "status", 0 } };
 			return cities.Values.Cast<J>().ToList();
@@ -248,7 +266,7 @@ namespace GameServer
 					w[kv.Key] = kv.Value;
 			if (I(w, "status") != 2)
 			{
-				w["hp"] = (int)Math.Min(CfgI("cw2_hp"), I(w, "hp") + (Now - L(w, "rc_ts")) * CfgI("cw2_hp_sec"));
+				w["hp"] = (int)Math.Min(CfgI("cw2_hp"), I(w, "hp") + (Now - L(w, "rc_ts")) * I(Table("CityWar2"), "m_RecHpPerSec"));
 				w["rc_ts"] = Now;
 			}
 			return w;

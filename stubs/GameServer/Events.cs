@@ -1,5 +1,5 @@
 // Stand-in for the game's server: timed rewards and events (event.*), achievements and tasks (mission.*) and the lantern riddles (item.answer);
-// the events, their rewards and the riddles are the server's config ("welfares", "activities", "daily", "missions", "riddles", "sales").
+// the events, their rewards and the riddles are the server's config ("welfares", "activities", "riddles", "sales"), the login and task rewards the game's tables.
 using System;
 using System.Linq;
 
@@ -130,11 +130,11 @@ namespace GameServer
 			return Ok("id", a["id"], "data", Gains(p, chests[opened]), "left", chests.Length - opened - 1);
 		}
 
-		// the day whose reward is due today, "daily"[day - 1] (0: taken today); the days count on while the player comes back the next day
+		// the day whose reward is due today, DailyAssets' dailyCfgs[day - 1] (0: taken today); the days count on while the player comes back the next day
 		int LoginDay(J p)
 		{
 			J daily = Sub(p, "daily");
-			int days = (Cfg("daily") as A ?? new A()).Count;
+			int days = List(Table("DailyAssets"), "dailyCfgs").Count;
 			long last = L(daily, "time") / 86400, today = Now / 86400;
 			return last == today || days == 0 ? 0 : last == today - 1 ? I(daily, "day") % days + 1 : 1;
 		}
@@ -146,14 +146,14 @@ namespace GameServer
 				return Err(NotFound);
 			Sub(p, "daily")["day"] = day;
 			Sub(p, "daily")["time"] = Now;
-			J reward = (J)((A)Cfg("daily"))[day - 1], r = Ok("day", day, "gold", I(reward, "gold"), "oil", I(reward, "oil"), "gem", I(reward, "gem"));
+			J reward = (J)List(Table("DailyAssets"), "dailyCfgs")[day - 1], r = Ok("day", day, "gold", I(reward, "gold"), "oil", I(reward, "oil"), "gem", I(reward, "gem"));
 			J totals = new J();
-			Reward(p, reward, totals);
+			Reward(p, new J(reward) { ["items"] = I(reward, "item_num") > 0 ? new A { new J { { "item_code", reward["item_code"] }, { "num", reward["item_num"] } } } : new A() }, totals);
 			r["items"] = totals["items"];
 			return r;
 		}
 
-		// compelete_lv 0: progress; 1: the task's reward ("missions": id -> reward), marked in "finish" (one character a task)
+		// compelete_lv 0: progress; 1: the task's reward (its m_RewardData of gold, food, gems and red points and its m_Items in PredefTasks.asset), marked in "finish" (one character a task)
 		J SetMission(J q, J p)
 		{
 			int id = I(q, "id");
@@ -168,8 +168,13 @@ namespace GameServer
 			if (finish[id - 1] == '1')
 				return Err(NotFound);
 			p["finish"] = finish.Substring(0, id - 1) + "1" + finish.Substring(id);
-			J r = Ok();
-			Reward(p, CfgJ("missions", id.ToString()), r);
+			J r = Ok(), task = Table("PredefTasks").Where(kv => kv.Key.StartsWith("m_Data")).SelectMany(kv => (A)kv.Value).OfType<J>().FirstOrDefault(t => I(t, "m_Id") == id);
+			J reward = new J { { "items", Each(task, "m_Items").Select(it => (object)new J { { "item_code", it["m_Code"] }, { "num", it["m_Count"] } }).ToList() } };
+			A rw = List(task, "m_RewardData");
+			for (int i = 0; i < rw.Count; i++)
+				if (Convert.ToInt32(rw[i]) > 0)
+					reward[new[] { "gold", "oil", "gem", "event_score" }[i]] = rw[i];
+			Reward(p, reward, r);
 			return r;
 		}
 

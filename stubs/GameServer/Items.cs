@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the bag (item.*) and the shop (shop.*); prices and gift contents come from the server's config.
+// Stand-in for the game's server: the bag (item.*) and the shop (shop.*); prices and items come from the game's tables, gift contents from the server's config.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,8 +9,8 @@ namespace GameServer
 	{
 		void AddItems()
 		{
-			// the next cells cost 10 gems below bag_gem cells, then 50 for every bag_gem cells held
-			On("item.buyBag", (q, p) => I(p, "capacity") >= CfgI("bag_max") || !Pay(p, "gem", I(p, "capacity") < CfgI("bag_gem") ? 10 : I(p, "capacity") / CfgI("bag_gem") * 50)
+			// the next cells cost 10 gems below ItemAssets' cellGem cells, then 50 for every cellGem cells held, up to its maxCapacity
+			On("item.buyBag", (q, p) => I(p, "capacity") >= I(Table("ItemAssets"), "maxCapacity") || !Pay(p, "gem", I(p, "capacity") < I(Table("ItemAssets"), "cellGem") ? 10 : I(p, "capacity") / I(Table("ItemAssets"), "cellGem") * 50)
 				? Err(NoGem, "gem", p["gem"], "capacity", p["capacity"]) : Ok("gem", p["gem"], "capacity", Add(p, "capacity", CfgI("bag_step"))));
 			On("item.clearItems", (q, p) => { foreach (J it in Each(p, "items")) it["isNew"] = false; return Ok(); });
 			On("item.dropItems", (q, p) => Each(p, "items").FirstOrDefault(it => S(it, "item_code") == S(q, "item_code") && I(it, "stack") >= I(q, "num", 1)) is J item
@@ -31,10 +31,34 @@ namespace GameServer
 			On("shop.buyItem", (q, p) => { J r = Ok(); r["code"] = BuyShop(p, I(q, "shop_code"), Math.Max(1, I(q, "num")), r); return r; });
 		}
 
-		// the shop config: shop_code -> {gem|gold|oil|event_score|medal: price, items: [...], shield: seconds}; -5 = not enough, -1 = unknown or bag full
+		static readonly J sPurchase = new J { { "Gem", "gem" }, { "Gold", "gold" }, { "Food", "oil" }, { "Red", "event_score" }, { "Medal", "medal" } };
+
+		// the goods of a shop code as ShopItems.asset sells them: {gem|gold|oil|event_score|medal: price, items: [...], give_shield: seconds} of its shield, market gift,
+		// or red point or medal exchange (the items of the exchange's gift); the config's "shop" entry adds what the table leaves out
+		J Goods(string code)
+		{
+			J t = Table("ShopItems"), g = new J(CfgJ("shop", code) ?? new J());
+			Func<string, string, J> entry = (list, id) => Each(t, list).FirstOrDefault(e => sObjectIds.GetValueOrDefault(S(e, id), -1).ToString() == code);
+			J shield = entry("m_Shield", "m_Id"), exchange = entry("m_Exchange", "mShopId") ?? entry("m_ExchangeMedal", "mShopId");
+			J gift = exchange == null ? entry("m_Gifts", "m_Id") : Each(t, "m_Gifts").FirstOrDefault(e => S(e, "m_Id") == S(exchange, "m_Id"));
+			if (shield != null)
+			{
+				g["gem"] = shield["m_Out"];
+				g["give_shield"] = shield["m_Remain"];
+			}
+			if (exchange != null)
+				g[entry("m_Exchange", "mShopId") != null ? "event_score" : "medal"] = exchange["mCrystalNum"];
+			else if (gift != null)
+				g[(string)sPurchase[S(gift, "price_type")]] = gift["price"];
+			if (gift != null)
+				g["items"] = new A { new J { { "item_code", gift["item_code"] }, { "num", gift["num"] } } };
+			return g.Count == 0 ? null : g;
+		}
+
+		// -5 = not enough, -1 = unknown or bag full
 		int BuyShop(J p, int code, int num, J answer)
 		{
-			J price = CfgJ("shop", code.ToString());
+			J price = Goods(code.ToString());
 			if (price == null || BagFree(p) < Each(price, "items").Count() * num)
 				return NotFound;
 			if (Charge(p, price, num, answer) != 0)
@@ -60,10 +84,11 @@ namespace GameServer
 			return 0;
 		}
 
-		// iron of an equipment ("item_iron": item_code -> [base, per level]): what decomposing or melting it gives back
+		// iron of an equipment (its quality's decompose_base and enhance_cfg number in ItemAssets.asset: base, per level): what decomposing or melting it gives back
 		int IronCfg(J it, int i)
 		{
-			return Convert.ToInt32(((Cfg("item_iron") as J)?.GetValueOrDefault(S(it, "item_code")) as A)?[i] ?? 1);
+			J rate = Each(Table("ItemAssets"), "qualityRates").FirstOrDefault(r => S(r, "quality") == S(ItemCfg(S(it, "item_code")), "quality"));
+			return rate == null ? 1 : i == 0 ? I(rate, "decompose_base") : I(Sub(rate, "enhance_cfg"), "number");
 		}
 
 		int Iron(J it)
@@ -162,24 +187,24 @@ namespace GameServer
 			return Ok();
 		}
 
-		// one of the item is used; a consumable gives its configured resources ("item_use": item_code -> reward);
+		// one of the item is used; a consumable gives the resources of its effects in ItemAssets.asset;
 		// a gift gives its configured contents ("gifts": item_code -> reward); type 9 brings a hero's recovery start
-		// back by the recovery item's seconds ("item_recover": item_code -> seconds);
-		// type 2 brings a building's upgrade end forward by the speed-up item's seconds ("item_speedup": item_code -> seconds)
+		// back by the recovery item's seconds (its hero_blood effect);
+		// type 2 brings a building's upgrade end forward by the speed-up item's seconds (its build_time effect)
 		J UseItem(J q, J p)
 		{
 			J item = FindItem(p, S(q, "item_guid"));
 			J gift = item == null ? null : CfgJ("gifts", S(item, "item_code"));
 			J build = I(q, "type") == 2 ? Get(Sub(p, "builds"), S(q, "target_id")) as J : null;
 			J hero = I(q, "type") == 9 ? Hero(p, I(q, "target_id")) : null;
-			int speedup = item == null ? 0 : I(Cfg("item_speedup") as J, S(item, "item_code"));
+			int speedup = item == null ? 0 : Effect(S(item, "item_code"), "build_time");
 			int n = gift == null ? 1 : Math.Max(1, I(q, "num")), today = I(Sub(p, "gifts_opened"), (Now / 86400).ToString());
-			if (item == null || I(item, "stack") < n || I(q, "type") == 2 && (build == null || speedup <= 0) || I(q, "type") == 9 && (hero == null || I(Cfg("item_recover") as J, S(item, "item_code")) <= 0) || n * (gift != null && gift.ContainsKey("loot") ? 1 : Each(gift, "items").Count()) > BagFree(p) + (I(item, "stack") == n ? 1 : 0))
+			if (item == null || I(item, "stack") < n || I(q, "type") == 2 && (build == null || speedup <= 0) || I(q, "type") == 9 && (hero == null || Effect(S(item, "item_code"), "hero_blood") <= 0) || n * (gift != null && gift.ContainsKey("loot") ? 1 : Each(gift, "items").Count()) > BagFree(p) + (I(item, "stack") == n ? 1 : 0))
 				return Err(NotFound);
 			string riddle = I(q, "type") == 13 ? (Cfg("riddles") as J ?? new J()).Keys.FirstOrDefault(k => !List(p, "answered").Contains(k)) : null;
 			if (I(q, "type") == 13 && riddle == null)
 				return Err(-5);
-			if (gift != null && today + n > CfgI("gift_max"))
+			if (gift != null && today + n > I(Table("GameSettingAssets"), "GiftMaxPerDay"))
 				return Err(-100);
 			J r = Ok("item", TakeItem(p, S(item, "item_guid"), n));
 			if (build != null)
@@ -191,16 +216,16 @@ namespace GameServer
 				r["answers"] = Get(CfgJ("riddles", riddle), "answers");
 			}
 			if (hero != null)
-				r["recover_start_time"] = hero["recover_start_time"] = L(hero, "recover_start_time") - I(Cfg("item_recover") as J, S(item, "item_code"));
+				r["recover_start_time"] = hero["recover_start_time"] = L(hero, "recover_start_time") - Effect(S(item, "item_code"), "hero_blood");
 			for (int i = 0; i < n; i++)
-				Reward(p, Loot(gift) ?? CfgJ("item_use", S(item, "item_code")), r);
+				Reward(p, Loot(gift) ?? Each(ItemCfg(S(item, "item_code")), "effects").Where(e => sResources.Contains(S(e, "att"))).ToDictionary(e => S(e, "att"), e => e["val"]), r);
 			if (gift != null)
 				Add(Sub(p, "gifts_opened"), (Now / 86400).ToString(), n);
 			r["gain_items"] = r["items"];
 			return r;
 		}
 
-		// a lottery gift ("loot": [{item_code, rate}]) gives one of its items, drawn by rate; at most gift_max gifts are opened a day
+		// a lottery gift ("loot": [{item_code, rate}]) gives one of its items, drawn by rate; at most GiftMaxPerDay gifts are opened a day
 		static J Loot(J gift)
 		{
 			if (gift == null || !gift.ContainsKey("loot"))

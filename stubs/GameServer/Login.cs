@@ -206,10 +206,10 @@ namespace GameServer
 			J r = Ok();
 			if (!PutBuilds(p, Get(q, "build_list") as A, Get(q, "build_ids") as A))
 				return Err(NotFound);
-			// each achievement step claimed since the last one kept credits its gems ("achievement_gem": id -> gems of the steps)
+			// each achievement step claimed since the last one kept credits its gems (its rewardGem in Achievement.asset)
 			foreach (J m in Each(q, "mission_list"))
 			{
-				A gems = Get(Cfg("achievement_gem") as J, S(m, "id")) as A ?? new A();
+				A gems = Get(Each(Table("Achievement"), "data").FirstOrDefault(a => S(a, "mId") == S(m, "id")), "rewardGem") as A ?? new A();
 				for (int step = I(Get(Sub(p, "achievements"), S(m, "id")) as J, "compelete_lv"); step < Math.Min(I(m, "compelete_lv"), gems.Count); step++)
 					Add(p, "gem", Convert.ToInt32(gems[step]));
 				Sub(p, "achievements")[S(m, "id")] = m;

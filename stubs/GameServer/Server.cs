@@ -14,6 +14,7 @@ using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web;
 
@@ -29,37 +30,15 @@ namespace GameServer
 		{
 			{ "data_version", 1 }, { "latest_version", "1.0.0" }, { "download_url", "http://127.0.0.1/download" }, { "min_version", 0 },
 			{ "servers", new A { new J { { "server_id", 1 }, { "name", "Server#1" } } } },
-			{ "start_gold", 1000 }, { "start_oil", 1000 }, { "start_gem", 500 }, { "capacity", 50 }, { "bag_step", 10 }, { "bag_max", 200 }, { "bag_gem", 50 },
-			{ "iron", "3010001" }, { "item_iron", new J { { "2010001", new A { 1, 1 } }, { "2020001", new A { 2, 2 } } } }, { "enhance_time", 86400 }, { "item_use", new J { { "1020001", new J { { "gold", 5000 } } }, { "1020011", new J { { "gold", 5000 } } } } },
-			{ "gifts", new J { { "4010001", new J { { "loot", new A { new J { { "item_code", "1010011" }, { "rate", 60 } }, new J { { "item_code", "1020011" }, { "rate", 30 } }, new J { { "item_code", "2010001" }, { "rate", 10 } } } } } } } }, { "gift_max", 5 },
-			{ "max_stack", new J { { "1010001", 99 }, { "1020001", 99 }, { "1010011", 99 }, { "1020011", 99 }, { "2080003", 99 }, { "2080004", 99 }, { "2080005", 99 }, { "2070001", 99 }, { "2070002", 99 },
-				{ "2070003", 99 }, { "2040003", 99 }, { "2040005", 99 }, { "6010001", 99 }, { "4010001", 99 }, { "3010001", 999 }, { "3020001", 999 }, { "3020002", 999 }, { "3020003", 999 },
-				{ "3020004", 999 }, { "3020005", 999 }, { "3020006", 999 }, { "7010001", 999 }, { "7010002", 999 } } },
-			{ "item_speedup", new J { { "2070001", 300 }, { "2070002", 3600 }, { "2070003", 28800 } } },
-			{ "item_recover", new J { { "2080003", 3600 }, { "2080004", 10800 }, { "2080005", 28800 } } },
+			{ "start_gold", 1000 }, { "start_oil", 1000 }, { "start_gem", 500 }, { "capacity", 50 }, { "bag_step", 10 },
+			{ "iron", "3010001" }, { "enhance_time", 86400 },
+			{ "gifts", new J { { "4010001", new J { { "loot", new A { new J { { "item_code", "1010011" }, { "rate", 60 } }, new J { { "item_code", "1020011" }, { "rate", 30 } }, new J { { "item_code", "2010001" }, { "rate", 10 } } } } } } } },
 			{ "speedup_gem", 12 }, { "speedup_time", 7200 }, { "shield_after_attack", 43200 }, { "attack_time", 180 },
-			{ "sp_energy", 10 }, { "sp_interval", 1800 }, { "sp_energy_gem", 10 }, { "fa_energy", 5 }, { "fa_energy_gem", 10 }, { "challenge_times", 5 },
-			{ "union_max", 50 }, { "union_level_star", 1000 }, { "union_max_level", 10 }, { "task_change_gem", 10 },
-			{ "union_shop", new J { { "6054", new J { { "contribute", 50 }, { "unlock", 100 }, { "num", 5 }, { "items", new A { new J { { "item_code", "3020001" } } } } } } } }, { "union_task_ids", new A { 1048832, 1049088, 2097408, 3145984 } }, { "city_life", 100 },
-			{ "city_maps", new J { { "0", 5 } } }, { "cw_war", new A { 43200, 86400 } }, { "cw2_cities", 96 }, { "cw2_war", new A { 43200, 86400 } }, { "cw2_hp", 10000 }, { "cw2_hp_sec", 1 }, { "cw2_hp_gem", 100 },
-			{ "shop", new J { { "2001", new J { { "gem", 100 }, { "give_shield", 86400 } } }, { "2002", new J { { "gem", 150 }, { "give_shield", 172800 } } }, { "2003", new J { { "gem", 250 }, { "give_shield", 604800 } } },
-				{ "6001", new J { { "gem", 20 }, { "items", new A { new J { { "item_code", "4010001" } } } } } },
-				{ "6019", new J { { "gem", 100 }, { "items", new A { new J { { "item_code", "3020003" }, { "num", 10 } } } } } },
-				{ "6021", new J { { "gem", 10 }, { "items", new A { new J { { "item_code", "2040003" } } } } } },
-				{ "6029", new J { { "gem", 5 }, { "items", new A { new J { { "item_code", "2070001" } } } } } },
-				{ "6046", new J { { "gem", 50 }, { "items", new A { new J { { "item_code", "7010001" }, { "num", 10 } } } } } },
-				{ "6048", new J { { "gem", 50 }, { "items", new A { new J { { "item_code", "7010002" }, { "num", 10 } } } } } },
-				{ "9012", new J { { "event_score", 50 }, { "items", new A { new J { { "item_code", "2070001" } } } } } },
-				{ "9501", new J { { "medal", 30 }, { "items", new A { new J { { "item_code", "2010001" } } } } } } } },
-			{ "packages", new J { { "310", new J { { "gem", 60 } } }, { "311", new J { { "gem", 320 } } }, { "312", new J { { "gem", 750 } } } } },
-			{ "online", new A { new J { { "time", 300 }, { "gem", 2 } }, new J { { "time", 900 }, { "gem", 5 } }, new J { { "time", 1800 }, { "gem", 10 } }, new J { { "time", 3600 }, { "gem", 20 } } } },
-			{ "daily", new A { new J { { "gold", 1000 }, { "oil", 1000 }, { "items", new A { new J { { "item_code", "2040005" } } } } }, new J { { "gold", 2000 }, { "oil", 2000 } }, new J { { "gem", 10 } }, new J { { "gold", 5000 }, { "oil", 5000 } },
-				new J { { "items", new A { new J { { "item_code", "1010001" } } } } }, new J { { "gold", 10000 }, { "oil", 10000 } }, new J { { "gem", 20 }, { "items", new A { new J { { "item_code", "4010001" } } } } } } },
-			{ "achievement_gem", new J { { "1", new A { 1, 5, 20 } }, { "2", new A { 1, 5, 20 } }, { "3", new A { 1, 5, 20 } }, { "4", new A { 1, 5, 20 } }, { "5", new A { 1, 5, 20 } }, { "6", new A { 1, 5, 20 } },
-				{ "7", new A { 1, 5, 20 } }, { "8", new A { 1, 5, 20 } }, { "9", new A { 1, 5, 20 } }, { "10", new A { 2, 10, 40 } }, { "11", new A { 1, 5, 20 } }, { "12", new A { 1, 5, 20 } },
-				{ "13", new A { 1, 5, 20 } }, { "14", new A { 1, 5, 20 } }, { "15", new A { 1, 5, 20 } }, { "16", new A { 1, 5, 20 } }, { "17", new A { 1, 5, 20 } }, { "18", new A { 5, 20, 50 } } } },
-			{ "missions", new J { { "1", new J { { "gold", 500 }, { "oil", 500 }, { "gem", 5 } } }, { "2", new J { { "gold", 1000 }, { "oil", 1000 }, { "gem", 10 } } },
-				{ "3", new J { { "oil", 300 }, { "gem", 2 }, { "items", new A { new J { { "item_code", "1010001" } } } } } } } },
+			{ "sp_energy", 10 }, { "sp_interval", 1800 },
+			{ "union_max", 50 }, { "union_level_star", 1000 }, { "union_max_level", 10 },
+			{ "union_shop", new J { { "6054", new J { { "num", 5 } } } } },
+			{ "cw_war", new A { 43200, 86400 } }, { "cw2_war", new A { 43200, 86400 } }, { "cw2_hp", 10000 },
+			{ "shop", new J { { "9501", new J { { "items", new A { new J { { "item_code", "2010001" } } } } } } } },
 			{ "riddles", new J { { "1", new J { { "question", "What has keys but opens no locks?" }, { "answers", new A { "A door", "A piano", "A map", "A river" } }, { "answer", "2" }, { "event_score", 10 }, { "items", new A { new J { { "item_code", "1010001" } } } } } },
 				{ "2", new J { { "question", "What gets wetter the more it dries?" }, { "answer", "towel" }, { "event_score", 10 } } } } },
 		};
@@ -284,16 +263,17 @@ namespace GameServer
 			return f["paid_amount"];
 		}
 
-		// POST /order/callback (the payment platform): the unpaid order orderId paid in full (amount in cents) credits its package's gems, and the
+		// POST /order/callback (the payment platform): the unpaid order orderId paid in full (amount in cents) credits its package's gems (m_In of ShopItems' m_Treasure), and the
 		// player's chat session hears SC_PAY_COMPLETE
 		string OrderPaid(System.Collections.Specialized.NameValueCollection f)
 		{
 			J order = RootA("orders").Cast<J>().FirstOrDefault(o => S(o, "transaction_id") == f["orderId"] && S(o, "status") == "unpaid");
 			J p = order == null ? null : Player(S(order, "uid"));
-			if (p == null || CfgJ("packages", S(order, "package_id")) is not J pack || f["amount"] != (I(order, "paid_amount") * 100).ToString())
+			if (p == null || Each(Table("ShopItems"), "m_Treasure").FirstOrDefault(t => sObjectIds.GetValueOrDefault(S(t, "m_Id"), -1) == I(order, "package_id")) is not J pack
+				|| f["amount"] != (I(order, "paid_amount") * 100).ToString())
 				return "error";
 			order["status"] = "paid";
-			Add(p, "gem", I(pack, "gem"));
+			Add(p, "gem", I(pack, "m_In"));
 			ChatPush(o => o.Uid == S(p, "uid"), EventCode.SC_PAY_COMPLETE, Typed("SCPayComplete", "goodsID", I(order, "package_id")));
 			return "ok";
 		}
@@ -370,6 +350,30 @@ namespace GameServer
 		static J Table(string name)
 		{
 			return (J)Plain(JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "GameData", name + ".asset"))).RootElement);
+		}
+
+		// the numbers of the client's EFObjectID names (src/UnityEditor/Scripts/EZEnum.cs, copied beside the server), which it sends as shop codes
+		static readonly Dictionary<string, int> sObjectIds = ObjectIds();
+
+		static Dictionary<string, int> ObjectIds()
+		{
+			Dictionary<string, int> ids = new Dictionary<string, int>();
+			string body = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "EZEnum.cs")).Split("enum EFObjectID")[1].Split('}')[0];
+			int value = 0;
+			foreach (string[] e in Regex.Replace(body, "//.*", "").Trim(' ', '\t', '\r', '\n', '{').Split(',').Select(e => e.Split('=')))
+				ids[e[0].Trim()] = value = e.Length > 1 ? int.Parse(e[1]) : value + 1;
+			return ids;
+		}
+
+		// an item's entry in ItemAssets.asset (in any of its cnf_item_ lists), and the sum of its effects of one kind (att)
+		static J ItemCfg(string code)
+		{
+			return Table("ItemAssets").Where(kv => kv.Key.StartsWith("cnf_item_")).SelectMany(kv => (kv.Value as A ?? new A()).OfType<J>()).FirstOrDefault(c => S(c, "item_code") == code);
+		}
+
+		static int Effect(string code, string att)
+		{
+			return Each(ItemCfg(code), "effects").Where(e => S(e, "att") == att).Sum(e => I(e, "val"));
 		}
 
 		// plain values: J, A, string, long, double, bool

@@ -56,8 +56,8 @@ namespace GameServer
 			{
 				J reward = new J { { "items", Get(m, "items") } };
 				foreach (J a in Each(m, "attach"))
-					if (I(CfgJ("shop", S(a, "id")), "give_shield") > 0)
-						p["shield_end_time"] = Math.Max(L(p, "shield_end_time"), Now) + I(CfgJ("shop", S(a, "id")), "give_shield") * I(a, "num");
+					if (I(Goods(S(a, "id")), "give_shield") > 0)
+						p["shield_end_time"] = Math.Max(L(p, "shield_end_time"), Now) + I(Goods(S(a, "id")), "give_shield") * I(a, "num");
 					else
 						reward[sAttach[Math.Clamp(I(a, "id") - 400, 0, 3)]] = I(a, "num");
 				Reward(p, reward, r);
@@ -139,7 +139,7 @@ namespace GameServer
 		// the sender pays the shop price; the receiver gets the goods by mail (its items, give_gem gems and the give_shield shield); -11 receiver's town center too low, -12 too few achieve points
 		J SendGift(J q, J p)
 		{
-			J t = Player(S(q, "receive_id")), price = CfgJ("shop", S(q, "shop_code"));
+			J t = Player(S(q, "receive_id")), price = Goods(S(q, "shop_code"));
 			if (t == null || price == null)
 				return Err(NotFound);
 			if (I(t, "town", 1) < CfgI("gift_town"))

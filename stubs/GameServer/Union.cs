@@ -255,8 +255,8 @@ namespace GameServer
 
 		int NewTaskId()
 		{
-			A ids = Cfg("union_task_ids") as A;
-			return (ids == null ? Random.Shared.Next(1, 9) : Convert.ToInt32(ids[Random.Shared.Next(ids.Count)])) | Random.Shared.Next(1, 4) << 16;
+			A ids = new A(Each(Table("EmpireTask"), "m_TaskData").Select(t => t["m_Id"]));
+			return (ids.Count == 0 ? Random.Shared.Next(1, 9) : Convert.ToInt32(ids[Random.Shared.Next(ids.Count)])) | Random.Shared.Next(1, 4) << 16;
 		}
 
 		J Task(J p, int index)
@@ -276,7 +276,7 @@ namespace GameServer
 				return Err(ErrTaskUnpurchased);
 			if (I(q, "change") != I(task, "change") + 1)
 				return Err(ErrTaskChange, "change", I(task, "change"));
-			if (!Pay(p, "gem", CfgI("task_change_gem") * I(q, "change")))
+			if (!Pay(p, "gem", I(Table("EmpireTask"), "m_ChangeTaskDiamondValue") * I(q, "change")))
 				return Err(ErrDiamond, "gem", p["gem"]);
 			task["id"] = NewTaskId();
 			task["change"] = I(q, "change");
@@ -428,10 +428,18 @@ namespace GameServer
 			return Ok(res, p[res], "contribute", Add(m, "contribute", I(q, "value")), "contributes", Add(u, "contributes", I(q, "value")));
 		}
 
-		// the empire shop ("union_shop": shop_code -> {contribute, unlock, num, items}): unlocked by the leaders, bought with the member's donations
+		// the empire shop (ShopItems' m_EmpireShopItem: {contribute, unlock, items}; "union_shop": shop_code -> {num} bought at each unlock): unlocked by the leaders,
+		// bought with the member's donations
+		J UnionGoods(string code)
+		{
+			J e = Each(Table("ShopItems"), "m_EmpireShopItem").FirstOrDefault(x => sObjectIds.GetValueOrDefault(S(x, "m_Id"), -1).ToString() == code);
+			return e == null ? null : new J { { "contribute", e["mBuyResNum"] }, { "unlock", e["mUnlockResNum"] }, { "num", I(CfgJ("union_shop", code), "num", 1) },
+				{ "items", new A { new J { { "item_code", e["mItemCode"] }, { "num", e["mItemNum"] } } } } };
+		}
+
 		J UnionBuyItem(J q, J p)
 		{
-			J u = UnionOf(p), cfg = CfgJ("union_shop", S(q, "shop_code"));
+			J u = UnionOf(p), cfg = UnionGoods(S(q, "shop_code"));
 			J m = Member(u, p);
 			if (u == null || cfg == null || I(Sub(u, "shop"), S(q, "shop_code")) <= 0 || BagFree(p) < Each(cfg, "items").Count())
 				return Err(NotFound);
@@ -444,7 +452,7 @@ namespace GameServer
 
 		J UnlockItem(J q, J p)
 		{
-			J u = UnionOf(p), cfg = CfgJ("union_shop", S(q, "shop_code"));
+			J u = UnionOf(p), cfg = UnionGoods(S(q, "shop_code"));
 			if (u == null || cfg == null || Job(p) < 3 || !Pay(u, "contributes", I(cfg, "unlock")))
 				return Err(NotFound);
 			return Ok("num", Add(Sub(u, "shop"), S(q, "shop_code"), I(cfg, "num", 1)), "contributes", u["contributes"]);
