@@ -199,8 +199,8 @@ public class BattleTests
 	[Fact]
 	public void EndingTheAttackShowsItsStarsAndLootAndTheDefenderLosesThem()
 	{
-		J opponent = Player("battle-end-d", 5000);
-		J me = Play("battle-end", 5000, p => { Army(Footman, 20)(p); p["league"] = 1L; });
+		J opponent = Player("battle-end-d", 600);
+		J me = Play("battle-end", 600, Army(Footman, 20));
 		Find();
 		Deploy(0, 20);
 		Assert.True(Game.RunUntil(() => Scene.star >= 2, 60));
@@ -209,7 +209,7 @@ public class BattleTests
 		Assert.Equal(COCLocalization.L.IRT_VICTORY, Text(Result + "/Text"));
 		Assert.True(Game.RunUntil(() => Text(Result + "/Normal/Gold") == loot.ToString()));
 		Assert.Equal(stars, GameObject.Find(Result).GetComponentsInChildren<UISprite>().Count(s => s.name.StartsWith("Star")));
-		// the league's reward: 20000 gold and half as much food, in full for three stars, half for two
+		// the reward of the league of 600 achieve points: 20000 gold and half as much food, in full for three stars, half for two
 		Assert.True(Game.RunUntil(() => GameObject.Find(Reward + "Gold") != null));
 		Assert.Equal(stars == 3 ? "+20000" : "+10000", Text(Reward + "Gold"));
 		Assert.Equal(stars == 3 ? "+10000" : "+5000", Text(Reward + "Food"));

@@ -176,12 +176,12 @@ public class EventTests
 	public void TheTournamentShowsThePlayersLeagueItsRewardsAndItsPlayers()
 	{
 		const string T = "UIRoot/Pop/TournamentUI/Content/";
-		Dictionary<string, object> rival = Game.Server.PlayerOf("ev-league-rival");
-		rival["league"] = 2;
-		rival["achieve_point"] = 850;
-		Enter("ev-league", q => { q["league"] = 2; q["achieve_point"] = 900; });
+		Game.Server.PlayerOf("ev-league-rival")["achieve_point"] = 850;
+		Enter("ev-league", q => q["achieve_point"] = 900);
 		Click("UIRoot/BuildUI/Stretch", "UIRoot/BuildUI/Extend/Tournament");
-		Assert.True(Game.RunUntil(() => GameObject.Find(T + "Players")?.transform.childCount == 2));
+		// the league of 800 to 1199 achieve points lists its players
+		Assert.True(Game.RunUntil(() => GameObject.Find(T + "Players")?.GetComponentsInChildren<TournamentCard>().Count(c => c.playerReput.text == "850" || c.playerReput.text == "900") == 2));
+		Assert.All(GameObject.Find(T + "Players").GetComponentsInChildren<TournamentCard>(), c => Assert.InRange(int.Parse(c.playerReput.text), 800, 1199));
 		Assert.Equal(COCLocalization.L.DAILY_TourCur + TournamentAssets.Instance.GetRankText(2), Text(T + "Name"));
 		Assert.Equal("50000", Text(T + "Gold"));
 		Assert.Equal("800-1200", Text(T + "Repute"));

@@ -44,7 +44,7 @@ namespace GameServer
 			On("api.getChallengeLog", (q, p) => Ok("logs", RootA("challenge_logs").OfType<A>().Where(l => S(p, "uid") == (string)l[0] || S(p, "uid") == (string)l[5]).ToList<object>()));
 			On("leaderboard.getGlobalList", (q, p) => Ok("status", ChallengeLeft(p) > 0 ? 1 : -1, "left_time", ChallengeLeft(p), "players", RankedPlayers(0, 50).Select(t =>
 				(object)new J(RankEntry(t, p)) { ["g_rank"] = t["rank"], ["server_id"] = I(t, "server_id") }).ToList()));
-			On("leaderboard.getLeagueList", (q, p) => Ok("lv", I(p, "league"), "players", RankedPlayers(0, 50).Where(t => I(t, "league") == I(p, "league"))
+			On("leaderboard.getLeagueList", (q, p) => Ok("lv", League(p), "players", RankedPlayers(0, 50).Where(t => League(t) == League(p))
 				.Select(t => (object)new J(RankEntry(t, p)) { ["l_rank"] = t["rank"] }).ToList()));
 			On("leaderboard.getList", GetList);
 			On("leaderboard.startbattle", (q, p) => Colosseum(p) is J fa && I(fa, "energy") > 0
@@ -374,6 +374,12 @@ namespace GameServer
 		IEnumerable<J> RankedPlayers(int start, int end)
 		{
 			return Players.OrderByDescending(t => I(t, "achieve_point")).Select((t, i) => new J(t) { ["rank"] = i + 1 }).Skip(start).Take(Math.Max(0, end - start + 1));
+		}
+
+		// the league of the player's achieve points: the last of TournamentAssets' leagues whose ReputitonRequire they reach (0: no rank)
+		static int League(J t)
+		{
+			return Each(Table("TournamentAssets"), "tournamentData").Count(d => I(d, "ReputitonRequire") <= I(t, "achieve_point")) - 1;
 		}
 
 		J RankEntry(J t, J p)

@@ -10,7 +10,7 @@ namespace GameServer
 	{
 		// role variables the client reads from api.getRoleVar, and those api.cmdsCall sets as the client sends them
 		static readonly string[] sRoleVars = { "uid", "nickname", "gem", "gold", "oil", "exp", "achieve_point", "tutorial", "star", "event_score",
-			"shield_end_time", "obstacle_update_ts", "solider_levels", "maglvs", "hero_list", "head", "league", "power", "medal", "skill", "tr", "online",
+			"shield_end_time", "obstacle_update_ts", "solider_levels", "maglvs", "hero_list", "head", "power", "medal", "skill", "tr", "online",
 			"union_left_ts", "lim", "licw" };
 		static readonly string[] sClientVars = { "nickname", "oil", "gold", "exp", "achieve_point", "castle", "solider_levels", "maglvs",
 			"obstacle_update_ts", "town", "tutorial", "fmt", "lim", "licw" };
@@ -89,7 +89,7 @@ namespace GameServer
 				{ "uid", uid }, { "u", u }, { "device", device }, { "server_id", server }, { "nickname", "" }, { "invite_code", u }, { "status", 0 },
 				{ "gem", CfgI("start_gem") }, { "gold", CfgI("start_gold") }, { "oil", CfgI("start_oil") }, { "exp", 0 }, { "achieve_point", 0 },
 				{ "tutorial", -1 }, { "star", 0 }, { "event_score", 0 }, { "shield_end_time", 0 }, { "obstacle_update_ts", Now },
-				{ "solider_levels", "1;1;1;1;1;1;1;1;1;1;1;1;1" }, { "maglvs", "1;1;1;1" }, { "hero_list", new A() }, { "league", 0 }, { "power", -1 },
+				{ "solider_levels", "1;1;1;1;1;1;1;1;1;1;1;1;1" }, { "maglvs", "1;1;1;1" }, { "hero_list", new A() }, { "power", -1 },
 				{ "head", new J { { "id", 3001 }, { "ids", new A { 3001 } } } }, { "medal", new A { 0, 0 } }, { "lim", 0 }, { "licw", 0 },
 				{ "skill", new J { { "skills", new A() }, { "use", new A() } } }, { "online", new A { 0, 0, Now } }, { "capacity", CfgI("capacity") },
 				{ "tr", new J { { "a", new A() }, { "ar", new A() }, { "b", new A() }, { "br", new A() }, { "c", new A() } } }, { "items", new A() },
@@ -154,6 +154,7 @@ namespace GameServer
 					r[k] = t[k];
 			J u = UnionOf(t);
 			r["union"] = u == null ? "" : UnionInfo(u, t);
+			r["league"] = League(t);
 			r["s_rank"] = r["g_rank"] = 1 + Players.Count(x => I(x, "achieve_point") > I(t, "achieve_point"));
 			return r;
 		}
