@@ -35,7 +35,7 @@ namespace GameServer
 			{ "gifts", new J { { "4010001", new J { { "loot", new A { new J { { "item_code", "1010011" }, { "rate", 60 } }, new J { { "item_code", "1020011" }, { "rate", 30 } }, new J { { "item_code", "2010001" }, { "rate", 10 } } } } } } } },
 			{ "speedup_gem", 12 }, { "speedup_time", 7200 }, { "shield_after_attack", 43200 }, { "attack_time", 180 },
 			{ "sp_energy", 10 }, { "sp_interval", 1800 },
-			{ "union_max", 50 }, { "union_level_star", 1000 }, { "union_max_level", 10 },
+			{ "union_max", 50 }, { "union_max_level", 10 },
 			{ "union_shop", new J { { "6054", new J { { "num", 5 } } } } },
 			{ "cw_war", new A { 43200, 86400 } }, { "cw2_war", new A { 43200, 86400 } }, { "cw2_hp", 10000 },
 			{ "shop", new J { { "9501", new J { { "items", new A { new J { { "item_code", "2010001" } } } } } } } },

@@ -78,7 +78,7 @@ namespace GameServer
 		J AddFriend(J q, J p)
 		{
 			J t = Players.FirstOrDefault(x => S(x, "invite_code") == S(q, "invite_code") && x != p);
-			int max = CfgI("friend_max") > 0 ? CfgI("friend_max") : 50;
+			int max = CfgI("friend_max") > 0 ? CfgI("friend_max") : I(Table("GameSettingAssets"), "FriendMax");
 			if (t == null)
 				return Err(-1);
 			if (List(p, "friends").Contains(t["uid"]) || Sub(t, "requests").ContainsKey(S(p, "uid")))
@@ -97,7 +97,7 @@ namespace GameServer
 		J RequestOp(J q, J p)
 		{
 			J t = Player(S(q, "uid"));
-			int max = CfgI("friend_max") > 0 ? CfgI("friend_max") : 50;
+			int max = CfgI("friend_max") > 0 ? CfgI("friend_max") : I(Table("GameSettingAssets"), "FriendMax");
 			if (t == null || !Sub(p, "requests").Remove(S(t, "uid")))
 				return Err(-1);
 			if (I(q, "accept") != 1)

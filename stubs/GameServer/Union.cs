@@ -370,7 +370,10 @@ namespace GameServer
 				return Err(-24, "level", I(u, "level", 1));
 			if (I(u, "level", 1) >= CfgI("union_max_level"))
 				return Err(-25);
-			if (!Pay(u, "star", CfgI("union_level_star") * I(u, "level", 1)))
+			// the stars of EvtEmpireLevelup.LevelupPep: f0 L^2 + f1 L + f2 below level f3
+			A f = List(Table("EmpireTask"), "m_LevelUpFactor");
+			int level = I(u, "level", 1);
+			if (!Pay(u, "star", Convert.ToInt32(f[0]) * level * level + Convert.ToInt32(f[1]) * level + Convert.ToInt32(f[2])))
 				return Err(-2, "star", I(u, "star"));
 			u["level"] = I(u, "level", 1) + 1;
 			ChatUnionEvent(u, p, EventCode.SC_GUILD_LEVELUP, "SCGuildLevelup", "guildLevel", u["level"]);
