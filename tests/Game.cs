@@ -31,6 +31,7 @@ static class Game
 			if (t && t.parent == null && (t.gameObject.hideFlags & HideFlags.DontSave) == 0)
 				UnityEngine.Object.DestroyImmediate(t.gameObject);
 		}
+		EFGlobal.isInResetMode = EFGlobal.isLockReset = false;
 		Environment.SetEnvironmentVariable("UNITY_DEVICE_ID", device);
 		UnityPlayer.Boot("127.0.0.1:" + Server.Port);
 	}
