@@ -1,6 +1,6 @@
 // The host's console program: starts the player against the game server stand-in and takes what a person does
-// with the mouse as typed commands: click/press/release/drag <object path>, type <object path> <text>, show [path],
-// frames N, quit. A path names active objects from a root; "Name[N]" is the Nth active child of that name (from 1),
+// with the mouse as typed commands: click/press/drag <object path> [dx dy], release <object path>, type <object path> <text>,
+// show [path], frames N, quit. A path names active objects from a root; "Name[N]" is the Nth active child of that name (from 1),
 // and a path with spaces is written in double quotes. Quitting (or the end of the input) quits as Unity does.
 using System;
 using System.Collections.Concurrent;
@@ -96,12 +96,14 @@ static class Program
 		case "click":
 			Input.Press(true);
 			Input.Press(false);
+			Touch(go, rest);
 			UICamera.Notify(go, "OnPress", true);
 			UICamera.Notify(go, "OnPress", false);
 			UICamera.Notify(go, "OnClick", null);
 			break;
 		case "press":
 			Input.Press(true);
+			Touch(go, rest);
 			UICamera.Notify(go, "OnPress", true);
 			break;
 		case "release":
@@ -118,6 +120,22 @@ static class Program
 			UICamera.Notify(go, "OnInput", "\n");
 			break;
 		}
+		UICamera.currentTouch = null;
+	}
+
+	// a touch dx dy pixels right of and above the object's centre on the screen: NGUI's hit is where the ray of the camera
+	// that draws it meets the object's ground (the level plane through it), or the plane facing that camera
+	static void Touch(GameObject go, string at)
+	{
+		string[] d = at.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (d.Length < 2)
+			return;
+		Camera cam = go.transform.root.GetComponentInChildren<Camera>() ?? Camera.main;
+		Vector3 o = go.transform.position, f = cam.transform.forward;
+		Vector3 p = cam.ScreenToWorldPoint(cam.WorldToScreenPoint(o) + new Vector3(float.Parse(d[0]), float.Parse(d[1]), 0f));
+		UICamera.currentTouch = new UICamera.MouseOrTouch { current = go, pressed = go };
+		UICamera.lastHit.point = Mathf.Abs(f.y) > 0.0001f ? p - f * ((p.y - o.y) / f.y) : p;
+		UICamera.lastHit.collider = go.GetComponent<Collider>();
 	}
 
 	static IEnumerable<Transform> Roots()
