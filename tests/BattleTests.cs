@@ -197,6 +197,25 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void TroopsPassingABombSetItOffAndTheDefenderIsLeftToRepairIt()
+	{
+		// the bomb lies between where the ground is tapped and the defender's copper mine
+		J opponent = Player("battle-bomb-d", 7000, p =>
+		{
+			Build(p, 9, 702, 29 * 44 + 17);
+			((J)((J)p["builds"])["9"])["effect_end_time"] = 1;
+		});
+		Play("battle-bomb", 7000, Army(Footman, 3));
+		Find();
+		TrapBase bomb = Scene.GetBuildingList().OfType<TrapBase>().Single();
+		Assert.Equal(EFStateID.STATE_Seek, bomb.State);
+		Deploy(0, 3);
+		Assert.True(Game.RunUntil(() => bomb.State == EFStateID.STATE_Failure));
+		EndBattle();
+		Assert.True(Game.RunUntil(() => N((J)((J)opponent["builds"])["9"], "effect_end_time") == 0));
+	}
+
+	[Fact]
 	public void EndingTheAttackShowsItsStarsAndLootAndTheDefenderLosesThem()
 	{
 		J opponent = Player("battle-end-d", 5000);

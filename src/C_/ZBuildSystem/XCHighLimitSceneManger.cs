@@ -139,7 +139,8 @@ public abstract class XCHighLimitSceneManger : XCSceneManager
             }
         }
         else if (obj.objectID >= EFObjectID.BID_XBowTower && obj.objectID < EFObjectID.BID_EmpireCastle ||
-                 obj.objectID == EFObjectID.BID_BombTower || obj.objectID > EFObjectID.DID_TutMin && obj.objectID < EFObjectID.DID_TutMax)
+                 obj.objectID == EFObjectID.BID_BombTower || obj.objectID > EFObjectID.DID_TutMin && obj.objectID < EFObjectID.DID_TutMax ||
+                 obj.objectID > EFObjectID.TID_Poison && obj.objectID < EFObjectID.TID_End)
         {
             EFStateMachine sm = obj.gameObject.AddComponent<DefenceStateMachine>();
             obj.SetStateMachine(sm);
