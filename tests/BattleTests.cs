@@ -7,8 +7,8 @@ using J = System.Collections.Generic.Dictionary<string, object>;
 public class BattleTests
 {
 	const string Choose = "UIRoot/Pop/BattleChooseUI/", UI = "UIRoot/BattleUI/", Result = "UIRoot/Pop/ResultUIRoot/Result", Reward = "UIRoot/Pop/ResultUIRoot/Reward/Content/";
-	// server troop ids: footman, tornado spell
-	const long Footman = 2, Tornado = 132;
+	// server troop ids: footman, meteor and tornado spells
+	const long Footman = 2, Meteor = 129, Tornado = 132;
 
 	static XCBattleSceneManager Scene
 	{
@@ -194,6 +194,27 @@ public class BattleTests
 		Assert.Single(Object.FindObjectsOfType<Hero>());
 		Assert.True(Game.RunUntil(() => Scene.overallDamageRatio > damage, 60));
 		EndBattle();
+	}
+
+	[Fact]
+	public void AMeteorCastOnABuildingDamagesItAndIsUsedButOnOpenGroundIsRefused()
+	{
+		Player("battle-meteor-d", 5000);
+		J me = Play("battle-meteor", 5000, Army(Footman, 1, Meteor, 2));
+		Find();
+		Deploy(1, 1);
+		Assert.Contains(COCLocalization.L.SCM_INVALIDCAST, Tip);
+		Assert.Equal("X2", Card(1).m_Count.text);
+
+		EFBuilding hut = Scene.GetBattleBuildingList().First(b => b.objectID == EFObjectID.BID_Hut);
+		Deploy(1, 1, hut.gameObject);
+		Assert.Equal("X1", Card(1).m_Count.text);
+		Assert.True(Game.RunUntil(() => hut.curHP < hut.totalHP));
+		Deploy(1, 1, hut.gameObject);
+		Assert.True(Game.RunUntil(() => Text(UI + "Damage/Percent") != "0%"));
+		EndBattle();
+		ReturnHome();
+		Assert.Equal("2,1", Storage(me));
 	}
 
 	[Fact]
