@@ -27,6 +27,4 @@ public class MagicMeteor : Magic
 		base.Init(tp, level);
 		PlayAudio(m_Put, true);
 	}
-
-	internal override Targets TargetType { get { return Targets.TARGETS_Ground; } }
 }
