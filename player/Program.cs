@@ -1,5 +1,5 @@
 // The host's console program: starts the player against the game server stand-in and takes what a person does
-// with the mouse as typed commands: click/press/drag <object path> [dx dy], release <object path>, type <object path> <text>,
+// with the mouse as typed commands: click/press/drag <object path> [dx dy], release <object path> [onto path], type <object path> <text>,
 // show [path], frames N, quit. A path names active objects from a root; "Name[N]" is the Nth active child of that name (from 1),
 // and a path with spaces is written in double quotes. Quitting (or the end of the input) quits as Unity does.
 using System;
@@ -79,7 +79,7 @@ static class Program
 		}
 		if (Array.IndexOf(new[] { "click", "press", "release", "drag", "type", "show" }, verb) < 0)
 		{
-			Debug.Log("Commands: click|press|release|drag <path> [dx dy]|type <path> <text>|show [path]|frames N|quit");
+			Debug.Log("Commands: click|press|drag <path> [dx dy]|release <path> [onto]|type <path> <text>|show [path]|frames N|quit");
 			return;
 		}
 		GameObject go = Find(path);
@@ -109,6 +109,11 @@ static class Program
 		case "release":
 			Input.Press(false);
 			UICamera.Notify(go, "OnPress", false);
+			GameObject onto = rest != "" ? Find(rest.Trim('"')) : null;
+			if (onto != null)
+				UICamera.Notify(onto, "OnDrop", go);
+			else if (rest != "")
+				Debug.Log("No active object " + rest);
 			break;
 		case "drag":
 			string[] d = rest != "" ? rest.Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[] { "0", "0" };

@@ -83,6 +83,37 @@ public class ArenaTests
 		Find(Panel + "RecentBattle");
 	}
 
+	[Fact]
+	public void ANewPlayerDropsTheShrinesHeroAndAMarketSkillIntoTheArenaAndFightsToAResult()
+	{
+		HeroTests.BuildShrine("arena-drop-rival");
+		HeroTests.BuildShrine("arena-drop");
+		J p = Game.Server.PlayerOf("arena-drop");
+		Game.Click("UIRoot/BuildUI/Shop");
+		Game.Click("UIRoot/Pop/ShopUIRoot/Menu1/Market");
+		UILabel meteor = null;
+		Assert.True(Game.RunUntil(() => (meteor = Find("UIRoot/Pop/ShopUIRoot/Items/Grid").GetComponentsInChildren<UILabel>().FirstOrDefault(l => l.text == "Ten skills \"Meteor\"")) != null));
+		UICamera.Notify(meteor.transform.parent.parent.parent.gameObject, "OnClick", null);
+		Click("UIRoot/Pop/GemPromptBox/UseDiamond/OK");
+		Click("UIRoot/BuildUI/Arena");
+		Click(Panel + "EditLayout");
+		Drop(Arrange + "Heroes/List/HeroPvPSlot(Clone)", Arrange + "Heroes/Arrange/0HeroPvPArrange(Clone)");
+		SkillPvPSlot skill = Find(Arrange + "Skills/List").GetComponentsInChildren<SkillPvPSlot>().First(s => s.icon.spriteName == "ITEM_Skill_Metro");
+		UICamera.Notify(Find(Arrange + "Skills/Arrange/0SkillPvPArrange(Clone)"), "OnDrop", skill.gameObject);
+		Click(Arrange + "Go");
+		Assert.True(Game.RunUntil(() => ((List<object>)((J)p["skill"])["use"]).Count == 1));
+		Assert.Equal(skill.mSkillConfigData.item_code, ((List<object>)((J)p["skill"])["use"])[0]);
+		Find(Panel + "Grid/FALeaderboardCard");
+		Click(Panel + "ReadyOrRefresh");
+		Click(Panel + "Ready/Opponents/FAOpponentCard/Attack");
+		Assert.True(Game.RunUntil(() => EFCamera.instance.activeSceneManager is XCPVPSceneManager s && s.isBattleStart));
+		Click("UIRoot/PvPBattleUI/Skills/HeroPvPIcon(Clone)");
+		UICamera.Notify(GameObject.Find("Map/Ground"), "OnPress", true);
+		UICamera.Notify(GameObject.Find("Map/Ground"), "OnPress", false);
+		Find("UIRoot/Pop/PvPResultUIRoot/Result/ReturnHome");
+		Assert.True(Game.RunUntil(() => p["fa"] is J fa && fa.ContainsKey("score") && Text("UIRoot/Pop/PvPResultUIRoot/Result/Got") == System.Convert.ToString(fa["score"])));
+	}
+
 	// the player's colosseum: score, tickets, recent battles
 	static void Score(J p, int score, int energy = 5, params object[] recent)
 	{
@@ -121,6 +152,7 @@ public class ArenaTests
 		Assert.DoesNotContain((List<object>)p["items"], i => (string)((J)i)["item_code"] == "7010001");
 		Click("UIRoot/PvPBattleUI/End");
 		Click("/_Global/UI/Dialog/OK");
+		Assert.True(Game.RunUntil(() => Text("UIRoot/Pop/PvPResultUIRoot/Result/Got") == "-15"));
 		Click("UIRoot/Pop/PvPResultUIRoot/Result/ReturnHome");
 		Assert.Equal(7000 - 15, System.Convert.ToInt32(((J)p["fa"])["score"]));
 		Assert.True(Game.RunUntil(() => BrareVioManager.instance.currentMode == GameMode.MODE_Build && Game.InBase));

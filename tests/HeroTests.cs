@@ -131,7 +131,14 @@ public class HeroTests
 	[Fact]
 	public void ANewPlayerBuildsAShrineBoughtInTheShopAndHiresItsHero()
 	{
-		Game.Start("hero-shop-shrine");
+		BuildShrine("hero-shop-shrine");
+	}
+
+	// the device's new player starts the game, reaches the shrine's town center and barn, builds the shrine bought in the shop and
+	// hires its hero, whom the server then holds
+	internal static void BuildShrine(string device)
+	{
+		Game.Start(device);
 		Assert.True(Game.RunUntil(() => Game.InBase));
 		Game.RunUntil(() => false, 1);
 		XCBuildSceneManager scene = EFCamera.instance.buildSceneManager;
@@ -144,7 +151,7 @@ public class HeroTests
 		ConfirmRallyPoint();
 		Assert.True(Game.RunUntil(() => Shrine.heroDict.ContainsKey(EFObjectID.HID_Centurion)));
 		EFGameManager.ForceSync();
-		List<object> heroes = (List<object>)Game.Server.PlayerOf("hero-shop-shrine")["hero_list"];
+		List<object> heroes = (List<object>)Game.Server.PlayerOf(device)["hero_list"];
 		Assert.True(Game.RunUntil(() => heroes.Cast<Dictionary<string, object>>().Any(h => System.Convert.ToInt32(h["hero_id"]) == 601)));
 	}
 

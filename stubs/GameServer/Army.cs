@@ -51,7 +51,7 @@ namespace GameServer
 				? Ok("b_id", (fa["b_id"] = NewId().Substring(0, 16)), "energy", Add(fa, "energy", -1)) : Err(-1));
 			On("leaderboard.endbattle", (q, p) => S(Colosseum(p), "b_id") != S(q, "b_id") || S(q, "b_id") == "" ? Err(-1) : EndColosseum(q, p));
 			On("leaderboard.buyenergy", (q, p) => Pay(p, "gem", I(Table("PVPAssets"), "buyDiamondCount")) ? Ok("energy", Colosseum(p)["energy"] = I(Table("PVPAssets"), "buyChallengeCount"), "gem", p["gem"]) : Err(-1, "gem", p["gem"]));
-			On("leaderboard.searchHero", (q, p) => Ok("list", Players.Where(t => t != p).OrderBy(t => Math.Abs(I(Colosseum(t), "score") - I(Colosseum(p), "score")))
+			On("leaderboard.searchHero", (q, p) => Ok("list", Players.Where(t => t != p && Each(t, "hero_list").Any()).OrderBy(t => Math.Abs(I(Colosseum(t), "score") - I(Colosseum(p), "score")))
 				.Take(5).Select(t => (object)ColosseumEntry(t)).ToList()));
 			On("api.singlePlay", SinglePlay);
 		}
@@ -438,16 +438,16 @@ namespace GameServer
 			return e;
 		}
 
-		// id: the opponent, result: the score won; both sides get a recent battle [side (-1 defender), other's id, name, score, time]
+		// id: the opponent, result: the score won, which the answer confirms; both sides get a recent battle [side (-1 defender), other's id, name, score, time]
 		J EndColosseum(J q, J p)
 		{
 			J fa = Colosseum(p), t = Player(S(q, "id"));
 			fa.Remove("b_id");
-			int score = Add(fa, "score", I(q, "result"));
+			Add(fa, "score", I(q, "result"));
 			foreach (J side in new[] { p, t })
 				if (side != null)
 					List(Sub(side, "fa"), "recent").Add(Json(new A { side == p ? 1 : -1, S(side == p ? t : p, "uid"), S(side == p ? t : p, "nickname"), I(q, "result"), Now }));
-			return Ok("score", score);
+			return Ok("score", I(q, "result"));
 		}
 
 		// m: 0 all data, 1 energy, 2 a stage's result (gold, oil, star, id, dif), 3 buy energy
