@@ -64,7 +64,7 @@ public class ArenaTests
 	[Fact]
 	public void TheArrangePanelSendsTheHeroesAndSkillsToTheArena()
 	{
-		J p = NewPlayer("arena-arrange", new[] { 601, 602 }, new int[0], "7010001", "7010002");
+		J p = NewPlayer("arena-arrange", new[] { 601, 602 }, new int[0], "6010001", "6010002");
 		Game.Click("UIRoot/BuildUI/Arena");
 		Click(Panel + "EditLayout");
 		Drop(Arrange + "Heroes/List/HeroPvPSlot(Clone)", Arrange + "Heroes/Arrange/1HeroPvPArrange(Clone)");
@@ -75,7 +75,7 @@ public class ArenaTests
 		Assert.Equal(string.Format(COCLocalization.L.IBT_PVPSkillNum, 1), Find(Arrange + "Skills/Number").GetComponent<UILabelEx>().text);
 		Game.Click(Arrange + "Go");
 		Assert.True(Game.RunUntil(() => ((List<object>)((J)p["skill"])["use"]).Count == 1));
-		Assert.Equal("7010001", ((List<object>)((J)p["skill"])["use"])[0]);
+		Assert.Equal("6010001", ((List<object>)((J)p["skill"])["use"])[0]);
 		EFGameManager.ForceSync();
 		Assert.True(Game.RunUntil(() => Hero(p, 601, "pvp_pos") == 1));
 		Assert.Equal(1, Hero(p, 601, "pvp_id"));
@@ -104,7 +104,7 @@ public class ArenaTests
 		Score(foe, 7010);
 		J p = Game.Server.PlayerOf("arena-attacker");
 		Score(p, 7000);
-		NewPlayer("arena-attacker", new[] { 601 }, new[] { 0 }, "7010001");
+		NewPlayer("arena-attacker", new[] { 601 }, new[] { 0 }, "6010001");
 		Game.Click("UIRoot/BuildUI/Arena");
 		Find(Panel + "Grid/FALeaderboardCard");
 		Click(Panel + "ReadyOrRefresh");
@@ -117,8 +117,8 @@ public class ArenaTests
 		Click("UIRoot/PvPBattleUI/Skills/HeroPvPIcon(Clone)");
 		UICamera.Notify(GameObject.Find("Map/Ground"), "OnPress", true);
 		UICamera.Notify(GameObject.Find("Map/Ground"), "OnPress", false);
-		Assert.True(Game.RunUntil(() => XCItemDataManager.Instance.GetItemCount("7010001") == 0));
-		Assert.DoesNotContain((List<object>)p["items"], i => (string)((J)i)["item_code"] == "7010001");
+		Assert.True(Game.RunUntil(() => XCItemDataManager.Instance.GetItemCount("6010001") == 0));
+		Assert.DoesNotContain((List<object>)p["items"], i => (string)((J)i)["item_code"] == "6010001");
 		Click("UIRoot/PvPBattleUI/End");
 		Click("/_Global/UI/Dialog/OK");
 		Click("UIRoot/Pop/PvPResultUIRoot/Result/ReturnHome");
@@ -135,7 +135,7 @@ public class ArenaTests
 		J p = Game.Server.PlayerOf("arena-buyer");
 		Score(p, 49000, 0, "[-1,\"" + top["uid"] + "\",\"Top\",-15," + (System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 100) + "]");
 		p["gem"] = 25;
-		NewPlayer("arena-buyer", new[] { 601 }, new[] { 0 }, "7010001");
+		NewPlayer("arena-buyer", new[] { 601 }, new[] { 0 }, "6010001");
 		Game.Click("UIRoot/BuildUI/Arena");
 		Find(Panel + "Grid/FALeaderboardCard");
 		Transform grid = Find(Panel + "Grid").transform;
@@ -176,7 +176,7 @@ public class ArenaTests
 		J p = Game.Server.PlayerOf(device);
 		Score(p, score, energy);
 		p["gem"] = 5;
-		NewPlayer(device, new[] { 601 }, pvpPos, "7010001");
+		NewPlayer(device, new[] { 601 }, pvpPos, "6010001");
 		Game.Click("UIRoot/BuildUI/Arena");
 		Find(Panel + "Grid/FALeaderboardCard");
 		Click(Panel + "ReadyOrRefresh");

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using ExitGames.Client.Photon;
 using UnityEngine;
 using Xunit;
 
@@ -61,6 +62,22 @@ public class ItemTests : System.IDisposable
 		Game.Click(Bag + "Bag/Smithy");
 		Assert.True(Game.RunUntil(() => GameObject.Find(Smithy + "Tabs") != null));
 		Game.Click(Smithy + "Tabs/" + tab);
+	}
+
+	// the player closes the bag, buys the market's card of this name with gems and opens the bag again; answers the bought item's guid
+	static string Buy(string card, string code)
+	{
+		Game.Click("UIRoot/Pop/HeroUI/Close");
+		Assert.True(Game.RunUntil(() => EFGameManager.instance.IsLoadDataComplete));
+		Game.Click("UIRoot/BuildUI/Shop");
+		Game.Click("UIRoot/Pop/ShopUIRoot/Menu1/Market");
+		Transform grid = GameObject.Find("UIRoot/Pop/ShopUIRoot/Items/Grid").transform, c = null;
+		Assert.True(Game.RunUntil(() => (c = grid.Cast<Transform>().FirstOrDefault(t => t.gameObject.activeSelf && t.Find("Root/Content/Name").GetComponent<UILabel>().text == card)) != null));
+		UICamera.Notify(c.gameObject, "OnClick", null);
+		Game.Click("UIRoot/Pop/GemPromptBox/UseDiamond/OK");
+		Assert.True(Game.RunUntil(() => XCItemDataManager.Instance.GetItemByCode(code) != null));
+		Game.Click("UIRoot/BuildUI/Heroes");
+		return XCItemDataManager.Instance.GetItemByCode(code).item_guid;
 	}
 
 	static string Tip
@@ -273,5 +290,70 @@ public class ItemTests : System.IDisposable
 		Game.Click(Dialog + "Buttons/IntegFrom");
 		Assert.Contains(string.Format(COCLocalization.L.MSG_IntegrateLevel, 5), Tip);
 		Assert.False(GameObject.Find(Smithy + "Integrate/Melt").GetComponent<UIButton>().isEnabled);
+	}
+
+	[Fact]
+	public void TheRenameCardFromTheMarketRenamesThePlayer()
+	{
+		Game.Server.PlayerOf("item-rename")["nickname"] = "Old";
+		Dictionary<string, object> p = OpenBag("item-rename");
+		ClickItem(Buy(COCLocalization.L.IN_PRAY_ChangeName, "2060001"));
+		Game.Click(Dialog + "Buttons/Confirm");
+		Game.Click("/_Global/UI/Dialog/OK");
+		GameObject.Find("UIRoot/Pop/InputNameRoot/Name").GetComponent<UIInput>().text = "Anna";
+		Game.Click("UIRoot/Pop/InputNameRoot/ChangeName");
+		Game.Click("/_Global/UI/Dialog/OK");
+		Assert.True(Game.RunUntil(() => GameObject.Find("UIRoot/BuildUI/Player/Name").GetComponent<UILabel>().text == "Anna"));
+		Assert.Equal("Anna", p["nickname"]);
+		Assert.Equal(0, XCItemDataManager.Instance.GetItemCount("2060001"));
+	}
+
+	[Fact]
+	public void ASkillFromTheMarketIsKeptInTheBagForTheArena()
+	{
+		Dictionary<string, object> p = OpenBag("item-skill");
+		ClickItem(Buy(COCLocalization.L.IN_PRAY_Metro, "6010001"));
+		Game.Click(Dialog + "Buttons/Confirm");
+		Assert.Contains(COCLocalization.L.ITEM_UseSkillTips, Tip);
+		Game.RunUntil(() => false, 0.3f);
+		Assert.Equal(10, XCItemDataManager.Instance.GetItemCount("6010001"));
+		Assert.Equal(10, ((List<object>)p["items"]).Cast<Dictionary<string, object>>().Where(it => (string)it["item_code"] == "6010001").Sum(it => System.Convert.ToInt32(it["stack"])));
+	}
+
+	// another player's chat session: the events the chat server pushes to it
+	class Session : IPhotonPeerListener
+	{
+		public readonly List<EventData> Events = new List<EventData>();
+		public bool LoggedIn;
+		public void DebugReturn(DebugLevel level, string message) { }
+		public void OnEvent(EventData e) { Events.Add(e); }
+		public void OnOperationResponse(OperationResponse r) { LoggedIn |= r.OperationCode == (byte)EZProtocol.OperationCode.OP_LOGIN; }
+		public void OnStatusChanged(StatusCode s) { }
+	}
+
+	[Fact]
+	public void TheFreeNoticeFromTheMarketReachesAnotherPlayer()
+	{
+		byte[] uid = System.Text.Encoding.UTF8.GetBytes((string)Game.Server.PlayerOf("item-notice-b")["uid"]);
+		Session b = new Session();
+		PhotonPeer peer = new PhotonPeer(b, ConnectionProtocol.Tcp);
+		peer.Connect("127.0.0.1:" + (Game.Server.Port + 1), "chat");
+		Assert.True(Game.RunUntil(() => { peer.Service(); return peer.PeerState == PeerStateValue.Connected; }));
+		peer.OpCustom((byte)EZProtocol.OperationCode.OP_LOGIN, new Dictionary<byte, object> { { 1, new byte[] { (byte)uid.Length, 0, 0, 0, 2, 0 }.Concat(uid).ToArray() } }, true);
+		Assert.True(Game.RunUntil(() => { peer.Service(); return b.LoggedIn; }));
+
+		Game.Server.PlayerOf("item-notice")["nickname"] = "Anna";
+		OpenBag("item-notice");
+		ClickItem(Buy(COCLocalization.L.IN_PRAY_Binbo, "2040004"));
+		Game.Click(Dialog + "Buttons/Confirm");
+		Game.Click("/_Global/UI/Dialog/OK");
+		GameObject.Find("/_Global/UI/Dialog/Input").GetComponent<UIInput>().text = "Sale at noon";
+		Game.Click("/_Global/UI/Dialog/OK");
+		Assert.True(Game.RunUntil(() => { peer.Service(); return b.Events.Any(e => e.Code == (byte)EZProtocol.EventCode.SC_SECRETLOG); }));
+		peer.Disconnect();
+		EZProtocol.ScrollMessagFreeEvent notice = (EZProtocol.ScrollMessagFreeEvent)EZProtocol.Serialize.FromString((string)b.Events.First(e => e.Code == (byte)EZProtocol.EventCode.SC_SECRETLOG).Parameters[1]);
+		Assert.Equal("Anna", notice.senderName);
+		Assert.Equal("Sale at noon", notice.freeMessage);
+		Assert.True(Game.RunUntil(() => XCItemDataManager.Instance.GetItemCount("2040004") == 0));
 	}
 }

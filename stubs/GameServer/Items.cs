@@ -190,7 +190,8 @@ namespace GameServer
 		// one of the item is used; a consumable gives the resources of its effects in ItemAssets.asset;
 		// a gift gives its configured contents ("gifts": item_code -> reward); type 9 brings a hero's recovery start
 		// back by the recovery item's seconds (its hero_blood effect);
-		// type 2 brings a building's upgrade end forward by the speed-up item's seconds (its build_time effect)
+		// type 2 brings a building's upgrade end forward by the speed-up item's seconds (its build_time effect);
+		// type 7 sets the nickname the rename item (its change_name effect) carries in args
 		J UseItem(J q, J p)
 		{
 			J item = FindItem(p, S(q, "item_guid"));
@@ -199,7 +200,8 @@ namespace GameServer
 			J hero = I(q, "type") == 9 ? Hero(p, I(q, "target_id")) : null;
 			int speedup = item == null ? 0 : Effect(S(item, "item_code"), "build_time");
 			int n = gift == null ? 1 : Math.Max(1, I(q, "num")), today = I(Sub(p, "gifts_opened"), (Now / 86400).ToString());
-			if (item == null || I(item, "stack") < n || I(q, "type") == 2 && (build == null || speedup <= 0) || I(q, "type") == 9 && (hero == null || Effect(S(item, "item_code"), "hero_blood") <= 0) || n * (gift != null && gift.ContainsKey("loot") ? 1 : Each(gift, "items").Count()) > BagFree(p) + (I(item, "stack") == n ? 1 : 0))
+			if (item == null || I(item, "stack") < n || I(q, "type") == 2 && (build == null || speedup <= 0) || I(q, "type") == 9 && (hero == null || Effect(S(item, "item_code"), "hero_blood") <= 0)
+				|| I(q, "type") == 7 && (Effect(S(item, "item_code"), "change_name") <= 0 || !(Get(q, "args") is A { Count: > 0 })) || n * (gift != null && gift.ContainsKey("loot") ? 1 : Each(gift, "items").Count()) > BagFree(p) + (I(item, "stack") == n ? 1 : 0))
 				return Err(NotFound);
 			string riddle = I(q, "type") == 13 ? (Cfg("riddles") as J ?? new J()).Keys.FirstOrDefault(k => !List(p, "answered").Contains(k)) : null;
 			if (I(q, "type") == 13 && riddle == null)
@@ -215,6 +217,8 @@ namespace GameServer
 				r["question"] = CfgJ("riddles", riddle)["question"];
 				r["answers"] = Get(CfgJ("riddles", riddle), "answers");
 			}
+			if (I(q, "type") == 7)
+				p["nickname"] = Convert.ToString(((A)q["args"])[0]);
 			if (hero != null)
 				r["recover_start_time"] = hero["recover_start_time"] = L(hero, "recover_start_time") - Effect(S(item, "item_code"), "hero_blood");
 			for (int i = 0; i < n; i++)
