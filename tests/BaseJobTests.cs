@@ -375,4 +375,49 @@ public class BaseJobTests
 		Assert.True(Game.RunUntil(() => Me.GetGem() == 5));
 		Assert.True(XCPlayerManager.instance.mArmyData.boostEndTime < EFGlobal.ServerTimeStamp);
 	}
+
+	[Fact]
+	public void TheVaultsFifthLevelHoldsTheTownHallsFifthFromWhichAGiftIsSent()
+	{
+		J p = Game.Server.PlayerOf("base-tc5"), bob = Game.Server.PlayerOf("base-tc5-bob");
+		p["achieve_point"] = 1000;
+		p["friends"] = new System.Collections.Generic.List<object> { bob["uid"] };
+		bob["friends"] = new System.Collections.Generic.List<object> { p["uid"] };
+		Start("base-tc5", 0, 40000, new[] { 0, 0, 0, 4 }, new[] { 4, 30, 10, 4 }, new[] { 5, 30, 14, 4 }, new[] { 5, 30, 18, 4 });
+		Click("UIRoot/BuildUI/Gems");
+		com.lanvenor.sdkproxy3.BaseProxy.PaymentAccepted = true;
+		try
+		{
+			UICamera.Notify(GameObject.Find(Pop + "ShopUIRoot/Items/Grid").transform.GetChild(2).gameObject, "OnClick", null);
+			Assert.True(Game.RunUntil(() => Me.GetGem() == 1250));
+		}
+		finally
+		{
+			com.lanvenor.sdkproxy3.BaseProxy.PaymentAccepted = false;
+		}
+
+		EFBuilding vault = All(EFObjectID.BID_GoldStorage)[0];
+		Tap(vault);
+		Click(Op + "Upgrade");
+		Click(Pop + "BuildingInfoUI/Upgrade");
+		Click(Op + "FinishNow");
+		Click(Pop + "GemPromptBox/UseDiamond/OK");
+		Assert.Equal(5, vault.level);
+		Assert.Equal(110000, Me.GetGoldMax());
+		Tap(Base.townCenter);
+		Click(Op + "Upgrade");
+		Click(Pop + "BuildingInfoUI/Upgrade");
+		Click(Pop + "GemPromptBox/NeedMoreRes/Buy");
+		Click(Op + "FinishNow");
+		Click(Pop + "GemPromptBox/UseDiamond/OK");
+		Assert.Equal(5, Base.townCenter.level);
+
+		Click("UIRoot/BuildUI/Friends");
+		Click(Pop + "Friend/Cards/FriendCard");
+		Click(Pop + "Friend/Menu/Grid/Gift");
+		Click(Pop + "SendGiftUI/Gift1");
+		Assert.True(Game.RunUntil(() => bob.ContainsKey("mails")));
+		Assert.Equal(p["uid"], ((J)((System.Collections.Generic.List<object>)bob["mails"]).Single())["send_id"]);
+		Assert.True(Synced(p, x => Convert.ToInt32(Build(x, 1)["level"]) == 5 && Convert.ToInt32(Build(x, 7)["level"]) == 5));
+	}
 }
