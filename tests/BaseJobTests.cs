@@ -377,6 +377,20 @@ public class BaseJobTests
 	}
 
 	[Fact]
+	public void TheMissingFoodOfTheTowerIsBoughtWithGems()
+	{
+		J p = Start("base-fill", 1000, 100, new[] { 24, 14, 14, 1 });
+		BombTower tower = (BombTower)All(EFObjectID.BID_BombTower)[0];
+		Tap(tower);
+		Click(Op + "FillFood");
+		Click(Pop + "GemPromptBox/NeedMoreRes/Buy");
+		Assert.Equal(500, tower.mBTData.resourceNum);
+		Assert.Equal(0, Me.GetFood());
+		Assert.Equal(498, Me.GetGem());
+		Assert.True(Synced(p, x => Convert.ToInt32(Build(x, 7)["resource_num"]) == 500 && Convert.ToInt32(x["gem"]) == 498));
+	}
+
+	[Fact]
 	public void TheVaultsFifthLevelHoldsTheTownHallsFifthFromWhichAGiftIsSent()
 	{
 		J p = Game.Server.PlayerOf("base-tc5"), bob = Game.Server.PlayerOf("base-tc5-bob");

@@ -46,6 +46,7 @@ public class BombTower : Defence
 		XCBuildSceneManager buildSceneManager = EFCamera.instance.buildSceneManager;
 		if (!buildSceneManager.HasEnoughResource(res, -cost))
 		{
+			buildSceneManager.gemExchangeResDelegate = OnGemExchange;
 			return;
 		}
 		buildSceneManager.ChangeResource(res, -cost, 27);
@@ -54,6 +55,21 @@ public class BombTower : Defence
 		mDirty = true;
 		ApplyAmmo();
 		buildSceneManager.UpdateBuildingOperate();
+	}
+
+	// 宝石补足所缺资源后装填
+	void OnGemExchange(Resource res, int gemNum, int resourceNum)
+	{
+		XCBuildSceneManager buildSceneManager = EFCamera.instance.buildSceneManager;
+		if (XCPlayerManager.instance.Player.GetGem() < gemNum)
+		{
+			BrareVioManager.instance.gemPrompUI.EnterGemShop();
+			return;
+		}
+		buildSceneManager.ChangeResource(Resource.RESOURCE_Diamond, -gemNum, EFUtility.EXR(res));
+		buildSceneManager.ChangeResource(res, resourceNum, -1);
+		BrareVioManager.instance.gemPrompUI.OnClickClose();
+		FillResource(res);
 	}
 
 	int ShootCost
