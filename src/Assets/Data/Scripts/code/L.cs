@@ -2714,7 +2714,7 @@ namespace COCLocalization
 			WM_NOOPTITLE= @"""Hi,are you still here?""";		
 			WM_LOGIN_SERVER_ERROR= @"""Log into server failed, you need manually relaunch this app to select another server""";		
 			WM_CLOSEERROR= @"""Sever matainance, please come back later.""";		
-			WM_LOGINWAIT= @"""You are under attack, please wait for｛0｝seconds.""";		
+			WM_LOGINWAIT= @"""You are under attack, please wait for {0} seconds.""";		
 			WM_RESET_ACCWEL= @"*";		
 			WM_TOPPLAYERREWARD= @"*The top {0} players will receive";		
 			WM_GAMECENTERBINDINGA= @"[FF0000]If you are not free to cancel, can be set in the iOS >GameCenter menu logout and login again in the current account to solve this problem[-]";		
