@@ -266,21 +266,28 @@ public class CityWarTests : System.IDisposable
 		return (J)p["cw2"];
 	}
 
+	// the player, at full life, walks to a city next to those of its force
+	static void Walk(int city)
+	{
+		Assert.True(Game.RunUntil(() => CityWar2Data.Instance.mPlayerData.GetHPPercent() == 1f));
+		Act2(city, "Walk");
+		Assert.True(Game.RunUntil(() => CityWar2Data.Instance.mPlayerData.mCurPosCityID == city && BattleChooseUI.instance.m_CityWar2Root.mLocalAvaterStatus == CW2CityManager.LocalAvaterStatus.Idle));
+	}
+
 	[Fact]
-	public void TheWarriorWalksToACityJoinsItsAttackersAndLeaves()
+	public void TheWarriorWalksToAFreeCityTakesItJoinsItsDefendersAndLeaves()
 	{
 		J me = EnterWorld("cw2-walk", true);
-		Assert.True(Game.RunUntil(() => CityWar2Data.Instance.mPlayerData.GetHPPercent() == 1f));
-		Act2(2, "Walk");
-		Assert.True(Game.RunUntil(() => CityWar2Data.Instance.mPlayerData.mCurPosCityID == 2 && BattleChooseUI.instance.m_CityWar2Root.mLocalAvaterStatus == CW2CityManager.LocalAvaterStatus.Idle));
+		Walk(2);
 		Assert.True(Game.RunUntil(() => System.Convert.ToInt32(Warrior(me)["pos"]) == 2));
-		Act2(2, "Attack");
-		Assert.True(Game.RunUntil(() => GameObject.Find(War + "BattleSelect/A1") is GameObject a && a.GetComponentInChildren<CW2WaitCard>() != null));
-		Assert.Contains(me["uid"], (List<object>)Game.Server.PowerCity(2)["pa"]);
+		Assert.Equal(EFObjectID.FCID_ONE, City2(2).m_Data.mForceID);
+		Act2(2, "Defence");
+		Assert.True(Game.RunUntil(() => GameObject.Find(War + "BattleSelect/D1") is GameObject a && a.GetComponentInChildren<CW2WaitCard>() != null));
+		Assert.Contains(me["uid"], (List<object>)Game.Server.PowerCity(2)["ph"]);
 		Assert.True(Game.RunUntil(() => GameObject.Find(War + "BattleSelect/Left").GetComponent<BoxCollider>().enabled));
 		Game.Click(War + "BattleSelect/Left");
 		Game.Click(Dialog + "OK");
-		Assert.True(Game.RunUntil(() => !((List<object>)Game.Server.PowerCity(2)["pa"]).Contains(me["uid"])));
+		Assert.True(Game.RunUntil(() => !((List<object>)Game.Server.PowerCity(2)["ph"]).Contains(me["uid"])));
 		Assert.True(Game.RunUntil(() => BattleChooseUI.instance.m_CityWar2Root.mLocalAvaterStatus == CW2CityManager.LocalAvaterStatus.Idle, 8));
 		Game.RunUntil(() => false, 6);
 		Assert.Equal(CW2CityManager.LocalAvaterStatus.Idle, BattleChooseUI.instance.m_CityWar2Root.mLocalAvaterStatus);
@@ -377,5 +384,29 @@ public class CityWarTests : System.IDisposable
 		Assert.Equal(2L, System.Convert.ToInt64(city["power_id"]));
 		Game.Click("UIRoot/Pop/CW2ResultUIRoot/Result/ReturnHome");
 		Assert.True(Game.RunUntil(() => BrareVioManager.instance.currentMode == GameMode.MODE_Build && Game.InBase));
+	}
+
+	[Fact]
+	public void AForceTakesTheFreeCitiesOnItsWayAndFightsTheDefenderOfAnothersCity()
+	{
+		J foe = EnterWorld("cw2-meet-d", true, p => Hero(p, 602), 2);
+		Walk(54);
+		Act2(54, "Defence");
+		Assert.True(Game.RunUntil(() => ((List<object>)Game.Server.PowerCity(54)["ph"]).Contains(foe["uid"])));
+		J me = EnterWorld("cw2-meet", true, p => Hero(p, 601));
+		foreach (int n in new[] { 2, 3, 4, 5, 6, 18, 30, 42, 54 })
+			Walk(n);
+		Assert.Equal(EFObjectID.FCID_ONE, City2(42).m_Data.mForceID);
+		Assert.Equal(EFObjectID.FCID_TWO, City2(54).m_Data.mForceID);
+		Act2(54, "Attack");
+		CW2WaitCard card = null;
+		Assert.True(Game.RunUntil(() => (card = GameObject.Find(War + "BattleSelect/D1")?.GetComponentInChildren<CW2WaitCard>()) != null));
+		UICamera.Notify(card.gameObject, "OnClick", null);
+		Game.Click(War + "Prop/Wait/Attack");
+		Assert.True(Game.RunUntil(() => GameObject.Find("UIRoot/Pop/CW2ResultUIRoot/Result/ReturnHome") != null, 60));
+		int left = System.Convert.ToInt32(Warrior(foe)["hp"]);
+		Assert.True(Game.RunUntil(() => Text("UIRoot/Pop/CW2ResultUIRoot/Result/Got") == (10000 - left).ToString()));
+		Assert.Equal(10000 - left, System.Convert.ToInt32(((List<object>)me["medal"])[1]));
+		Assert.Equal(left == 0 ? 1L : 2L, System.Convert.ToInt64(Game.Server.PowerCity(54)["power_id"]));
 	}
 }

@@ -37,8 +37,8 @@ namespace GameServer
 				? Ok("power_id", u["power_id"] = p["power"] = I(q, "type")) : Err(NotFound));
 			On("union.move", (q, p) => PowerCity(I(q, "start_pos")) is J c && Get(q, "path") is A path && path.Count > 0
 				? Ok("status", c["status"], "power_id", c["power_id"], "path", Warrior(p)["path"] = path, "mv_ts", Warrior(p)["mv_ts"] = Now) : Err(-6));
-			On("union.reach", (q, p) => PowerCity(I(q, "city_id")) is J c ? Ok("status", c["status"], "power_id", c["power_id"], "pos", Warrior(p)["pos"] = c["id"], "path", Warrior(p)["path"] = new A())
-				: Err(-5, "pos", Warrior(p)["pos"]));
+			On("union.reach", (q, p) => PowerCity(I(q, "city_id")) is J c ? Ok("status", c["status"], "power_id", c["power_id"] = List(c, "ph").Count == 0 ? I(p, "power") : c["power_id"],
+				"pos", Warrior(p)["pos"] = c["id"], "path", Warrior(p)["path"] = new A()) : Err(-5, "pos", Warrior(p)["pos"]));
 			On("union.joinCity", (q, p) => PowerCity(I(q, "city_id")) is J c && I(Warrior(p), "pos") == I(c, "id")
 				? Ok("side", Enlist(c, p, I(c, "power_id") == I(p, "power") ? "ph" : "pa")) : Err(-4));
 			On("union.leftCity", (q, p) => PowerCity(I(q, "city_id")) is J c && (List(c, "ph").Remove(p["uid"]) | List(c, "pa").Remove(p["uid"]))
