@@ -7,7 +7,7 @@ public class TaskTests
 {
 	const string Brief = "UIRoot/Pop/TaskBriefBoxUI/Dialog/";
 
-	// a new player with a hero (item rewards need one) and a finished gold mine of the given level; the game starts with it and enters the base
+	// a new player with a hero (item rewards need one; the guided task's test takes it away) and a finished gold mine of the given level; the game starts with it and enters the base
 	static Dictionary<string, object> Enter(string device, int mine, System.Action<Dictionary<string, object>> setup = null)
 	{
 		Dictionary<string, object> p = Game.Server.PlayerOf(device);
@@ -35,7 +35,7 @@ public class TaskTests
 	[Fact]
 	public void TheGuidedTaskIsClaimedFromItsBubbleAndTheNextTaskFollows()
 	{
-		Dictionary<string, object> p = Enter("task-guide", 1, q => q["gold"] = q["oil"] = 200);
+		Dictionary<string, object> p = Enter("task-guide", 1, q => { q["gold"] = q["oil"] = 200; ((List<object>)q["hero_list"]).Clear(); });
 		Assert.True(Game.RunUntil(() => Text("UIRoot/BuildUI/TaskPopup/Text") == COCLocalization.L.TK_COMPLETED));
 		Game.Click("UIRoot/BuildUI/TaskPopup");
 		Assert.True(Game.RunUntil(() => GameObject.Find(Brief + "Claim") != null));

@@ -502,7 +502,7 @@ using UnityEngine;
 
                 // 아이템 보상을 받을 때, 가방이 넘치는 경우
                 PredefTasks.ItemReward[] items = _rt.GetItems();
-                if (items != null && XCItemDataManager.CheckBagCapacity(items, true) != 0)
+                if (items != null && items.Length > 0 && XCItemDataManager.CheckBagCapacity(items, true) != 0)
                 {
                     _cui.m_RootBtnClaim.SetActive(true);
                     return;
