@@ -44,6 +44,7 @@ public class TaskTests
 		Assert.Equal("1", p["finish"]);
 		Assert.Equal(5 + 500, System.Convert.ToInt32(p["gem"]));
 		Assert.True(Game.RunUntil(() => GameObject.Find(Brief + "Go") != null));
+		Assert.Null(GameObject.Find("UIRoot/Pop/EmpireAndRankUIRoot"));
 		Assert.Equal(string.Format(COCLocalization.L.TK_DescUpgrade1, CocUIUtility.ConvertToObjectName(EFObjectID.BID_TownCenter), 2), Text(Brief + "Desc"));
 	}
 
