@@ -218,6 +218,24 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void AFilledBombTowerShootsTheTroopsAndSpendsItsAmmunition()
+	{
+		Player("battle-tower-d", 7500, p =>
+		{
+			Build(p, 9, 24, 29 * 44 + 17);
+			((J)((J)p["builds"])["9"])["resource_type"] = (int)Resource.RESOURCE_Food;
+			((J)((J)p["builds"])["9"])["resource_num"] = 500;
+		});
+		Play("battle-tower", 7500, Army(Footman, 3));
+		Find();
+		BombTower tower = Scene.GetBuildingList().OfType<BombTower>().Single();
+		Deploy(0, 3);
+		Assert.True(Game.RunUntil(() => tower.mBTData.resourceNum < 500));
+		Assert.True(Game.RunUntil(() => Scene.GetArmyList().Any(a => a.curHP < a.totalHP)));
+		EndBattle();
+	}
+
+	[Fact]
 	public void TroopsPassingABombSetItOffAndTheDefenderIsLeftToRepairIt()
 	{
 		// the bomb lies between where the ground is tapped and the defender's copper mine
