@@ -133,7 +133,7 @@ public class ShopTests
 	public void GoldBoughtWithGemsFillsTheStoragesAfterTheGemPrompt()
 	{
 		J p = Start("shop-gold", p => p["gold"] = 100);
-		Buy("Shop", "Market", 9, null);
+		Buy("Shop", "Market", 11, null);
 		string cost = Text(Prompt + "UseDiamond/Gem");
 		Game.Click(Prompt + "UseDiamond/OK");
 		Assert.Equal(Me.GetGoldMax(), Me.GetGold());

@@ -53,7 +53,7 @@ public class CureAvater : MonoBehaviour
             {
                 List<EFObject> aAreaAttackTargetList = EFCamera.instance.activeSceneManager.GetAvaterSkillTargetList(
                     transform.position,
-                    mCureRange);
+                    mCureRange, false);
 
                 foreach (EFObject targetObject in aAreaAttackTargetList)
                 {
