@@ -114,6 +114,50 @@ public class ArenaTests
 		Assert.True(Game.RunUntil(() => p["fa"] is J fa && fa.ContainsKey("score") && Text("UIRoot/Pop/PvPResultUIRoot/Result/Got") == System.Convert.ToString(fa["score"])));
 	}
 
+	[Fact]
+	public void TheVectorRaisesTheHerosAttackCureHealsTheOwnHeroAndIceFreezesTheEnemy()
+	{
+		J rival = Game.Server.PlayerOf("arena-skills-rival");
+		rival["nickname"] = "Skills";
+		((List<object>)rival["hero_list"]).Add(new J { { "hero_id", 601 }, { "level", 1 }, { "hp", 0 }, { "pvp_pos", 0 }, { "pvp_id", 0 } });
+		Score(rival, 13001);
+		Score(Game.Server.PlayerOf("arena-skills"), 13000);
+		NewPlayer("arena-skills", new[] { 601 }, new[] { 0 }, "6010002", "6010004");
+		Game.Click("UIRoot/BuildUI/Arena");
+		Click(Panel + "EditLayout");
+		Click(Arrange + "Heroes/Arrange/0HeroPvPArrange(Clone)");
+		Assert.Equal(COCLocalization.L.IBT_AttackUp + "5%", Find(Arrange + "Heroes/Arrange/0HeroPvPArrange(Clone)/Hero/FormDesp").GetComponent<UILabel>().text);
+		SkillPvPSlot ice = Find(Arrange + "Skills/List").GetComponentsInChildren<SkillPvPSlot>().First(s => s.icon.spriteName == "ITEM_Skill_Ice");
+		UICamera.Notify(Find(Arrange + "Skills/Arrange/1SkillPvPArrange(Clone)"), "OnDrop", ice.gameObject);
+		Click(Arrange + "Go");
+		Find(Panel + "Grid/FALeaderboardCard");
+		Click(Panel + "ReadyOrRefresh");
+		Attack("Skills");
+		XCPVPSceneManager scene = null;
+		Assert.True(Game.RunUntil(() => (scene = EFCamera.instance.activeSceneManager as XCPVPSceneManager) != null && scene.isBattleStart));
+		Hero me = scene.mFriendHeros[0], foe = scene.mEnemyHeros[0];
+		Assert.Equal((int)((int)foe.attackComponent.damage * 1.05f), (int)me.attackComponent.damage);
+		Assert.Equal((int)((float)me.totalHP * 1.05f), (int)foe.totalHP);
+		Assert.True(Game.RunUntil(() => me.curHP < me.totalHP && foe.curHP < foe.totalHP));
+		Click("UIRoot/PvPBattleUI/Skills/HeroPvPIcon(Clone)"); // Cure
+		UICamera.Notify(me.gameObject, "OnPress", true);
+		UICamera.Notify(me.gameObject, "OnPress", false);
+		int mine = me.curHP, theirs = foe.curHP, myMost = mine, theirMost = theirs;
+		Assert.True(Game.RunUntil(() =>
+		{
+			myMost = Mathf.Max(myMost, me.curHP);
+			theirMost = Mathf.Max(theirMost, foe.curHP);
+			return scene.avaterSkillStatus == XCPVPSceneManager.pvpAvaterSkillStatus.Idel;
+		}));
+		Assert.True(myMost > mine);
+		Assert.Equal(theirs, theirMost);
+		UICamera.Notify(Find("UIRoot/PvPBattleUI/Skills").transform.GetChild(1).gameObject, "OnClick", null); // Ice
+		UICamera.Notify(foe.gameObject, "OnPress", true);
+		UICamera.Notify(foe.gameObject, "OnPress", false);
+		Assert.True(Game.RunUntil(() => foe.State == EFStateID.STATE_Ice));
+		Assert.NotEqual(EFStateID.STATE_Ice, me.State);
+	}
+
 	// the player's colosseum: score, tickets, recent battles
 	static void Score(J p, int score, int energy = 5, params object[] recent)
 	{
