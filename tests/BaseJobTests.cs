@@ -417,7 +417,7 @@ public class BaseJobTests
 		Click(Op + "FinishNow");
 		Click(Pop + "GemPromptBox/UseDiamond/OK");
 		Assert.Equal(5, vault.level);
-		Assert.Equal(110000, Me.GetGoldMax());
+		Assert.Equal(260000, Me.GetGoldMax());
 		Tap(Base.townCenter);
 		Click(Op + "Upgrade");
 		Click(Pop + "BuildingInfoUI/Upgrade");
@@ -433,5 +433,24 @@ public class BaseJobTests
 		Assert.True(Game.RunUntil(() => bob.ContainsKey("mails")));
 		Assert.Equal(p["uid"], ((J)((System.Collections.Generic.List<object>)bob["mails"]).Single())["send_id"]);
 		Assert.True(Synced(p, x => Convert.ToInt32(Build(x, 1)["level"]) == 5 && Convert.ToInt32(Build(x, 7)["level"]) == 5));
+	}
+
+	[Fact]
+	public void TheTemplesTopLevelIsPaidFromTheBarnsOfTheTopTownCenter()
+	{
+		Game.Server.PlayerOf("base-temple")["gem"] = 2000;
+		J p = Start("base-temple", 0, 400000, new[] { 0, 0, 0, 5 }, new[] { 5, 30, 10, 5 }, new[] { 5, 30, 14, 5 }, new[] { 25, 30, 18, 1 });
+		Assert.Equal(525000, Me.GetFoodMax());
+		EFBuilding temple = All(EFObjectID.BID_Temple)[0];
+		Tap(temple);
+		Click(Op + "Upgrade");
+		Click(Pop + "BuildingInfoUI/Upgrade");
+		Assert.Equal(0, Me.GetFood());
+		Click(Op + "FinishNow");
+		Click(Pop + "GemPromptBox/UseDiamond/OK");
+		Assert.Equal(2, temple.level);
+		Assert.True(Game.RunUntil(() => Ready(Op + "TrainM")));
+		Assert.False(Shown(Op + "Upgrade"));
+		Assert.True(Synced(p, x => Convert.ToInt32(Build(x, 9)["level"]) == 2 && Convert.ToInt32(x["oil"]) == 0));
 	}
 }
