@@ -7,8 +7,8 @@ using J = System.Collections.Generic.Dictionary<string, object>;
 public class BattleTests
 {
 	const string Choose = "UIRoot/Pop/BattleChooseUI/", UI = "UIRoot/BattleUI/", Result = "UIRoot/Pop/ResultUIRoot/Result", Reward = "UIRoot/Pop/ResultUIRoot/Reward/Content/";
-	// server troop ids: footman, meteor and tornado spells
-	const long Footman = 2, Meteor = 129, Tornado = 132;
+	// server troop ids: footman, meteor, rage and tornado spells
+	const long Footman = 2, Meteor = 129, Rage = 131, Tornado = 132;
 
 	static XCBattleSceneManager Scene
 	{
@@ -215,6 +215,28 @@ public class BattleTests
 		EndBattle();
 		ReturnHome();
 		Assert.Equal("2,1", Storage(me));
+	}
+
+	[Fact]
+	public void RageCastOnOnesTroopsSpeedsThemUpButWhereNoneStandIsRefused()
+	{
+		Player("battle-rage-d", 8500);
+		J me = Play("battle-rage", 8500, Army(Footman, 1, Rage, 1));
+		Find();
+		Deploy(1, 1);
+		Assert.Contains(COCLocalization.L.SCM_INVALIDCAST, Tip);
+		Assert.Equal("X1", Card(1).m_Count.text);
+
+		Deploy(0, 1);
+		Footman footman = Object.FindObjectsOfType<Footman>().Single();
+		Deploy(1, 1);
+		Assert.False(Card(1).m_Count.gameObject.activeSelf);
+		Assert.True(Game.RunUntil(() => footman.GetComponent<ValvaTix.RageState>() != null));
+		Assert.Equal(1.3f, footman.moveSpeed, 3);
+		Assert.Equal(AnimControl.frameRate * 1.3f, footman.anim.GetComponent<tk2dAnimatedSprite>().CurrentClip.fps, 3);
+		EndBattle();
+		ReturnHome();
+		Assert.Equal("", Storage(me));
 	}
 
 	[Fact]
