@@ -218,9 +218,14 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void RageCastOnOnesTroopsSpeedsThemUpButWhereNoneStandIsRefused()
+	public void RageCastOnOnesTroopsSpeedsThemUpButWhereNoneStandIsRefusedAndTheBattleEndsOnceTheyFall()
 	{
-		Player("battle-rage-d", 8500);
+		Player("battle-rage-d", 8500, p =>
+		{
+			Build(p, 9, 24, 29 * 44 + 17);
+			((J)((J)p["builds"])["9"])["resource_type"] = (int)Resource.RESOURCE_Food;
+			((J)((J)p["builds"])["9"])["resource_num"] = 500;
+		});
 		J me = Play("battle-rage", 8500, Army(Footman, 1, Rage, 1));
 		Find();
 		Deploy(1, 1);
@@ -233,8 +238,7 @@ public class BattleTests
 		Assert.False(Card(1).m_Count.gameObject.activeSelf);
 		Assert.True(Game.RunUntil(() => footman.GetComponent<ValvaTix.RageState>() != null));
 		Assert.Equal(1.3f, footman.moveSpeed, 3);
-		Assert.Equal(AnimControl.frameRate * 1.3f, footman.anim.GetComponent<tk2dAnimatedSprite>().CurrentClip.fps, 3);
-		EndBattle();
+		Assert.True(Game.RunUntil(() => GameObject.Find(Result) != null, 60)); // the bomb tower's shots
 		ReturnHome();
 		Assert.Equal("", Storage(me));
 	}

@@ -23,7 +23,8 @@ public class MagicRage : Magic
         if ((_t += Time.deltaTime) > 15)
         {
             // 超过持续时间, 直接销毁
-            Destroy(gameObject);
+            _t = 0;
+            _DelayDestroy();
             return;
         }
 
