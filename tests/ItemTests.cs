@@ -41,7 +41,9 @@ public class ItemTests : System.IDisposable
 
 	static Dictionary<string, object> ServerItem(Dictionary<string, object> p, string guid)
 	{
-		return ((List<object>)p["items"]).Cast<Dictionary<string, object>>().FirstOrDefault(it => (string)it["item_guid"] == guid);
+		Dictionary<string, object> item = null; // read under the server's lock, as its thread changes the bag
+		Game.Server.Change((string)p["uid"], x => item = ((List<object>)x["items"]).Cast<Dictionary<string, object>>().FirstOrDefault(it => (string)it["item_guid"] == guid));
+		return item;
 	}
 
 	static UIItemRef Ref(string guid, string root = Bag)
