@@ -220,7 +220,7 @@ public class BattleTests
 	[Fact]
 	public void AFilledBombTowerShootsTheTroopsAndSpendsItsAmmunition()
 	{
-		Player("battle-tower-d", 7500, p =>
+		J opponent = Player("battle-tower-d", 7500, p =>
 		{
 			Build(p, 9, 24, 29 * 44 + 17);
 			((J)((J)p["builds"])["9"])["resource_type"] = (int)Resource.RESOURCE_Food;
@@ -233,6 +233,7 @@ public class BattleTests
 		Assert.True(Game.RunUntil(() => tower.mBTData.resourceNum < 500));
 		Assert.True(Game.RunUntil(() => Scene.GetArmyList().Any(a => a.curHP < a.totalHP)));
 		EndBattle();
+		Assert.True(Game.RunUntil(() => N((J)((J)opponent["builds"])["9"], "resource_num") < 500));
 	}
 
 	[Fact]

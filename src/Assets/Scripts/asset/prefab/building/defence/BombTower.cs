@@ -142,6 +142,7 @@ public class BombTower : Defence
 			return;
 		}
 		mBTData.resourceNum -= ShootCost;
+		mDirty = true;
 		base.AttackDelegate();
 		if (!HasAmmo)
 		{
