@@ -387,6 +387,34 @@ public class CityWarTests : System.IDisposable
 	}
 
 	[Fact]
+	public void AFightCutOffByAQuitEndsWithoutScoreAfterTheClientsWaitAndTheAttackerFightsAgain()
+	{
+		J foe = Game.Server.PlayerOf("cw2-cut-d");
+		foe["power"] = 2L;
+		Hero(foe, 602);
+		foe["cw2"] = new J { { "status", 2L }, { "pos", 60L }, { "hp", 10000L }, { "rc_ts", Now } };
+		J city = Game.Server.PowerCity(60);
+		city["power_id"] = 2L;
+		city["ph"] = new List<object> { foe["uid"] };
+		J me = EnterWorld("cw2-cut", true, p =>
+		{
+			Hero(p, 601);
+			p["cw2"] = new J { { "status", 2L }, { "pos", 60L }, { "hp", 10000L }, { "rc_ts", Now }, { "ah_ts", Now - 150 } };
+			city["pa"] = new List<object> { p["uid"] };
+			city["vs"] = new List<object> { new List<object> { p["uid"], foe["uid"] } };
+		});
+		Assert.Equal(1L, System.Convert.ToInt64(Warrior(foe)["status"]));
+		Assert.Equal(10000L, System.Convert.ToInt64(Warrior(foe)["hp"]));
+		CW2WaitCard card = null;
+		Assert.True(Game.RunUntil(() => (card = GameObject.Find(War + "BattleSelect/D1")?.GetComponentInChildren<CW2WaitCard>()) != null
+			&& BattleChooseUI.instance.m_CityWar2Root.mLocalAvaterStatus == CW2CityManager.LocalAvaterStatus.Choice));
+		UICamera.Notify(card.gameObject, "OnClick", null);
+		Game.Click(War + "Prop/Wait/Attack");
+		Assert.True(Game.RunUntil(() => EFCamera.instance.activeSceneManager is XCPVPSceneManager s && s.isBattleStart));
+		Assert.Single((List<object>)city["vs"]);
+	}
+
+	[Fact]
 	public void AForceTakesTheFreeCitiesOnItsWayAndFightsTheDefenderOfAnothersCity()
 	{
 		J foe = EnterWorld("cw2-meet-d", true, p => Hero(p, 602), 2);

@@ -242,13 +242,20 @@ namespace GameServer
 			get { return Each(Each(Table("CityWar2"), "m_Maps").FirstOrDefault(), "m_Cities").Count(); }
 		}
 
-		// the powers' cities: {id, power_id (4 = NPC), status (time of the last fight), ph: defenders, pa: attackers, vs: [[attacker, defender]]}
+		// the powers' cities: {id, power_id (4 = NPC), status (time of the last fight), ph: defenders, pa: attackers, vs: [[attacker, defender]]};
+		// a fight not ended within the 150 s the client waits for it (CW2CityManager.GetLastBattleTime) ends without score
 		List<J> PowerCities()
 		{
 			J cities = Sub(Root("cw2"), "cities");
 			for (int n = 1; n <= PowerCityCount; n++)
 				if (!cities.ContainsKey(n.ToString()))
 					cities[n.ToString()] = new J { { "id", n }, { "power_id", Array.IndexOf(sHomes, n) > 0 ? Array.IndexOf(sHomes, n) : 4 }, { "status", 0 } };
+			foreach (J c in cities.Values.Cast<J>())
+				foreach (A v in (Get(c, "vs") as A ?? new A()).OfType<A>().Where(v => L(Warrior(Player((string)v[0])), "ah_ts") + 150 <= Now).ToList())
+				{
+					List(c, "vs").Remove(v);
+					Warrior(Player((string)v[0]))["status"] = Warrior(Player((string)v[1]))["status"] = 1;
+				}
 			return cities.Values.Cast<J>().ToList();
 		}
 
