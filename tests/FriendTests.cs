@@ -341,6 +341,25 @@ public class FriendTests
 	}
 
 	[Fact]
+	public void AGiftToAPlayerAboveTheServersHonourLimitIsRefused()
+	{
+		Dictionary<string, object> me = Player("fr-gift-limit", "Me", 1000), bob = Player("fr-gift-limit-bob", "Bob", 500);
+		Game.Server.Configure("gift_ap", "400");
+		try
+		{
+			OpenGift("fr-gift-limit", me, bob);
+			Game.Click("UIRoot/Pop/SendGiftUI/Gift1");
+			Assert.True(Game.RunUntil(() => Tip.Contains(string.Format(COCLocalization.L.CT_SendGiftFailAP, 400))));
+			Assert.Equal(500, XCPlayerManager.instance.Player.GetGem());
+			Assert.False(bob.ContainsKey("mails"));
+		}
+		finally
+		{
+			Game.Server.Configure("gift_ap", null);
+		}
+	}
+
+	[Fact]
 	public void AGiftTheGemsDoNotCoverIsRefused()
 	{
 		Dictionary<string, object> me = Player("fr-gift-gem", "Me", 1000), bob = Player("fr-gift-gem-bob", "Bob");

@@ -136,15 +136,15 @@ namespace GameServer
 			return Ok();
 		}
 
-		// the sender pays the shop price; the receiver gets the goods by mail (its items, give_gem gems and the give_shield shield); -11 receiver's town center too low, -12 too few achieve points
+		// the sender pays the shop price; the receiver gets the goods by mail (its items, give_gem gems and the give_shield shield); -11 the receiver's town center, -12 its achieve points above those the config sets
 		J SendGift(J q, J p)
 		{
 			J t = Player(S(q, "receive_id")), price = Goods(S(q, "shop_code"));
 			if (t == null || price == null)
 				return Err(NotFound);
-			if (I(t, "town", 1) < CfgI("gift_town"))
+			if (Cfg("gift_town") != null && I(t, "town", 1) > CfgI("gift_town"))
 				return Err(-11, "v", CfgI("gift_town"));
-			if (I(t, "achieve_point") < CfgI("gift_ap"))
+			if (Cfg("gift_ap") != null && I(t, "achieve_point") > CfgI("gift_ap"))
 				return Err(-12, "v", CfgI("gift_ap"));
 			if (Charge(p, price, 1, new J()) != 0)
 				return Err(NoGem, "gem", p["gem"]);
