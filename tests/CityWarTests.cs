@@ -373,11 +373,15 @@ public class CityWarTests : System.IDisposable
 		Game.Click(War + "Prop/Wait/Attack");
 		Assert.True(Game.RunUntil(() => EFCamera.instance.activeSceneManager is XCPVPSceneManager s && s.mEnemyHeros.Count == 1 && s.mFriendHeros.Count == 1 && s.isBattleStart));
 		Assert.Single((List<object>)city["vs"]);
+		// the battle ends 170 s after the attack: past the client's 150 s wait, within the battle's 180 s, so it still scores
+		Assert.True(Game.RunUntil(() => GameObject.Find("UIRoot/PvPBattleUI").GetComponent<PvPBattleUI>().enemyHP.sliderValue < 0.9f));
+		Game.Server.Change((string)me["uid"], p => ((J)p["cw2"])["ah_ts"] = Now - 170);
 		Game.Click("UIRoot/PvPBattleUI/End");
 		Game.Click(Dialog + "OK");
 		Assert.True(Game.RunUntil(() => GameObject.Find("UIRoot/Pop/CW2ResultUIRoot/Result/ReturnHome") != null));
 		Assert.Empty((List<object>)city["vs"]);
 		int left = System.Convert.ToInt32(Warrior(foe)["hp"]);
+		Assert.InRange(left, 1, 9000);
 		Assert.Equal(10000 - left, System.Convert.ToInt32(((List<object>)me["medal"])[1]));
 		Assert.Equal((int)CityWar2Data.Instance.mPlayerData.mGetMedal, System.Convert.ToInt32(((List<object>)me["medal"])[1]));
 		Assert.Contains(foe["uid"], (List<object>)city["ph"]);
@@ -387,7 +391,7 @@ public class CityWarTests : System.IDisposable
 	}
 
 	[Fact]
-	public void AFightCutOffByAQuitEndsWithoutScoreAfterTheClientsWaitAndTheAttackerFightsAgain()
+	public void AFightCutOffByAQuitEndsWithoutScoreOnceItsBattleIsOverAndTheAttackerFightsAgain()
 	{
 		J foe = Game.Server.PlayerOf("cw2-cut-d");
 		foe["power"] = 2L;
@@ -399,7 +403,7 @@ public class CityWarTests : System.IDisposable
 		J me = EnterWorld("cw2-cut", true, p =>
 		{
 			Hero(p, 601);
-			p["cw2"] = new J { { "status", 2L }, { "pos", 60L }, { "hp", 10000L }, { "rc_ts", Now }, { "ah_ts", Now - 150 } };
+			p["cw2"] = new J { { "status", 2L }, { "pos", 60L }, { "hp", 10000L }, { "rc_ts", Now }, { "ah_ts", Now - 210 } };
 			city["pa"] = new List<object> { p["uid"] };
 			city["vs"] = new List<object> { new List<object> { p["uid"], foe["uid"] } };
 		});

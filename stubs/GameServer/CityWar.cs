@@ -233,6 +233,9 @@ namespace GameServer
 			return Ok("curr_life", c["curr_life"], "time", c["last_rebuild_ts"]);
 		}
 
+		// the seconds the client may take from union.attack to the start of the battle's clock (its cloud fade and the battle's scene)
+		const int BattleOpenTime = 30;
+
 		// the home cities of the powers 1-3
 		static readonly int[] sHomes = { 0, 1, 66, 96 };
 
@@ -243,7 +246,7 @@ namespace GameServer
 		}
 
 		// the powers' cities: {id, power_id (4 = NPC), status (time of the last fight), ph: defenders, pa: attackers, vs: [[attacker, defender]]};
-		// a fight not ended within the 150 s the client waits for it (CW2CityManager.GetLastBattleTime) ends without score
+		// a fight not ended once its battle is surely over (pvpBattleTime of PVPAssets.asset, and the time the client takes to open it) ends without score
 		List<J> PowerCities()
 		{
 			J cities = Sub(Root("cw2"), "cities");
@@ -251,7 +254,7 @@ namespace GameServer
 				if (!cities.ContainsKey(n.ToString()))
 					cities[n.ToString()] = new J { { "id", n }, { "power_id", Array.IndexOf(sHomes, n) > 0 ? Array.IndexOf(sHomes, n) : 4 }, { "status", 0 } };
 			foreach (J c in cities.Values.Cast<J>())
-				foreach (A v in (Get(c, "vs") as A ?? new A()).OfType<A>().Where(v => L(Warrior(Player((string)v[0])), "ah_ts") + 150 <= Now).ToList())
+				foreach (A v in (Get(c, "vs") as A ?? new A()).OfType<A>().Where(v => L(Warrior(Player((string)v[0])), "ah_ts") + I(Table("PVPAssets"), "pvpBattleTime") + BattleOpenTime <= Now).ToList())
 				{
 					List(c, "vs").Remove(v);
 					Warrior(Player((string)v[0]))["status"] = Warrior(Player((string)v[1]))["status"] = 1;

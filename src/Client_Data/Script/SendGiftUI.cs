@@ -59,4 +59,9 @@ public class SendGiftUI : CocUIBase
         int index = System.Array.IndexOf(m_Gifts, go.GetComponent<UIEventListener>());
         EFGlobal.instance.SendSendGiftEvent(mTargetID, ItemAssets.Instance.cnf_item_Sendable[index]);
     }
+
+    void OnCloseClick()
+    {
+        Close();
+    }
 }

@@ -49,7 +49,7 @@ public class InboxSysGiftCardUI : InboxCardUI
 		m_ItemGrid.Reposition();
 		m_Message.text = data.Message;
 		System.DateTime dtStart = new System.DateTime(1970, 1, 1);
-		System.DateTime date = new System.DateTime(data.TimeStamp * 10000000 + dtStart.Ticks);
+		System.DateTime date = new System.DateTime(data.TimeStamp * 10000000L + dtStart.Ticks);
 		var sDate = date.ToLocalTime().ToShortDateString() + " " + date.ToLocalTime().ToShortTimeString();
 		m_Time.text = sDate;
 		CocUIUtility.SetDraggablePanel(this, transform.parent.parent.GetComponent<UIDraggablePanel>());
