@@ -133,7 +133,7 @@ public class ChatTests
 		GameObject.Find("UIRoot/Pop/InputNameRoot/Name").GetComponent<UIInput>().text = "Lion";
 		Game.Click("UIRoot/Pop/InputNameRoot/ChangeName");
 		Game.Click(Dialog + "OK");
-		Assert.True(Game.RunUntil(() => "Lion".Equals(Game.Server.PlayerOf("chat-named")["nickname"])));
+		Assert.True(Game.RunUntil(() => "Lion".Equals(Game.Server.PlayerOf("chat-named")["nickname"]) && GameObject.Find("UIRoot/ChatUI/Show") != null));
 		Game.Click("UIRoot/ChatUI/Show");
 		Say("Global", "named");
 		Tap("Global", "Lion");
