@@ -117,6 +117,7 @@ static class Program
 			break;
 		case "drag":
 			string[] d = rest != "" ? rest.Split(' ', StringSplitOptions.RemoveEmptyEntries) : new string[] { "0", "0" };
+			d = d.Concat(new string[] { "0", "0" }).ToArray();
 			UICamera.Notify(go, "OnDrag", new Vector2(float.Parse(d[0]), float.Parse(d[1])));
 			break;
 		case "type":
