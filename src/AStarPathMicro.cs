@@ -96,7 +96,7 @@ public class AStarPathMicro : AStarPathBase {
                     else {
                         break;
                     }
-                } while (!UnityEngine.Input.GetKeyUp(KeyCode.B));
+                } while (true);
 
 
                 //检查周围8个单元，记住边界处理
