@@ -74,7 +74,7 @@ public class ArrowShootEffect : EFShootEffectBase
 			ObjectPoolManager.Spawn(shootEffect,thisT.position,Quaternion.identity);
 		}
 		
-		BombSpeed = BombSpeed * (Vector3.Distance(startPos,targetPos) / 10);
+		float scaledSpeed = BombSpeed * (Vector3.Distance(startPos,targetPos) / 10);
 
 		while (!mHitted)
 		{
@@ -98,7 +98,7 @@ public class ArrowShootEffect : EFShootEffectBase
 			Quaternion wantedRotation = Quaternion.LookRotation(targetPos - thisT.position);
 
 			float rotX =Mathf.LerpAngle(iniRotX,wantedRotation.eulerAngles.x,invR);
-			float curSpeed = Mathf.Lerp(BombSpeed,  1.3f * BombSpeed, invR);
+			float curSpeed = Mathf.Lerp(scaledSpeed,  1.3f * scaledSpeed, invR);
 		
 			thisT.rotation = Quaternion.Euler(rotX,wantedRotation.eulerAngles.y,wantedRotation.eulerAngles.z);
 			
