@@ -39,6 +39,8 @@ public class EFShootEffect : EFShootEffectBase
 	{
 		mCurrHPos = new Vector2(vBegin.x, vBegin.z);
 		mTargHPos = new Vector2(vEnd.x, vEnd.z);
+		mCurrVPos = vBegin.y;
+		mTargVPos = vEnd.y;
 		mTime = Time.time;
 		mTransform = transform; // I wanna cache reference like this
 	}
