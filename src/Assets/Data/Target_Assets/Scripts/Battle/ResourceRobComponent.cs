@@ -28,8 +28,8 @@ public class ResourceRobComponent : MonoBehaviour
     /// <param name="totalCapacity">总资源容量</param>
     public void Init(Resource resource,  int totalRobCount, int totalCapacity, int totalHP, ObjectAnim anim = null)
     {
-        mTotalCapacity = totalCapacity;
         Init(resource, totalRobCount, totalHP, anim);
+        mTotalCapacity = totalCapacity;
     }
 
     public void Init(Resource resource, int totalRobCount, int totalHP, ObjectAnim anim = null)
@@ -37,6 +37,7 @@ public class ResourceRobComponent : MonoBehaviour
         mRobResource = resource;
         mTotalRobCount = totalRobCount;
         mCanRobCount = mTotalRobCount;
+        mTotalCapacity = totalRobCount;
         mTotalHP = totalHP;
         mAnim = anim as StorageAnim;
         mAccumDamage = 0;
