@@ -107,6 +107,7 @@ public class CW2CityData
                         {
                             if (city.IsCollegueOccupied)
                             {
+                                path.Clear();
                                 path.Add(city.mCityId);
                                 path.Add(mCityId);
                                 mReachPaths.Add(path.ToArray());
@@ -143,6 +144,7 @@ public class CW2CityData
                         path.Add(city.mCityId);
                         path.Reverse();
                         pathAll.Add(path.ToArray());
+                        path.Reverse();
 
                         path.RemoveAt(path.Count - 1);
                     }
@@ -157,6 +159,7 @@ public class CW2CityData
                 path.Add(city.mCityId);
                 path.Reverse();
                 pathAll.Add(path.ToArray());
+                path.Reverse();
 
                 path.RemoveAt(path.Count - 1);
             }
@@ -210,6 +213,7 @@ public class CW2CityData
             }
         }
 
+        path.RemoveAt(path.Count - 1);
         return false;
     }
 
