@@ -33,7 +33,7 @@ namespace ValvaTix
 					{
 						// 空数据，显示为Loading请求状态
 						data.m_TaskData = null;
-						return;
+						break;
 					}
 					else if (null == data.m_TaskData)
 					{
