@@ -403,7 +403,7 @@ public class XCPVPSceneManager : XCHighLimitSceneManger
             }
             else 
             {
-                friendSkillValue += skillRecoverSpeed * Time.fixedDeltaTime; 
+                friendSkillValue += skillRecoverSpeed * Time.deltaTime; 
             }
             if (enemySkillValue > maxSkill)
             {
@@ -411,7 +411,7 @@ public class XCPVPSceneManager : XCHighLimitSceneManger
             }
             else
             {
-                enemySkillValue += skillRecoverSpeed * Time.fixedDeltaTime;
+                enemySkillValue += skillRecoverSpeed * Time.deltaTime;
             }
             if (avaterSkillStatus == pvpAvaterSkillStatus.Idel || avaterSkillStatus == pvpAvaterSkillStatus.Select)
             {
@@ -426,7 +426,7 @@ public class XCPVPSceneManager : XCHighLimitSceneManger
                     }
                     else 
                     {
-                        avaterSkillValue[key] += skillRecoverSpeed * Time.fixedDeltaTime; 
+                        avaterSkillValue[key] += skillRecoverSpeed * Time.deltaTime; 
                     }
                 }
             }
@@ -436,7 +436,7 @@ public class XCPVPSceneManager : XCHighLimitSceneManger
             if (startLeftTime > 0)
             {
                 mPvPBattleUI.lblStartTips.text = string.Format(COCLocalization.L.OM_LeftTime,(int)startLeftTime);
-                startLeftTime -= Time.fixedDeltaTime;
+                startLeftTime -= Time.deltaTime;
                 if (startLeftTime < 0)
                 {
                     OnPress(null, new Vector3());
