@@ -22,7 +22,7 @@ public class SinglePlayEnergyUI : MonoBehaviour
         {
             recovered = elapsed / instance.RecoverInterval;
             instance.CurrentEnergy = Mathf.Clamp(instance.CurrentEnergy + recovered, 0, instance.MaxEnergy);
-            instance.LastRecoverTime = now;
+            instance.LastRecoverTime = now - (uint)(elapsed % instance.RecoverInterval);
             if (instance.CurrentEnergy == instance.MaxEnergy)
             {
                 BattleChooseUI.RefreshEnergyString(false);
