@@ -161,7 +161,7 @@ public class EvtUnionOpEvent : WWWMessage
                     }
                 }
 
-                if (repute > 0 && j > 1)
+                if (repute > 0 && j > 0)
                 {
                     //剩余声望加给最后一个人
                     guildList[j - 1].APc += repute;
