@@ -103,8 +103,8 @@ public class AnnounceLog : CocUIBase
                     AnnounceBoard.text = XCPlayerManager.instance.announcemnets[i].Message;
                     // 设置BoxCollider位置和大小
                     Vector2 vec = AnnounceBoard.relativeSize;
-                    AnnounceBoard.GetComponent<BoxCollider>().size = new Vector3(vec.x * 0.5f, -vec.y * 0.5f, 0f);
-                    AnnounceBoard.GetComponent<BoxCollider>().center = new Vector3(vec.x, vec.y, 1f);
+                    AnnounceBoard.GetComponent<BoxCollider>().size = new Vector3(vec.x, vec.y, 1f);
+                    AnnounceBoard.GetComponent<BoxCollider>().center = new Vector3(vec.x * 0.5f, -vec.y * 0.5f, 0f);
 
                     AnnounceBoard.cachedTransform.localPosition = new Vector3(-232f, 186f, -15f);
                     OnClickChoice(XCPlayerManager.instance.announcemnets[i].ID);
