@@ -89,7 +89,7 @@ public class DecorationPreData : ScriptableObject
 	
 	public void refresh()
 	{
-		foreach(var kvp in mDict)
+		foreach(var kvp in DecorationDict)
 		{
 			kvp.Value.refresh();
 		}
