@@ -114,7 +114,7 @@ public class EmpireTaskPredefinedData : ScriptableObject
 		
 		difficultyData = null;
 		EmpireTaskConfigData configData;
-		if (sInstance.mDictTaskData.TryGetValue(taskId, out configData))
+		if (Instance.mDictTaskData.TryGetValue(taskId, out configData))
 		{
 			foreach (var _data in configData.m_DifficultyData)
 			{
