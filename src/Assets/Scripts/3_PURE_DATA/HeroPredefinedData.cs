@@ -82,7 +82,7 @@ public class HeroPredefinedData : ScriptableObject
 	
 	public int GetMaxLevel(EFObjectID objectID)
 	{
-		if (mDict == null || !mDict.ContainsKey(objectID))
+		if (!GetAllData().ContainsKey(objectID))
 		{
 			return 0;
 		}
