@@ -451,7 +451,7 @@ public class EmpireAndRankUI : CocUIBase
 	{
 		if (CurrentPage == Page.InvitePlayer)
 		{
-			SwitchPage(Page.EditEmpire, Page.MyEmpire);
+			SwitchPage(Page.EditEmpire, Page.MyEmpire, "ES" + mEmpireData.BannerId.ToString());
 			mLastPage = Page.MyEmpire;
 		}
 		else if (mLastPage != 0)
