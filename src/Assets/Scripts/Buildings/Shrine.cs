@@ -780,7 +780,7 @@ public class Shrine : EFBuilding
             }
             spc.leftResource = (WorseInt)((int)spc.leftResource - costRes);
             decoration.Dirty = true;
-            autoRecover = needRecoverHP * costRes / fullRes;
+            autoRecover = fullRes > 0 ? needRecoverHP * costRes / fullRes : needRecoverHP;
         }
         return autoRecover;
     }
