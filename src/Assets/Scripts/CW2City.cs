@@ -150,7 +150,7 @@ public class CW2City : MonoBehaviour {
             
 
         m_SelectableObjects.SetActive(true);
-        mSelectable = true;
+        mSelectable = reachPath != null && reachPath.Count > 0;
 
         mSelected = false;
         m_Selection.SetActive(mSelected);
