@@ -401,10 +401,10 @@ public abstract class Training
             int leftTime = now - _data.startTime;
 
             mCurTrainID = (EFObjectID) data.avatar_id;
-            while (leftTime > 0)
+            while (leftTime >= 0)
             {
                 int totalTime = (int)TransformTrainTime(GetPreData(mCurTrainID));
-                if (leftTime > totalTime)
+                if (leftTime * traingScale > totalTime)
                 {
                     //decrease the num in train data 
                     if (!CompleteTrain())
@@ -414,7 +414,7 @@ public abstract class Training
 
                         return;
                     }
-                    leftTime -= totalTime;
+                    leftTime -= (int)(totalTime / traingScale);
 
                     data = GetFirstTrain();
                     if (data == null)
