@@ -495,7 +495,9 @@ public class BuildingPredefinedData : ScriptableObject
     /// <param name="objectID">建筑物类型</param>
     public int GetMaxLevel(EFObjectID objectID)
     {
-        if (mDictUpgrade == null || !mDictUpgrade.ContainsKey(objectID))
+        if (mDictUpgrade == null)
+            GetWholeUpgradeData(EFObjectID.BID_TownCenter);
+        if (!mDictUpgrade.ContainsKey(objectID))
             return 0;
         else
         {
