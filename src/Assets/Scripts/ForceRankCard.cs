@@ -21,7 +21,7 @@ public class ForceRankCard : MonoBehaviour {
 		forceName.text = EFUtility.GetForceName(mForceID);
 		
         System.Collections.Generic.List<ForceTaskData> mTaskDatas = CityWar2Data.Instance.Tasks;
-		if(mTaskDatas.Count > 0)
+		if(mTaskDatas.Count > 1)
 		{
 			ForceTaskData taskOne = mTaskDatas[0];
 			ForceTaskData taskTwo = mTaskDatas[1];
