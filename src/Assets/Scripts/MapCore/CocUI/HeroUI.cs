@@ -399,6 +399,7 @@ public class HeroUI : CocUIBase
         if (mShrine != null)
         {
             mShrine.hireComplete = null;
+            mShrine.fireComplete = null;
         }
         Destroy(gameObject);
     }
