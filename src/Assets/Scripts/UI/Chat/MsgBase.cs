@@ -95,8 +95,8 @@ public abstract class MsgBase : MonoBehaviour
 		}
 		else
 		{
+			if (_lprTime > 0) ClickEvent();
 			_lprTime = -1.0f;
-			ClickEvent();
 		}
 	}
 
