@@ -46,7 +46,7 @@ public class MsgSendSoldier : MsgBase
 		CheckSentCount();
 		var m = (ArmyMessage)Message;
 		m.e_current += hs;
-		if (m.e_current > m.f_max) {
+		if (m.e_current >= m.f_max) {
 			m_BtnDonate.SetActive(false);
 			m_LblThanks.SetActive(true);
 		}
