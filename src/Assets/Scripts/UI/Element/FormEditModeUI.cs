@@ -159,6 +159,7 @@ public class FormEditModeUI : MonoBehaviour
         if (script.mObjectID == objectID && script.mLevel == level)
         {
           script.AddNumber();
+          isDirty = true;
           return null;
         }
       }
