@@ -130,7 +130,7 @@ public class ViewUI : MonoBehaviour
         {
             int t = mCastle.requestInterval - ((int)EFGlobal.ServerTimeStamp - mCastle.lastRequestTime);
             lblTime.text = EFUtility.ConvertToString(t);
-            if (t == 0)
+            if (t <= 0)
             {
                 CanRequest();
             }
