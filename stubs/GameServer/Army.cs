@@ -390,10 +390,10 @@ namespace GameServer
 				{ "can", S(t, "uid") != S(p, "uid") && L(t, "shield_end_time") <= Now ? 1 : 0 } };
 		}
 
-		// type 1 players, 2 empires by repute, 3 the colosseum, 4 empires by activity (from the top to end: EvtLBGetTopActive numbers the list from 1, its start above its end)
+		// type 1 players, 2 empires by repute, 3 the colosseum, 4 empires by activity
 		J GetList(J q, J p)
 		{
-			int start = I(q, "type") == 4 ? 0 : I(q, "start"), end = I(q, "end");
+			int start = I(q, "start"), end = I(q, "end");
 			switch (I(q, "type"))
 			{
 				case 1:

@@ -3,7 +3,7 @@ using System.Collections;
 public class EvtLBGetTopActive : CommonWWWEvent {
     public EvtLBGetTopActive()
         : base("leaderboard.getList") {
-        AddData("start", 100);
+        AddData("start", 0);
         AddData("end", 50);
         AddData("type", 4);
     }
