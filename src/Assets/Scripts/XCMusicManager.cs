@@ -89,7 +89,7 @@ public class XCMusicManager : MonoBehaviour {
 	
 	public void PlayBGM(BGMIndex index)
 	{
-		if(bgmSource.clip != BGMClip[(int)index])
+		if(bgmSource.clip != BGMClip[(int)index] || !bgmSource.isPlaying)
 		{
 			bgmSource.clip = BGMClip[(int)index];
 			bgmSource.loop = true;
