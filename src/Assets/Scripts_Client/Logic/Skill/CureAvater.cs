@@ -40,8 +40,8 @@ public class CureAvater : MonoBehaviour
     {
         if (mHasTrig)
         {
-            mLastTime += Time.fixedDeltaTime;
-            mTrigTime += Time.fixedDeltaTime;
+            mLastTime += Time.deltaTime;
+            mTrigTime += Time.deltaTime;
 
             //将里面所有的英雄部队都治疗, 不会攻击这个 
             if (mLastTime > mCureLastSecond)
