@@ -52,7 +52,7 @@ public class FireStormBallAvater : MonoBehaviour
 
     void Update()
     {
-        float distance = SPEED*Time.fixedDeltaTime;
+        float distance = SPEED*Time.deltaTime;
 
         //检测每一个流星
         for (int i = mMetroList.Count - 1; i >= 0; --i)
