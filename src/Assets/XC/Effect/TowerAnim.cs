@@ -96,6 +96,8 @@ public class TowerAnim : ObjectAnim
 		}
 		base.SetIdle();
 		this.inAttack = false;
+		mTimer = 0;
+		mActionState = ActionState.Pre;
 	}
 	
 	public override void SetDestory()
