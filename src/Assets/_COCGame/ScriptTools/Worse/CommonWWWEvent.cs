@@ -40,7 +40,7 @@ public abstract class CommonWWWEvent : WWWMessage
 		object target = cb.Target;
 		UnityEngine.Object origin = target as UnityEngine.Object;
 
-		if (target != null && origin == null)
+		if (target is UnityEngine.Object && origin == null)
 			return false;
 
 		return true;
