@@ -84,6 +84,7 @@ public class TaskPopBubbleUI : MonoBehaviour
 			{
 				if (Time.time > mTillTime)
 				{
+					mTillTime = float.MaxValue;
 					Show();
 				}
 			}
