@@ -85,7 +85,7 @@ public class Ambsys : CocUIBase {
 		if (space > rest) {
 			return;
 		}
-		int maxCount = rest / space;
+		int maxCount = Math.Min(rest / space, _pressingCard.mRestCount);
 		if (count > maxCount) {
 			count = maxCount;
 		}
