@@ -14,14 +14,14 @@ public class BOSelectVol : BuildingOperate
 
 	protected override void OnClick()
 	{
-		Select(Time.time - _pressTime >= 1);
+		Select(Time.time * 1000f - _pressTime >= 1000f);
 	}
 
 	private void OnPress(bool isPress)
 	{
 		if( isPress )
 		{
-			_pressTime = (int)Time.time;
+			_pressTime = (int)(Time.time * 1000f);
 		}
 	}
 
