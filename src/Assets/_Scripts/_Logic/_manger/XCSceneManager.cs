@@ -294,7 +294,7 @@ public abstract class XCSceneManager : MonoBehaviour
 		AttachStateMachine(obj);
 
 		mSelected.SendMessage("Build", pos);
-		_logicUnits.Feed(obj);
+		AddLogicObject(obj);
 
 		return obj;
 	}
