@@ -56,7 +56,7 @@ public abstract class SDKProxy : MonoBehaviour
             {
                 json = string.Empty;
             }
-            if (data is Hashtable)
+            else if (data is Hashtable)
             {
                 json = (data as Hashtable).Count == 0 ? string.Empty : Json.Encode(data);
             }
