@@ -89,6 +89,7 @@ public class UIItemDialogBox : MonoBehaviour
         itemsGrid.Reposition();
         txtConfirm.text = COCLocalization.L.PM_OK;
 
+        mConfirmCall = null;
         mDestroyCall = destroyCall;
         if(null != mDestroyCall)
         {
