@@ -323,7 +323,7 @@ public class UIItemRef : MonoBehaviour
             }
             else
             {
-                if( w.depth > MaxSprites )
+                if( w.depth >= MaxSprites )
                 {
                     w.depth -= MaxSprites;
                 }
