@@ -108,6 +108,9 @@ public class CWorseFloat {
 	
 	#region Addtional
 	public override bool Equals(object obj) {
+		if(obj is CWorseFloat) {
+			return V.Equals(((CWorseFloat)obj).V);
+		}
 		return V.Equals(obj);
 	}
 	
