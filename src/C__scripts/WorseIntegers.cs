@@ -115,6 +115,10 @@ public class CWorseInt {
 	
 	#region Addtional
 	public override bool Equals(object obj) {
+		CWorseInt other = obj as CWorseInt;
+		if(!ReferenceEquals(other, null)) {
+			return V == other.V;
+		}
 		return V.Equals(obj);
 	}
 	
@@ -224,6 +228,9 @@ public struct WorseInt {
 
 	#region Addtional
 	public override bool Equals(object obj) {
+		if(obj is WorseInt) {
+			return V == ((WorseInt)obj).V;
+		}
 		return V.Equals(obj);
 	}
 	
