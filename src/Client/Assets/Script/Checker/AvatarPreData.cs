@@ -144,7 +144,7 @@ public class AvatarPredefinedData : ScriptableObject
 
     public int GetMaxLevel(EFObjectID objectID)
     {
-        if (null == mDict ||!mDict.ContainsKey(objectID))
+        if (!GetData().ContainsKey(objectID))
             return 0;
         return mDict[objectID].upgradeData.Length-1;
     }
