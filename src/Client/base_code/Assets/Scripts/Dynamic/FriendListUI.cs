@@ -206,6 +206,7 @@ public class FriendListUI : CocUIBase
                 iMenuSize = 5;
                 break;
             case 1:   //请求菜单
+                trMParent.Find("TryBattle").gameObject.SetActive(false);
                 trMParent.Find("Msg").gameObject.SetActive(false);
                 trMParent.Find("Gift").gameObject.SetActive(false);
                 iMenuSize = 2;
