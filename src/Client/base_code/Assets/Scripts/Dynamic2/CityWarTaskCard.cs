@@ -96,6 +96,7 @@ public class CW2ForceTaskCard : MonoBehaviour
                     bteGetBG.grayScale = 1;
                     lblButton.text = COCLocalization.L.TK_AleadyGetReward;
                 }
+                btnGetCollider.gameObject.SetActive(true);
                 lblNotReadyTips.gameObject.SetActive(false);
                 break;
             case CityWar2Data.Status.War:
