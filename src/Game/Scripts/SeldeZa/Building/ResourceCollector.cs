@@ -367,6 +367,8 @@ public abstract class ResourceCollector : EFBuilding
 
         foreach(Army a in armys)
         {
+            if (a == null)
+                continue;
             AmbArmy ambArmy = a.gameObject.AddComponent<AmbArmy>();
             ambArmy.mBuilding = this;
             a.source = ArmySource.Ambush;
