@@ -116,10 +116,10 @@ public class UICheckboxEx : MonoBehaviour
 		{
 			if(mChecked)
 			{
-				cachedTransform.localScale = Vector3.Scale(mScale, scaleTo);
+				tweenScaleTarget.transform.localScale = Vector3.Scale(mScale, scaleTo);
 			}
 			else{
-				cachedTransform.localScale = mScale;
+				tweenScaleTarget.transform.localScale = mScale;
 			}
 		}
 		
