@@ -96,7 +96,7 @@ public class UICenterGrid : MonoBehaviour
             {
                 if (!t.gameObject.activeSelf)
                     --curCount;
-                if (t.gameObject.tag == "TaskArrow")
+                else if (t.gameObject.tag == "TaskArrow")
                     --curCount;
             }
         }
