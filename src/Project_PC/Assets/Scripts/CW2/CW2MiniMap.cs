@@ -132,8 +132,8 @@ public class CW2MiniMap : MonoBehaviour
 			localPosition.y = 256f * base.transform.localScale.y - localScale.y / 2f;
 		}
 		Vector4 clipRange = mapPanel.clipRange;
-		clipRange.x = localPosition.x * 6f;
-		clipRange.y = (localPosition.y - 256f) * 6f;
+		clipRange.x = localPosition.x * 6f * BattleChooseUI.instance.m_CityWar2Root.mapScale;
+		clipRange.y = (localPosition.y - 256f) * 6f * BattleChooseUI.instance.m_CityWar2Root.mapScale;
 		mapPanel.clipRange = clipRange;
 		mapTrans.localPosition = new Vector3(0f - clipRange.x, 0f - clipRange.y, 0f);
 		UIDraggablePanel component = BattleChooseUI.instance.m_CityWar2Root.m_CityWarPanel.GetComponent<UIDraggablePanel>();
