@@ -41,6 +41,11 @@ namespace System.Collections.Generic
 		public WorseDictionary(IDictionary<TKey, TValue> dictionary, IEqualityComparer<TKey> comparer)
 			: this(dictionary != null ? dictionary.Count : 0, comparer)
 		{
+			if (dictionary != null)
+			{
+				foreach (KeyValuePair<TKey, TValue> pair in dictionary)
+					Add(pair.Key, pair.Value);
+			}
 		}
 
 		public WorseDictionary(int capacity, IEqualityComparer<TKey> comparer)
