@@ -376,9 +376,13 @@ public abstract class Army : EFAvatar, AttackableObject
     //2、主人打死了，需要重新寻路
     protected virtual void AttackCompleteDelegate()
     {
-        Vector3 direction = mTarget.GetAttackPosition(this);
-        if (!mNeedReseek)
+        if (mTarget == null)
         {
+            mNeedReseek = true;
+        }
+        else if (!mNeedReseek)
+        {
+            Vector3 direction = mTarget.GetAttackPosition(this);
             if (!EFUtility.InAttackRange(transform.position, direction, mAttackComponent.range))
             {
                 //目标已远，跟踪
