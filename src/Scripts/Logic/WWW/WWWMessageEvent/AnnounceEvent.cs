@@ -65,6 +65,7 @@ public class EvtGetAnnouncement : CommonWWWEvent
                             htCacheData = lastData.mRawData;
                             htCacheData[ "data" ] = RecvData[ "data" ];
                             htCacheData[ "time" ] = RecvData[ "time" ];
+                            lastData = new AnnouncementCacheData( htCacheData, mServerId, mLanguage );
                         }
                         else
                         {
@@ -98,7 +99,7 @@ public class EvtGetAnnouncement : CommonWWWEvent
                     break;
 
                 default:
-                    OnAnnouncementReceived(null, mCallback);
+                    listAnno = null;
                     return;
             }
         }
