@@ -748,6 +748,8 @@ public class XCItemDataManager : MonoBehaviour
 		if(assetHandler == null)
 			return null;
 		itCf = assetHandler.getItemConfig(item_code);
+		if(itCf == null)
+			return null;
 		itRef = ItemReflector.getObjectFromJsonData(itCf.ItemType, tmp) as Item;
 		itRef.ItCf = itCf;
 		return itRef;
