@@ -297,7 +297,7 @@ public class Mover : MonoBehaviour
 
         dir =(endPos - start).normalized;
 
-        gameObject.transform.position += dir * speed * Time.deltaTime;
+        gameObject.transform.position = Vector3.MoveTowards(gameObject.transform.position, endPos, speed * Time.deltaTime);
 
         if (Vector3.Distance(gameObject.transform.position, endPos) < 0.2f)
         {
@@ -332,6 +332,11 @@ public class Mover : MonoBehaviour
         start = pathList[count];
         gameObject.transform.position = start;
         count--;
+        if(count == -1)
+        {
+            finished = true;
+            return;
+        }
         endPos = pathList[count];
         
     }
