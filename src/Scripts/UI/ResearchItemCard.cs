@@ -133,7 +133,7 @@ public class ResearchItemCard : MonoBehaviour
                 disableRoot.SetActive(false);
                 maxLevelRoot.SetActive(false);
 
-                mUpgradeResource = dataPre.trainingResource;
+                mUpgradeResource = dataPre.upgradeResource;
                 mUpgradeCost = data.upgradeCost;
                 enableResNum.text = mUpgradeCost.ToString();
                 GetComponent<UIDisabled2>().Enable();
