@@ -73,6 +73,7 @@ public class UIItemUsedTester : MonoBehaviour {
         }
             
         goPopsRoot.SetActive (true);
+        hideButtons ();
         mSelBagRef = uiRef;
 
         return true;
