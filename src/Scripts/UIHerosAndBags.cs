@@ -1532,7 +1532,7 @@ public class UIHerosAndBags : MonoBehaviour
                 }
                 else
                 {
-                    EFGlobal.instance.dialogUI.InitComplex(new DialogUI.deResult(FreeNotifTips), COCLocalization.L.ITEM_NotGoodTime);
+                    EFGlobal.instance.dialogUI.InitSimple(COCLocalization.L.ITEM_NotGoodTime);
                     return false;
                 }
             }
