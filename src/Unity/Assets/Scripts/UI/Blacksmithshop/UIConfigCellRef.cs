@@ -54,6 +54,10 @@ public class UIConfigCellRef : MonoBehaviour
         {
             spriteIcon.grayScale = 1.0f;
         }
+        else
+        {
+            spriteIcon.grayScale = 0.0f;
+        }
 
     }
 
