@@ -57,7 +57,6 @@ public class SkillExplainUI : MonoBehaviour
                     {
                         probability = upgradeData.probability + upgradeData.upProbability * level;
                         range = data.attackRange;
-                        attackCount = data.attackRange;
                     }
                 }
                 break;
