@@ -196,6 +196,7 @@ public class DialogUI : CocUIBase
 		
 		mResultHandler   = resultHandler;
 		mSubmitHandler = null;
+		mResultSubmitHandler = null;
 
 		m_InputBox.SetActive(false);
 
