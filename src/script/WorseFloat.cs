@@ -56,6 +56,9 @@ public struct WorseFloat {
 	}
 
 	public override bool Equals(object obj) {
+		if (obj is WorseFloat) {
+			return V.Equals(((WorseFloat)obj).V);
+		}
 		return V.Equals(obj);
 	}
 
