@@ -158,6 +158,7 @@ class EvtFriendGetRequests : CommonWWWEvent
 
         List<FriendRequest> filanl = fd.Requests;
         ArrayList names= GetArrayList("requests");
+        filanl.Clear();
         filanl.Capacity = names.Count;
         foreach(Hashtable name in names)
         {
