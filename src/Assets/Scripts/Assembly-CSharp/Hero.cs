@@ -475,9 +475,11 @@ public class Hero : Army
 	
 	protected override void AttackCompleteDelegate()
 	{
-		Vector3	targetPos	= mTarget.GetAttackPosition(this, MapPos.Null);
-		
-        if (!mNeedReseek && !EFUtility.InAttackRange(transform.position, targetPos, mAttackComponent.range))
+		if (mTarget == null)
+		{
+			mNeedReseek = true;
+		}
+        else if (!mNeedReseek && !EFUtility.InAttackRange(transform.position, mTarget.GetAttackPosition(this, MapPos.Null), mAttackComponent.range))
         {
             mNeedReseek = true;
         }
