@@ -103,6 +103,18 @@ public class TaskTests
 	}
 
 	[Fact]
+	public void APlayerWithoutAnEmpireSeesTheEmpireTasksLocked()
+	{
+		Enter("task-noempire", 0);
+		Game.Click("UIRoot/BuildUI/Stretch");
+		Game.Click("UIRoot/BuildUI/Extend/Achievement");
+		Game.Click("UIRoot/Pop/EmpireAndRankUIRoot/Tabs/Achievement/EmpireTask3");
+		Transform grid = GameObject.Find("UIRoot/Pop/EmpireAndRankUIRoot/Task/Grid").transform;
+		Assert.True(Game.RunUntil(() => grid.childCount == 4 && !ProcessingMask.IsActive));
+		Assert.Equal(COCLocalization.L.IET_ET_E_NOEMPIRE, Text("UIRoot/Pop/EmpireAndRankUIRoot/Task/Grid/TaskLock/Warning"));
+	}
+
+	[Fact]
 	public void TrainingATroopMovesTheTrainingTaskOnAndTheServerKeepsItsProgress()
 	{
 		Dictionary<string, object> p = Enter("task-train", 0, q =>
