@@ -187,6 +187,22 @@ public class EmpireTests
 	}
 
 	[Fact]
+	public void TheEditPageShowsTheEmpiresBannerAfterReturningFromTheInvitations()
+	{
+		Found("empire-banner", "Chalcis");
+		OpenEmpire();
+		Assert.True(Game.RunUntil(() => GameObject.Find(Ui + "Details/Grid/MemberCard") != null));
+		Game.Click(Ui + "Details/Empire/Join");
+		Game.Click(Ui + "Edit/Invite");
+		Wait();
+		Game.Click(Ui + "Return");
+		Assert.Equal("ES2", GameObject.Find(Ui + "Edit/Banner/Sprite").GetComponent<UISprite>().spriteName);
+		Game.Click(Ui + "Edit/Save");
+		Wait();
+		Game.Server.ChangeUnion(Me.GUID, u => Assert.Equal(2, Convert.ToInt32(u["flag"])));
+	}
+
+	[Fact]
 	public void TheLeaderPromotesAndKicksAMember()
 	{
 		string member = FoundWithMember("empire-roles", "Corinth", "empire-roles-m");
