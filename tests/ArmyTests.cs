@@ -122,6 +122,24 @@ public class ArmyTests
 	}
 
 	[Fact]
+	public void FootmenABoostedBarracksTrainedWhileThePlayerWasAwayAreInTheCamp()
+	{
+		Enter("army-away");
+		Select(EFObjectID.BID_Barracks, "BOTrain");
+		Game.Click(Parts + "TrainPart/SpeedUp");
+		Game.Click("/_Global/UI/Dialog/OK");
+		Assert.True(Game.RunUntil(() => GameObject.Find(Parts + "TrainPart/SpeedInfo") != null));
+		for (int i = 0; i < 5; i++)
+			Game.Click(Parts + "TrainPart/Cards/AID_Footman");
+		Game.Click("UIRoot/Pop/ArmyUIRoot/Close");
+		Assert.True(Game.RunUntil(() => Tr("a") == "[2,5]"));
+		Game.Server.Change(Me.GUID, p => ((Dictionary<string, object>)p["tr"])["at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 30);
+		Game.Start("army-away");
+		Assert.True(Game.RunUntil(() => Game.InBase));
+		Assert.Equal(5, EFCamera.instance.buildSceneManager.militaryCampList[0].curHoused);
+	}
+
+	[Fact]
 	public void ASpellBrewedAtTheTempleIsQueuedOnTheServer()
 	{
 		Enter("army-spell", p =>
