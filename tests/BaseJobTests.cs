@@ -331,6 +331,25 @@ public class BaseJobTests
 	}
 
 	[Fact]
+	public void ALongPressOnTheFootmanCardSetsInAmbushNoMoreFootmenThanTheCampsHold()
+	{
+		J p = Game.Server.PlayerOf("base-ambush-all");
+		((J)p["tr"])["c"] = new System.Collections.Generic.List<object> { 2L, 2L };
+		Start("base-ambush-all", 1000, 1000, new[] { 2, 30, 24, 1 });
+		EFBuilding mine = All(EFObjectID.BID_GoldMine)[0];
+		Tap(mine);
+		Click(Op + "EditAmbush");
+		Assert.True(Game.RunUntil(() => Ambsys.Instance.transform.localScale == Vector3.one));
+		GameObject footmen = GameObject.Find(Pop + "AmbushSystem/Soldiers/AmbSoldier");
+		UICamera.Notify(footmen, "OnPress", true);
+		Game.RunUntil(() => false, 1.5f);
+		UICamera.Notify(footmen, "OnPress", false);
+		Click(Pop + "AmbushSystem/Close");
+		Assert.Equal(2, (int)((ResourceCollectorData)mine.BuildingData).ambushCount);
+		Assert.True(Synced(p, x => Convert.ToInt32(Build(x, 7)["ambc"]) == (2 | 2 << 8) && ((System.Collections.Generic.List<object>)((J)x["tr"])["c"]).Count == 0));
+	}
+
+	[Fact]
 	public void WithoutEnoughGoldGemsBuyTheRestAndABusyBuilderIsFreedWithGems()
 	{
 		Start("base-short", 100, 1000);
