@@ -205,6 +205,32 @@ public class ChatTests
 	}
 
 	[Fact]
+	public void APrivateTextLeftInItsDialogIsNotSentByTheOkOfTheNextMessage()
+	{
+		string a = (string)Game.Server.PlayerOf("chat-draft-a")["uid"];
+		Enter("chat-draft-b");
+		CocUIUtility.FilterAndSendPrivateMessage(a, "chat-draft-a", "hi a");
+		Cards("Private", 1);
+
+		Enter("chat-draft-a");
+		Game.Click(Chat + "Tabs/Private");
+		Tap("Private", "chat-draft-b");
+		Game.Click(Chat + "Popup/Buttons/Private");
+		GameObject.Find(Dialog + "Input").GetComponent<UIInput>().text = "not yet";
+		Game.Click("UIRoot/BuildUI/Option");
+		Game.Click("UIRoot/Pop/OptionUI/FeedBack");
+		Assert.True(Game.RunUntil(() => GameObject.Find("/_Global/UI/FeedBack/Commit/Submit") != null));
+		Game.Click("/_Global/UI/FeedBack/Commit/Submit");
+		Assert.Equal(L.MSG_INPUTFEEDBACK, EFGlobal.instance.dialogUI.m_Message.text);
+		Game.Click(Dialog + "OK");
+		Game.RunUntil(() => false, 1f);
+
+		Enter("chat-draft-b");
+		Game.Click(Chat + "Tabs/Private");
+		Assert.DoesNotContain(Cards("Private", 1), c => c.Message.c1_player_name == "chat-draft-a");
+	}
+
+	[Fact]
 	public void ABattleSharedInTheEmpireIsReplayedFromItsCard()
 	{
 		Game.Server.PlayerOf("chat-replay-d")["achieve_point"] = 9000L;
