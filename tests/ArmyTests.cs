@@ -109,14 +109,19 @@ public class ArmyTests
 		Assert.True(Game.RunUntil(() => Tr("c") == "[2,2]" && Tr("a") == "[]" && OnServer(p => Convert.ToInt32(p["gem"])) == 499));
 	}
 
-	[Fact]
-	public void SpeedingUpTheBarracksBoostsItsTrainingForGems()
+	static void BoostBarracks(string device)
 	{
-		Enter("army-speedup");
+		Enter(device);
 		Select(EFObjectID.BID_Barracks, "BOTrain");
 		Game.Click(Parts + "TrainPart/SpeedUp");
 		Game.Click("/_Global/UI/Dialog/OK");
 		Assert.True(Game.RunUntil(() => GameObject.Find(Parts + "TrainPart/SpeedInfo") != null));
+	}
+
+	[Fact]
+	public void SpeedingUpTheBarracksBoostsItsTrainingForGems()
+	{
+		BoostBarracks("army-speedup");
 		Assert.Equal(488, Me.GetGem());
 		Assert.True(OnServer(p => Convert.ToInt64(((Dictionary<string, object>)p["tr"])["as"])) > DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 7000);
 	}
@@ -124,11 +129,7 @@ public class ArmyTests
 	[Fact]
 	public void FootmenABoostedBarracksTrainedWhileThePlayerWasAwayAreInTheCamp()
 	{
-		Enter("army-away");
-		Select(EFObjectID.BID_Barracks, "BOTrain");
-		Game.Click(Parts + "TrainPart/SpeedUp");
-		Game.Click("/_Global/UI/Dialog/OK");
-		Assert.True(Game.RunUntil(() => GameObject.Find(Parts + "TrainPart/SpeedInfo") != null));
+		BoostBarracks("army-away");
 		for (int i = 0; i < 5; i++)
 			Game.Click(Parts + "TrainPart/Cards/AID_Footman");
 		Game.Click("UIRoot/Pop/ArmyUIRoot/Close");

@@ -304,16 +304,22 @@ public class BaseJobTests
 		Assert.True(Game.RunUntil(() => Game.InBase));
 	}
 
-	[Fact]
-	public void FootmenFromTheCampsAreSetInAmbushInAGoldMine()
+	static EFBuilding OpenAmbush(J p, string device, long footmen)
 	{
-		J p = Game.Server.PlayerOf("base-ambush");
-		((J)p["tr"])["c"] = new System.Collections.Generic.List<object> { 2L, 10L };
-		Start("base-ambush", 1000, 1000, new[] { 2, 30, 24, 1 });
+		((J)p["tr"])["c"] = new System.Collections.Generic.List<object> { 2L, footmen };
+		Start(device, 1000, 1000, new[] { 2, 30, 24, 1 });
 		EFBuilding mine = All(EFObjectID.BID_GoldMine)[0];
 		Tap(mine);
 		Click(Op + "EditAmbush");
 		Assert.True(Game.RunUntil(() => Ambsys.Instance.transform.localScale == Vector3.one));
+		return mine;
+	}
+
+	[Fact]
+	public void FootmenFromTheCampsAreSetInAmbushInAGoldMine()
+	{
+		J p = Game.Server.PlayerOf("base-ambush");
+		EFBuilding mine = OpenAmbush(p, "base-ambush", 10L);
 		GameObject footmen = GameObject.Find(Pop + "AmbushSystem/Soldiers/AmbSoldier");
 		for (int i = 0; i < 3; i++)
 		{
@@ -334,12 +340,7 @@ public class BaseJobTests
 	public void ALongPressOnTheFootmanCardSetsInAmbushNoMoreFootmenThanTheCampsHold()
 	{
 		J p = Game.Server.PlayerOf("base-ambush-all");
-		((J)p["tr"])["c"] = new System.Collections.Generic.List<object> { 2L, 2L };
-		Start("base-ambush-all", 1000, 1000, new[] { 2, 30, 24, 1 });
-		EFBuilding mine = All(EFObjectID.BID_GoldMine)[0];
-		Tap(mine);
-		Click(Op + "EditAmbush");
-		Assert.True(Game.RunUntil(() => Ambsys.Instance.transform.localScale == Vector3.one));
+		EFBuilding mine = OpenAmbush(p, "base-ambush-all", 2L);
 		GameObject footmen = GameObject.Find(Pop + "AmbushSystem/Soldiers/AmbSoldier");
 		UICamera.Notify(footmen, "OnPress", true);
 		Game.RunUntil(() => false, 1.5f);
