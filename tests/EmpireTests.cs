@@ -187,6 +187,25 @@ public class EmpireTests
 	}
 
 	[Fact]
+	public void AnEditRefusedToAnOfficerDemotedMeanwhileLeavesTheEmpiresRequirement()
+	{
+		string member = FoundWithMember("empire-demoted", "Larissa", "empire-demoted-m"), leader = Me.GUID;
+		Action<int> grade = g => Game.Server.ChangeUnion(leader, u => ((Dictionary<string, object>)((Dictionary<string, object>)u["members"])[member])["role_grade"] = g);
+		grade(3);
+		Game.Start("empire-demoted-m");
+		Assert.True(Game.RunUntil(() => Game.InBase));
+		int requirement = Me.GuildInfo.RequirementId;
+		OpenEmpire();
+		Assert.True(Game.RunUntil(() => Text("Details/Empire/Join/Label") == COCLocalization.L.IET_EDIT));
+		Game.Click(Ui + "Details/Empire/Join");
+		grade(1);
+		Game.Click(Ui + "Edit/NextReq");
+		Game.Click(Ui + "Edit/Save");
+		Wait();
+		Assert.Equal(requirement, Me.GuildInfo.RequirementId);
+	}
+
+	[Fact]
 	public void TheEditPageShowsTheEmpiresBannerAfterReturningFromTheInvitations()
 	{
 		Found("empire-banner", "Chalcis");
@@ -207,9 +226,11 @@ public class EmpireTests
 	{
 		string member = FoundWithMember("empire-roles", "Corinth", "empire-roles-m");
 		Func<int> grade = () => { int g = 0; Game.Server.ChangeUnion(Me.GUID, u => g = ((Dictionary<string, object>)u["members"]).TryGetValue(member, out object m) ? Convert.ToInt32(((Dictionary<string, object>)m)["role_grade"]) : 0); return g; };
+		Game.Server.Change(member, p => p["status"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 2 * 86400 - 60);
 		OpenEmpire();
 		Assert.True(Game.RunUntil(() => GameObject.Find(Ui + "Details/Grid").transform.childCount == 2));
 		const string name = "empire-roles-m";
+		Assert.Equal(string.Format(COCLocalization.L.IET_LeftTimeDay, 2), Card("Details/Grid", name).transform.Find("LeftTime").GetComponent<UILabel>().text);
 		UICamera.Notify(Card("Details/Grid", name), "OnClick", null);
 		Game.Click(Ui + "Popup/Panel/Grid/Promote");
 		Assert.True(Game.RunUntil(() => grade() == 2));

@@ -27,6 +27,8 @@ public class EvtUpdateUnionData : WWWMessage
 
     public void getData()
     {
+        if (GetInteger("code") != (int)XWWWResultValue.SUCCEED)
+            return;
         XCPlayerManager.instance.Player.GuildInfo.Description = mDescription;
         XCPlayerManager.instance.Player.GuildInfo.RequirementId = mRequirementID;
         XCPlayerManager.instance.Player.GuildInfo.BannerId = mBannerID;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [ExecuteInEditMode]
-public class ReplaceAttackBackground : MonoBehaviour {
+public class Script_BattleReplace : MonoBehaviour {
     public bool m_ReplaceNow = false;
 
     public Transform m_BorderTop;

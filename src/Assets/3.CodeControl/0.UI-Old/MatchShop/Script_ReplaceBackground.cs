@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class ReplaceShopBackground : MonoBehaviour {
+public class Script_ReplaceBackground : MonoBehaviour {
     public Transform m_TsfBgTitle;
     public Transform m_TsfBgBody;
 

@@ -78,7 +78,7 @@ public class EmpireMemberCardUI : EmpireDetailCardUI
 					}								
 					else if(min < 10080)
 					{
-						m_LeftTime.text = string.Format(COCLocalization.L.IET_LeftTimeHour,min / 60 / 24);	
+						m_LeftTime.text = string.Format(COCLocalization.L.IET_LeftTimeDay,min / 60 / 24);	
 					}								
 					else
 					{

@@ -15,6 +15,8 @@ namespace ValvaTix
 		{
 			base.response(code);
 
+			if (code != WWWManager.NO_ERROR) return;
+
 			int score = GetInteger("event_score");
 			EmpireTaskExtraData.Instance.EventScore += score;
 			if (RecvData.ContainsKey("gold"))
